@@ -1,0 +1,8 @@
+namespace IXVAVIO
+{
+  public enum ButtonSize : int
+  {
+    Normal,
+    Large
+  }
+}

@@ -1,0 +1,8 @@
+namespace IXVAVIO
+{
+  public enum VideoFormat : int
+  {
+    kVp8VideoInWebM,
+    kUncompressedAvi
+  }
+}

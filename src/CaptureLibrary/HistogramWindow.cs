@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace IXVAVIO
+{
+  public interface IHistogramWindowEvents
+  {
+    void onHistogramWindowClosing();
+  }
+}

@@ -1,0 +1,8 @@
+namespace IXVAVIO
+{
+  public enum IoLinesView : int
+  {
+    Laser,
+    Detailed
+  }
+}

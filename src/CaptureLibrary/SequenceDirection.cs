@@ -1,0 +1,9 @@
+namespace IXVAVIO
+{
+  public enum SequenceDirection : int
+  {
+    kNone,
+    kIncreasing,
+    kDecreasing
+  }
+}

@@ -1,0 +1,9 @@
+namespace IXVAVIO
+{
+  public enum TimestampResolution : int
+  {
+    kUndefined,
+    kMilliseconds,
+    kMicroSeconds
+  }
+}

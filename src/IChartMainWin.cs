@@ -1,0 +1,8 @@
+namespace IXVAVIO
+{
+	public interface IChartMainWin
+	{
+		void onAlertEvent(string msg);
+		void setMenuItemOutputGraphChecked(bool bChecked);
+	}
+}

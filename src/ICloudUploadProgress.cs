@@ -1,0 +1,7 @@
+namespace IXVAVIO
+{
+	public interface ICloudUploadProgress
+	{
+		void onCloudUploadProsessEvent(long offset, long totalBytesToGo);
+	}
+}

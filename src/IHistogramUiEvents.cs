@@ -1,0 +1,7 @@
+namespace IXVAVIO
+{
+  public interface IHistogramUiEvents
+  {
+    void onGrayscaleBarValueChanged(int barId, int value);
+  }
+}

@@ -1,0 +1,7 @@
+namespace IXVAVIO
+{
+  public interface IVideoWindowFormEvents
+	{
+    void onUserClickedWindowClose();
+  }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.Runtime.InteropServices;
+namespace IXVAVIO{
+public unsafe partial class ScaleCommand:IDisposable
+    {
+	private unsafe ImgRect* _pScaleSrc;
+
+	private unsafe ImgRect* _pScaleTgt;
+
+	private ImgScalingMethod _scalingMethod;
+
+	private unsafe void freeRegions()
+	{
+		ImgRect* ptr = this._pScaleSrc;
+		if (ptr != null)
+		{
+			Module1.delete(ptr, 32uL);
+			this._pScaleSrc = null;
+		}
+		ptr = this._pScaleTgt;
+		if (ptr != null)
+		{
+			Module1.delete(ptr, 32uL);
+			this._pScaleTgt = null;
+		}
+	}
+	public unsafe ImgRect* getSourceRegion()
+	{
+		return this._pScaleSrc;
+	}
+	public unsafe ImgRect* getTargetRegion()
+	{
+		return this._pScaleTgt;
+	}
+	public void setImageScalingMethod(ImgScalingMethod method)
+	{
+		this._scalingMethod = method;
+	}
+	public ImgScalingMethod getImageScalingMethod()
+	{
+		return this._scalingMethod;
+	}
+	protected unsafe virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+	{
+		if (disposing)
+		{
+			this.freeRegions();
+		}
+	}
+	public void Dispose()
+	{
+		this.Dispose(true);
+		GC.SuppressFinalize(this);
+	}
+}
+}

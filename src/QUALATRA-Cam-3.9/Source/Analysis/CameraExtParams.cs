@@ -1,0 +1,57 @@
+using System;
+using System.Globalization;
+
+namespace IXVAVIO
+{
+
+    public partial class CameraExtParams : IDisposable
+    {
+        private static string CAM_EXT_ROTATION = "CAM_EXT_ROTATION_";
+
+        private static string CAM_EXT_POSITION = "CAM_EXT_POSITION_";
+
+        private unsafe CameraExternalParams* _p;
+
+        private CultureInfo _numFormat;
+
+        protected virtual void Dispose(bool disposing)
+        {
+            release();
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        public unsafe double* getRotationVec(ref int numOfValues)
+        {
+            numOfValues = 3;
+            return (double*)_p;
+        }
+
+        public CameraExtParams clone()
+        {
+            CameraExtParams cameraExtParams = new CameraExtParams();
+            cameraExtParams.updateFrom(this);
+            return cameraExtParams;
+        }
+
+        public unsafe CameraExternalParams* get()
+        {
+            return _p;
+        }
+
+        private unsafe void release()
+        {
+            if (_p != null)
+            {
+                CameraExternalParams* p = _p;
+                NativeHeap.delete(p, 48ul);
+                _p = null;
+            }
+        }
+    }
+
+}

@@ -1,0 +1,8 @@
+namespace IXVAVIO
+{
+  public enum VideoSource : int
+  {
+    kCamera,
+    kImagePlayer
+  }
+}
