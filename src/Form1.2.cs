@@ -7,18 +7,11 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Threading;
 using System.Windows.Forms;
-using System.Windows.Forms.DataVisualization.Charting;
 
-using Videre.StCam;
-using NPlot.Windows;
-using NPlot;
-using FrameGrab;
 using System.Runtime.CompilerServices;
 using System.Resources;
 using System.Globalization;
 using System.Media;
-using IXVAVIO.Messaging;
-using DranoRio;
 
 namespace IXVAVIO
 {

@@ -9,12 +9,8 @@ using System.Security;
 using System.Numerics;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
-using System.Windows.Forms.DataVisualization.Charting;
 
 using Microsoft.Win32;
-using ManagedDigitalShearografyUtilities;
-using ValvilorPyLib;
-using ValvilorPyLib.Pyramid;
 
 namespace IXVAVIO
 {

@@ -6,9 +6,6 @@ using System.Globalization;
 
 using System.IO;
 // --
-using AforgeToD2Dhelper;
-using CamSDKHelper;
-using System.Windows.Forms.DataVisualization.Charting;
 
 namespace IXVAVIO
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Drawing;
 
-using FrameGrab;
-using NPlot;
-using DranoRio;
 
 namespace IXVAVIO
 {

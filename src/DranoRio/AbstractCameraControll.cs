@@ -9,7 +9,6 @@ using System.Media;
 using System.Net.Mail;
 using System.Net.Http;
 using System.Runtime.ExceptionServices;
-using CAVWrapper;
 using System.Security.Cryptography;
 using System.Linq;
 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using NPlot.Windows;
 using IXVAVIO;
 
 namespace IXVAVIO

@@ -8,8 +8,6 @@ using System.Text;
 using System.Threading;
 using System.Linq;
 using System.Globalization;
-using ValvilorUtils;
-using ValvilorUtils.Paths;
 
 
 namespace IXVAVIO

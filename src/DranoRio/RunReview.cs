@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Resources;
 using System.Drawing.Imaging;
 using System.Collections;
-using System.Windows.Forms.DataVisualization.Charting;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 

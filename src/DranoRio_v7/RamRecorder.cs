@@ -2,10 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Drawing;
-using AdimecGigECamera;
 using System.Threading;
 
-using FWMemoryMgd;
 
 namespace IXVAVIO
 {

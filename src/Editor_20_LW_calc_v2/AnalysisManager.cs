@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using System.Windows.Forms.DataVisualization.Charting;
 using System.Windows.Forms;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;

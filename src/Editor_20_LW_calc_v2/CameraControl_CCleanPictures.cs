@@ -5,8 +5,6 @@ using System.Threading;
 using System.Drawing.Imaging;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
-using System.Windows.Forms.DataVisualization.Charting;
-using IXVAVIO.Properties;
 
 namespace IXVAVIO
 {

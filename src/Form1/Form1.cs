@@ -1,18 +1,7 @@
-using StatsAveragesMiniLib;
-using AxCAPTUREBELIB;
-using AxTIS_UDSHL11Lib;
-using IC4.Descriptors;
-using IC4.GenTL.Consumer;
-using IC4.GenTL.Impl.Stream.Callback;
-using NPlot;
-using NPlot.Windows;
-using OpenCvSharp;
-using OpenCvSharp.Extensions;
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.Remoting.Messaging;
 using System.Windows.Forms;
-using System.Windows.Forms.DataVisualization.Charting;
 
 
 namespace IXVAVIO {

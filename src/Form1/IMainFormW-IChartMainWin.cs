@@ -1,5 +1,3 @@
-using MovingAverages;
-using NPlot.Windows;
 using System.Windows.Forms;
 
 namespace IXVAVIO {

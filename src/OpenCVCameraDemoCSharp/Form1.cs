@@ -1,4 +1,3 @@
-using SerialPortListener;
 using System;
 using System.Drawing;
 using System.IO;

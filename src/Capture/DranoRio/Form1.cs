@@ -7,9 +7,7 @@ using System.Diagnostics;
 using System.ComponentModel;
 using System.Security;
 
-using NPlot.Windows;
 
-using CAVLib;
 
 using System.IO.Ports;
 
@@ -26,7 +24,6 @@ using cavc_ret_t = System.Int32;
 using cavc_param_t = System.Int32;
 
 
-using Bitmap = Cav2.ImageProcBitmap;
 using Microsoft.Win32;
 using System.Security.Cryptography;
 

@@ -405,12 +405,6 @@ namespace IXVAVIO
         public UInt16 LineRegardlessStrobeLineDelay;
     }
 
-    public class HikExposureOffsetDelaySetting
-    {
-        public string Key;
-        public string Value;
-    }
-
 #endregion RF >>
 
 }

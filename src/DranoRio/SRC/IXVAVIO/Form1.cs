@@ -1,18 +1,3 @@
-using AForge.Imaging;
-using AForge.Video;
-using IXVAVIO.CamControll;
-using IXVAVIO.CamControll.IDS;
-using IXVAVIO.CamControll.PrcCamCtl;
-using IXVAVIO.ChartTypes;
-using IXVAVIO.Exporter;
-using IXVAVIO.PrcDLL.TPUAnalysys;
-using IXVAVIO.TesseractOCR;
-using IXVAVIO.WinMediaCap;
-using Valvilor.AzureCloud;
-using Emgu.CV;
-using Emgu.CV.CvEnum;
-using Ionic.Zip;
-using PRCtools;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -21,7 +6,6 @@ using System.IO.Ports;
 using System.Net.Http;
 using System.Timers;
 using System.Windows.Forms;
-using System.Windows.Forms.DataVisualization.Charting;
 
 namespace IXVAVIO
 {
