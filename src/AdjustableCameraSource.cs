@@ -6,6 +6,10 @@ namespace IXVAVIO {
   public class AdjustableCameraSource:AbstractAdjustableSource
   {
     private AbstractCameraControll _pCamera;
+
+    public AdjustableCameraSource(AbstractCameraControll pCamera) {
+      _pCamera = pCamera;
+    }
     
     public override String getSourceProviderName() {
       return _pCamera.getCameraModel(_pCamera.getCameraIndex());
@@ -16,6 +20,7 @@ namespace IXVAVIO {
       return String.Empty;
     }
     [return: MarshalAs(UnmanagedType.U1)]public override bool isGainSupported() { return _pCamera.isGainSupported(); }
+    [return: MarshalAs(UnmanagedType.U1)]public unsafe override bool getGainMinMaxRange(int* gainMin, int* gainMax) { return _pCamera.getGainRange(gainMin, gainMax); }
     [return: MarshalAs(UnmanagedType.U1)]public override bool isGainControllable() { return _pCamera.isGainSupported(); }
     public override int getGain() { return (_pCamera.getGain()); }
     [return: MarshalAs(UnmanagedType.U1)]public override bool setGain(int gain) { return _pCamera.setGain(gain); }

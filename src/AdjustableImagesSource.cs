@@ -20,6 +20,19 @@ namespace IXVAVIO {
     private Thread _imageGenerator;
     private ConcurrentQueue<Bitmap> _imageToProcess;
 
+    // Adjusts one frame of the image player's input : its original (unadjusted) image with the input's software LUT settings.
+    public AdjustableImagesSource(IVideoBuffer input, int frameIndex) {
+      _imageProps = new ImageInfo();
+      _originalImage = input.getOriginalUnadjustedFrame(frameIndex, null, _imageProps);
+      _origSettings = input.getCloneOfCurrentSoftwareLookupSettings();
+      _effectiveSettings = null;
+      _swLookup = new SoftwareLUT(_origSettings);
+      _gain = GainFunction.kGainNominalValue;
+      _bLookupTableEnabled = (_origSettings != null);
+      _imageGenerator = null;
+      _imageToProcess = new ConcurrentQueue<Bitmap>();
+    }
+
     void Dispose() {
       stopImageAcquisition();
 

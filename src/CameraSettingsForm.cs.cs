@@ -1014,7 +1014,6 @@ namespace IXVAVIO
       // buttonOk
       // 
       resources.ApplyResources(this.buttonOk, "buttonOk");
-      this.buttonOk.DialogResult = System.Windows.Forms.DialogResult.OK;
       this.buttonOk.Name = "buttonOk";
       this.toolTipSiliconApplet.SetToolTip(this.buttonOk, resources.GetString("buttonOk.ToolTip"));
       this.buttonOk.Click += new System.EventHandler(this.buttonOk_Click);
@@ -1420,6 +1419,26 @@ namespace IXVAVIO
         _eventsEnabled = true;
       }
     }
+    private unsafe void comboBoxBinning_SelectedIndexChanged(object sender, EventArgs e)
+    {
+      if (_eventsEnabled)
+      {
+        _eventsEnabled = false;
+        string binningMode = this.comboBoxBinning.SelectedItem.ToString();
+        BinningExposureStartDelayControl delayControl;
+        if (this._camControll.setPixelBinningMode(binningMode, this._cameraSettings.getExposureStartDelayControlValues(&delayControl)))
+        {
+          this._cameraSettings._binning = binningMode;
+        }
+        else
+        {
+          this.showMessage(localize("CameraSettingsErrorCouldNotSetBinning"), true);
+        }
+        // the binning changes the image size, the mode and ROI
+        this.updateAll(CameraSettingsForm.FpsValueUpdatePolicy.kClipCameraFpsButDontUpdateUi);
+        _eventsEnabled = true;
+      }
+    }
     private void comboBoxMode_SelectedIndexChanged(object sender, EventArgs e)
     {
       if (_eventsEnabled)
@@ -1615,6 +1634,43 @@ namespace IXVAVIO
       }
     }
     /// <summary>
+    /// Keeps the camera settings: a frame rate that needs binning first asks to switch binning on (Cancel keeps the window open).
+    /// </summary>
+    private void buttonOk_Click(object sender, EventArgs e)
+    {
+      this._closeEventSource = CameraSettingsForm.CloseEventSrc.kOkButton;
+      this._rateLimitsQuestionAnswer = this._camControll.doApplyBinningCaptureRateLimits(this._camControll, this._cameraSettings,
+        this.getCameraSettingsBinningAdvisoryControl(this._cameraSettings._targetFps));
+      if (this._rateLimitsQuestionAnswer == DialogResult.OK)
+      {
+        this.updateAll(CameraSettingsForm.FpsValueUpdatePolicy.kDoUpdateUiValue);
+      }
+      if (this._camControll.isGainSupported() && this._camControll.getGain() != AbstractCameraControll.CAMERA_INVALID_GAIN)
+      {
+        this._cameraSettings._gain = this._camControll.getGain();
+      }
+      this._cameraSettings._useCameraReConnect = this._bUseCameraReConnect;
+      this._cameraSettings._cameraReConnectInterval = this._reConnectIntervalSec;
+      this.saveCameraReConnectVars();
+      this.syncCameraIoLineSettingsToCameraState(this.getBaumerCameraControl(), this._cameraSettings);
+      // closes the window after the above (set by the button itself, Mono would close before this handler runs)
+      this.DialogResult = DialogResult.OK;
+    }
+    /// <summary>
+    /// Takes the camera's IO line modes, sources and inversions (and the laser output line) into the settings; the entered delays stay.
+    /// </summary>
+    private void syncCameraIoLineSettingsToCameraState(BaumerCameraControl baumer, CameraSettings settings)
+    {
+      if (baumer != null)
+      {
+        foreach (IoLineSettings line in baumer.getIoLineSettings())
+        {
+          settings.setIoLineSettingsIgnoreOutDelay(line);
+        }
+        settings.syncOutTriggerIoLineSettings(BaumerCameraControl.kLaserOutIOLine);
+      }
+    }
+    /// <summary>
     /// Restores the camera settings that were active when the window was opened.
     /// </summary>
     private void buttonCancel_Click(object sender, EventArgs e)
@@ -1755,6 +1811,94 @@ namespace IXVAVIO
         return -1;
       }
       return -1;
+    }
+    private unsafe void updateShutter()
+    {
+      bool bSupported = this._camControll.isShutterSupported();
+      int shutterMin, shutterMax;
+      if (bSupported && this._camControll.getShutterRange(&shutterMin, &shutterMax))
+      {
+        this.numericUpDownShutterUs.Minimum = shutterMin;
+        this.numericUpDownShutterUs.Maximum = shutterMax;
+      }
+      if (bSupported)
+      {
+        this._shutterValueUs = this._camControll.getShutter();
+        this.numericUpDownShutterUs.Value = Math.Min(Math.Max(this._shutterValueUs, this.numericUpDownShutterUs.Minimum), this.numericUpDownShutterUs.Maximum);
+        this._cameraSettings._shutterTime = this._shutterValueUs;
+      }
+      this.numericUpDownShutterUs.Enabled = bSupported;
+      this.buttonShutterPlus.Enabled = bSupported;
+      this.buttonShutterMinus.Enabled = bSupported;
+    }
+    /// <summary>
+    /// Shows the camera's frame rate and its limits (they change with shutter, format, ROI, binning). With <c>kClipCameraFpsButDontUpdateUi</c>
+    /// the camera's frame rate is clipped to the new limits and the shown value only follows the limits.
+    /// </summary>
+    private unsafe void updateTargetFps(CameraSettingsForm.FpsValueUpdatePolicy fpsValueUiUpdatePolicy)
+    {
+      double fpsMin, fpsMax, fpsInc;
+      if (this._camControll.isTargetFrameRateControllable() && this._camControll.getTargetFrameRateLimits(&fpsMin, &fpsMax, &fpsInc))
+      {
+        double fps = this._camControll.getTargetFrameRate();
+        if (fpsValueUiUpdatePolicy == CameraSettingsForm.FpsValueUpdatePolicy.kClipCameraFpsButDontUpdateUi)
+        {
+          double fpsClipped = this._camControll.clipTargetFrameRateToMinMaxLimits(fps);
+          if (fpsClipped != fps && this._camControll.setTargetFrameRate(fpsClipped))
+          {
+            this._cameraSettings._targetFps = this._camControll.getTargetFrameRate();
+          }
+        }
+        this.numericUpDownCaptureFps.Minimum = (decimal)fpsMin;
+        this.numericUpDownCaptureFps.Maximum = (decimal)fpsMax;
+        if (fpsValueUiUpdatePolicy == CameraSettingsForm.FpsValueUpdatePolicy.kDoUpdateUiValue)
+        {
+          this.numericUpDownCaptureFps.Value = Math.Min(Math.Max((decimal)fps, this.numericUpDownCaptureFps.Minimum), this.numericUpDownCaptureFps.Maximum);
+          this._cameraSettings._targetFps = fps;
+        }
+        this.numericUpDownCaptureFps.Enabled = true;
+      }
+      else
+      {
+        this.numericUpDownCaptureFps.Enabled = false;
+      }
+    }
+    private unsafe void updateTrigger()
+    {
+      int mode;
+      bool bPolarityHigh;
+      bool bSupported = this._camControll.isTriggerSupported();
+      bool bExternal = this._camControll.getTriggerOn(&mode, &bPolarityHigh);
+      if (bSupported)
+      {
+        this.radioButtonExternal.Checked = bExternal;
+        this.radioButtonInternal.Checked = !bExternal;
+        this.radioButtonRising.Checked = bPolarityHigh;
+        this.radioButtonFaling.Checked = !bPolarityHigh;
+        this._cameraSettings._triggerOn = bExternal ? 1 : 0;
+        this._cameraSettings._triggerMode = mode;
+        this._cameraSettings._triggerPolarity = bPolarityHigh ? 1 : 0;
+      }
+      this.panelSyncMode.Enabled = bSupported;
+      this.panelSyncPolarity.Enabled = bSupported;
+    }
+    /// <summary>
+    /// The sync (trigger) delay is shown if chosen, and can be set with external trigger only.
+    /// </summary>
+    private unsafe void updateSyncDelay()
+    {
+      double delayMin = 0.0, delayMax = 0.0, delayInc;
+      bool bSupported = this._camControll.isTriggerDelaySupported() && this._camControll.getTriggerDelayRange(&delayMin, &delayMax, &delayInc);
+      this.panelSyncDelay.Visible = this._bShowSyncDelayCtrls;
+      if (bSupported)
+      {
+        this.numericUpDownSyncDelay.Minimum = (decimal)delayMin;
+        this.numericUpDownSyncDelay.Maximum = (decimal)delayMax;
+        double delayUs = this._camControll.getTriggerDelay();
+        this.numericUpDownSyncDelay.Value = Math.Min(Math.Max((decimal)delayUs, this.numericUpDownSyncDelay.Minimum), this.numericUpDownSyncDelay.Maximum);
+        this._cameraSettings._triggerDelayUs = delayUs;
+      }
+      this.enableOrDisableSyncDelayControls(bSupported && this._camControll.isExternalTrigger());
     }
     private void updateSyncOut()
     {
@@ -2031,7 +2175,7 @@ namespace IXVAVIO
     {
       this.switchToNormalTriggerUI();
       this.showOrHideBinningControls();
-      bool bShowControls = !AbstractCameraControll.getSystem().Equals("SYSTEM_GENERATORS");
+      bool bShowControls = !AbstractCameraControll.getSystem().Equals(AbstractCameraControll.SYSTEM_GENERATORS);
       showOrHideFpsAndOutTriggers(bShowControls);
     }
     private void numericUpDownFps_ValueChanged(object sender, EventArgs e)
@@ -2171,6 +2315,70 @@ namespace IXVAVIO
       this.ResumeLayout(true);
       groupBoxIo.PerformLayout();
       panelIo.PerformLayout();
+    }
+    /// <summary>
+    /// Adds a row of the detailed IO line table: line name, in/out mode, signal source, output delay (us) and inversion.
+    /// </summary>
+    private void addRowToIoControlTable(IoLineSettings ioLine, BaumerCameraControl baumer)
+    {
+      string lineName = ioLine.getLineName();
+      this.suspendIoPanelLayout();
+      int row = this.tableIo.RowCount;
+      this.tableIo.RowCount = row + 1;
+      this.tableIo.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+      ComboBox inOutMode = this.createIoTableDropDownSelect("ioInOut-" + lineName, ioLine, this.comboBoxIoInOut_SelectedIndexChanged);
+      inOutMode.Items.AddRange(new object[] { "Input", "Output" });
+      inOutMode.SelectedItem = ioLine.getLineMode();
+      ComboBox signal = this.createIoTableDropDownSelect("ioSignal-" + lineName, ioLine, this.comboBoxIoSignal_SelectedIndexChanged);
+      List<string> sources = baumer.getIoLineSourcesByLine(lineName);
+      if (sources != null)
+      {
+        signal.Items.AddRange(sources.ToArray());
+      }
+      signal.SelectedItem = ioLine.getLineSource();
+      NumericUpDown outDelay = this.createIoTableNumUpDownControl("ioDelay-" + lineName, ioLine, this.numericUpDownIoDelay_ValueChanged);
+      outDelay.DecimalPlaces = 1;
+      outDelay.Maximum = 1000000;
+      outDelay.Value = Math.Min(Math.Max((decimal)ioLine.getLineDelayUs(), outDelay.Minimum), outDelay.Maximum);
+      outDelay.Enabled = this._bCameraSupportsOutIoLineDelays && ioLine.isOutputLine();
+      outDelay.Visible = outDelay.Enabled;
+      CheckBox invert = this.createIoTableCheckBox("ioInv-" + lineName, ioLine, this.checkBoxIoInv_CheckedChanged);
+      invert.Checked = ioLine.isLineInverted();
+      this.tableIo.Controls.Add(this.createIoTableRowLabel(lineName, lineName), 0, row);
+      this.tableIo.Controls.Add(inOutMode, 1, row);
+      this.tableIo.Controls.Add(signal, 2, row);
+      this.tableIo.Controls.Add(outDelay, 3, row);
+      this.tableIo.Controls.Add(invert, 4, row);
+      this._ioModeDropDowns.Add(inOutMode);
+      this._ioSourceSignalDropDowns.Add(signal);
+      this._ioOutLineDelays.Add(outDelay);
+      this._ioLineInvertBoxes.Add(invert);
+      this.resumeIoPanelLayout();
+    }
+    /// <summary>
+    /// Shows the IO line settings (e.g. loaded or default ones) in the rows of the detailed IO line table.
+    /// </summary>
+    private void syncBaumerDetailedIoViewToIoLineSettings(BaumerCameraControl baumer, List<IoLineSettings> ioLineSettings)
+    {
+      bool bEventsEnabled = this._eventsEnabled;
+      this._eventsEnabled = false;
+      for (int row = 0; row < this._ioModeDropDowns.Count; ++row)
+      {
+        IoLineSettings line = IoLineSettings.findByLineName(((IoLineSettings)this._ioModeDropDowns[row].Tag).getLineName(), ioLineSettings);
+        if (line != null)
+        {
+          this._ioModeDropDowns[row].SelectedItem = line.getLineMode();
+          this.updateComboBoxSelectableItemsIfCollectionsNotSame(this._ioSourceSignalDropDowns[row], baumer.getIoLineSourcesByLine(line.getLineName()));
+          this.selectComboBoxItem(this._ioSourceSignalDropDowns[row], line.getLineSource());
+          NumericUpDown outDelay = this._ioOutLineDelays[row];
+          outDelay.Value = Math.Min(Math.Max((decimal)line.getLineDelayUs(), outDelay.Minimum), outDelay.Maximum);
+          outDelay.Enabled = this._bCameraSupportsOutIoLineDelays && line.isOutputLine();
+          outDelay.Visible = outDelay.Enabled;
+          this._ioLineInvertBoxes[row].Checked = line.isLineInverted();
+          this.updateOutputDelayColorCoding(row);
+        }
+      }
+      this._eventsEnabled = bEventsEnabled;
     }
     private Label createIoTableRowLabel(string labelText, string tag)
     {
@@ -2499,7 +2707,7 @@ namespace IXVAVIO
                 IoLineSettings lineSettingsCache = this._cameraSettings.findIoLineSettingsByName(ioLineName);
                 if (lineSettingsCache != null)
                 {
-                  lineSettingsCache.setLineMode(sourceSelectionSelectedValue);
+                  lineSettingsCache.setLineSource(sourceSelectionSelectedValue);
                 }
                 if (bFailsLikeAnInputTriggerCheck && baumer.activateIoLineExternalInputTrigger(ioLine.getLineName(), sourceSelectionSelectedValue))
                 {

@@ -17,6 +17,9 @@ namespace IXVAVIO
   public enum CaptureExceptionType : int
   {
     kVideoDataSaveToDiskFailed,
-    kVideoDataSaveOtherError
+    kVideoDataSaveOtherError,
+    // a failure while a RAM recording process was ongoing, or on a single captured frame
+    RamRecOngoingProcess = kVideoDataSaveToDiskFailed,
+    SingleCaptureOnly = kVideoDataSaveOtherError
   }
 }

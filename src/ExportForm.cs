@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
@@ -15,34 +16,18 @@ namespace IXVAVIO
 		private readonly VideoImgDesc   _currVideoDesc;
 		private Bitmap                  _convBuf;
 
-		unsafe private VpxEncImpl*      _pEnc;
-		unsafe private VpxImgPool*      _pImgPool;
+		private VpxEncImpl              _pEnc;
+		private VpxImgPool              _pImgPool;
 
 
 		/////////////////////////////////////////
 
-		unsafe public VpxEnc(MessageBundle pBundle) {
+		public VpxEnc(MessageBundle pBundle) {
 			_messages = pBundle;
 			_currVideoDesc = new VideoImgDesc();
 			_convBuf = null;
 
-			VpxEncImpl* pMem = (VpxEncImpl*)Marshal.AllocHGlobal(kEncImplSize).ToPointer();
-			VpxEncImpl* pTmp = null;
-			bool constructed = false;
-
-			try {
-				if (pMem != null) {
-					pTmp = pMem->construct();
-				}
-				constructed = true;
-			}
-			finally {
-				if (!constructed) {
-					Marshal.FreeHGlobal((IntPtr)pMem);
-				}
-			}
-
-			_pEnc = pTmp;
+			_pEnc = new VpxEncImpl().construct();
 			_pImgPool = null;
 		}
 
@@ -55,21 +40,19 @@ namespace IXVAVIO
 			releaseNative();
 		}
 
-		unsafe private void releaseNative() {
+		private void releaseNative() {
 			if (_pEnc != null && _pImgPool != null) {
 				flushPendingFrames();
 			}
-			VpxEncImpl* pEnc = _pEnc;
+			VpxEncImpl pEnc = _pEnc;
 			if (pEnc != null) {
-				pEnc->destruct();
-				Marshal.FreeHGlobal((IntPtr)pEnc);
+				pEnc.destruct();
 			}
 			_pEnc = null;
 
-			VpxImgPool* pImgPool = _pImgPool;
+			VpxImgPool pImgPool = _pImgPool;
 			if (pImgPool != null) {
-				pImgPool->destruct();
-				Marshal.FreeHGlobal((IntPtr)pImgPool);
+				pImgPool.destruct();
 			}
 			_pImgPool = null;
 		}
@@ -77,12 +60,12 @@ namespace IXVAVIO
 
 		/////////////////////////////////////////
 
-		unsafe public void enableFixedFpsMode(int numFps, int denFps) {
-			CheckStatus(_pEnc->enableFixedFpsMode(numFps, denFps), _messages);
+		public void enableFixedFpsMode(int numFps, int denFps) {
+			CheckStatus(_pEnc.enableFixedFpsMode(numFps, denFps), _messages);
 		}
 
-		unsafe public void setAvgFrameRateHint(double avgFps) {
-			CheckStatus(_pEnc->setAvgFrameRateHint(avgFps), _messages);
+		public void setAvgFrameRateHint(double avgFps) {
+			CheckStatus(_pEnc.setAvgFrameRateHint(avgFps), _messages);
 		}
 
 
@@ -108,9 +91,22 @@ namespace IXVAVIO
 			}
 		}
 
+		// Creates the video file and the encoder for frames of the given size
+		public void open(string fileName, VideoImgDesc videoDesc)
+		{
+			_currVideoDesc.op_Assign(videoDesc);
+			CheckStatus(_pEnc.open(fileName, videoDesc.WidthPixels, videoDesc.HeightPixels), _messages);
 
-		unsafe public bool isOpen() {
-			return _pEnc->isOpen() && _pImgPool != null;
+			_pImgPool = new VpxImgPool(videoDesc.WidthPixels, videoDesc.HeightPixels);
+			if (!_pImgPool.isAllocated()) {
+				_pImgPool = null;
+				CheckStatus(VpxEncImpl.Status.ErrorImageAlloc, _messages);
+			}
+		}
+
+
+		public bool isOpen() {
+			return _pEnc.isOpen() && _pImgPool != null;
 		}
 
 		unsafe public void encodeFrameToFile(
@@ -122,12 +118,41 @@ namespace IXVAVIO
 			}
 		}
 
-		unsafe public WebmFrameTime* createFrameTimeSpan(
-													WebmFrameTime*	timeToInit,
+		// Encodes a bitmap shown during frameTime; 16-bit channels are brought to 8 bits first
+		public void encodeFrameToFile(
+										Bitmap			bmp,
+										int				bitsPerChn,
+										FrameTimeSpan	frameTime)
+		{
+			if (!this.isOpen()) {  // not this.isOpen()
+				VpxEnc.CheckStatus(VpxEncImpl.Status.INTERNAL_ERROR, _messages);
+			}
+
+			if (bmp.PixelFormat == PixelFormat.Format64bppArgb || bmp.PixelFormat == PixelFormat.Format48bppRgb) {
+				_convBuf = PixelFormatConverter.getOrReAllocateBmp(_convBuf, PixelFormat.Format32bppRgb, bmp.Width, bmp.Height);
+				PixelFormatConverter.highBitRgbToRgb32(bmp, bitsPerChn, _convBuf);
+				bmp = _convBuf;
+			}
+			_pImgPool.copyFromRgb32(bmp);
+			CheckStatus(_pEnc.encode(_pImgPool.getImage(), frameTime), _messages);
+		}
+
+		// Writes the frames still held by the encoder
+		public void flushPendingFrames() {
+			CheckStatus(_pEnc.encode(IntPtr.Zero, null), _messages);
+		}
+
+		public static void CheckStatus(VpxEncImpl.Status status, MessageBundle bundle) {
+			Module1.throwOnVpxEncoderError(status, bundle);
+		}
+
+		public FrameTimeSpan createFrameTimeSpan(
+													FrameTimeSpan	timeToInit,
 													long			ticksBegin,
 													long			ticksEnd)
 		{
-			timeToInit->init(ticksBegin, ticksEnd);
+			timeToInit.TimeBeginTicks = ticksBegin;
+			timeToInit.TimeEndTicks = ticksEnd;
 			return timeToInit;
 		}
 

@@ -83,6 +83,28 @@ namespace IXVAVIO
             return false;
         }
 
+        // Sets the camera's sync delay, clipped to its range, and shows the delay the camera has then
+        private unsafe bool updateNonHikCameraAndUISyncDelay( AbstractCameraControll pCamera, double delayUs )
+        {
+            double delayMin = 0, delayMax = 0, delayInc = 0;
+            if ( pCamera == null || !pCamera.getTriggerDelayRange( &delayMin, &delayMax, &delayInc ) )
+            {
+                return false;
+            }
+            if ( !pCamera.setTriggerDelay( Math.Max( delayMin, Math.Min( delayMax, delayUs ) ) ) )
+            {
+                return false;
+            }
+            double camDelay = pCamera.getTriggerDelay();
+            if ( camDelay < 0 )
+            {
+                return false;
+            }
+            toolStripTextBoxSyncDelay.Text = camDelay.ToString( "F0" );
+            _cameraSettings._triggerDelayUs = camDelay;
+            return true;
+        }
+
         private void throwSyncDelaySetFailsExceptionIfFalse(bool bCameraSuccessVal)
         {
             if (false == bCameraSuccessVal)
@@ -370,6 +392,32 @@ namespace IXVAVIO
             doFpsFineTunePlusMinus( fineStep );
         }
 
+        // Steps the camera's frame rate by the fine tune step, as the frame rate box does
+        private void doFpsFineTunePlusMinus( double fpsDelta )
+        {
+            AbstractCameraControll pCamera = _camControll;
+            if ( pCamera != null && pCamera.isTargetFrameRateControllable() )
+            {
+                double newFps = pCamera.clipTargetFrameRateToMinMaxLimits( pCamera.getTargetFrameRate() + fpsDelta );
+                if ( newFps != AbstractCameraControll.CAMERA_INVALID_FPS )
+                {
+                    double opCamFps = pCamera.fineTuneTargetFrameRate( newFps );
+                    if ( opCamFps > AbstractCameraControll.CAMERA_INVALID_FPS )
+                    {
+                        updateTextBoxFpsTuneText( opCamFps );
+                        updateCameraSettinsgCaptureFrameRate( opCamFps, pCamera.getCameraModel() );
+                        doInteractiveAutoBinningOnOffTest();
+                        return;
+                    }
+                }
+                syncFpsTuneControlsToCamera( pCamera );
+            }
+            else
+            {
+                enableFpsTuneControls( false );
+            }
+        }
+
         private void doInteractiveAutoBinningOnOffTest()
         {
             BinningAdvisoryControl popUpAdvisory = getDefaultBinningAdvisoryOptions(_camControll.getTargetFrameRate());
@@ -601,7 +649,7 @@ namespace IXVAVIO
         {
             menuItemViewLargeButtons.Checked = ! menuItemViewLargeButtons.Checked;
 
-            ButtonSize button_size = menuItemViewLargeButtons.Checked ? ButtonSize.Large : ButtonSize.Small;
+            ButtonSize button_size = menuItemViewLargeButtons.Checked ? ButtonSize.Large : ButtonSize.Normal;
 
             doChangeToolStripButtonSize( button_size );
 

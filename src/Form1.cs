@@ -8,6 +8,7 @@ using System.Net.Http;
 using System.Security;
 using System.Numerics;
 using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
 using System.Collections.Generic;
 
 using Microsoft.Win32;
@@ -450,7 +451,8 @@ namespace IXVAVIO
                 now = DateTime.Now;
                 computeAndUpdateCaptureFps(now.Ticks);
 
-                _histogram.updateHistogram(bmp2, img.BitsPerChannel, now);
+                if (img != null)
+                    _histogram.updateHistogram(bmp2, img.BitsPerChannel, now);
             }
             catch (System.Exception e)
             {
@@ -587,7 +589,7 @@ namespace IXVAVIO
             {
                 if (_appConfig.isEnabled(AppConfig.CALIBRATION_DONE_AT_LEAST_ONCE, false))
                 {
-                    settings.setUserID(_appConfig.getCalibrationCalibratedBy());
+                    settings.setUserID(_appConfig.getEffectiveCalibratedBy());
                     return settings;
                 }
             }
@@ -608,7 +610,7 @@ namespace IXVAVIO
             recSettings = appConfig.getVideoRecSettings();
 
             if (isShowingImagePlayer() && recSettings.captureToRAM() &&
-                (_imagePlayer.getSource() == VideoSource.kCamera))
+                (_imagePlayer.getSource() == IVideoBuffer.Src.Ram))
             {
                 _messages.showRamBufferInUseMessage(getTopMostWindow());
                 return;
@@ -664,7 +666,7 @@ namespace IXVAVIO
             uint numOfFramesStored = _videoRecorder.getNumOfFramesStored();
 
             if ((_videoRecorder.getNumberOfFramesStoredByVideoExporterThread() <= 0) &&
-                 (_videoRecorder.getDst() != VideoDestination.DISC))
+                 (_videoRecorder.getDst() != VideoRecorder.Dst.Disc))
             {
                 string imgStoreType = _messages.getDestinationRAMText();
                 _statusBarPanelVidRecText = _messages.getStatusBarRecordingToText(imgStoreType, numOfFramesStored);
@@ -862,7 +864,83 @@ namespace IXVAVIO
         {
             SnapshotSettingsDialog dlg = new SnapshotSettingsDialog(_messages.getMessageBundle(), _snapshotSettings);
             dlg.StartPosition = getDialogStartPos();
-            dlg.ShowDialog(getTopMostWindow());
+            if (dlg.ShowDialog(getTopMostWindow()) == DialogResult.OK)
+                _appConfig.saveSnapshotSettings(_snapshotSettings);
+        }
+
+        // ----------------------------------------------------------------------
+        private void toolStripButtonSnapshot_Click(object sender, EventArgs e)
+        {
+            SnapshotSettings settings = _snapshotSettings;
+            SnapshotMessages messages = new SnapshotMessages(getMessageBundle());
+            string folder = FileAndFolderNameService.withDirSeparator(settings._snapshotsPath);
+            if (!Directory.Exists(folder))
+            {
+                if (messages.showCreateMissingFolderQuestion(getTopMostWindow(), folder) != DialogResult.Yes)
+                    return;
+                Directory.CreateDirectory(folder);
+            }
+            string fileName = folder + DateTime.Now.ToString(Module1.GetTimestampFormat(Module1.GetDefaultTimestampResolution()))
+                                     + "." + settings._imageFormat;
+            if (saveShownImage(fileName, settings._bConvertHighDynamicRangeTo8Bit))
+                messages.showSnapshotSaveSuccessInfo(getTopMostWindow(), fileName);
+            else
+                messages.showSnapshotSaveFailsError(getTopMostWindow(), fileName);
+        }
+
+        // ----------------------------------------------------------------------
+        private void menuItemSaveAs_Click(object sender, EventArgs e)
+        {
+            SaveFileDialog dlg = new SaveFileDialog();
+            dlg.Filter = (string)_imageFileFilter.Clone();
+            dlg.FilterIndex = 2;
+            dlg.AddExtension = true;
+            if (dlg.ShowDialog(getTopMostWindow()) == DialogResult.OK)
+            {
+                if (saveShownImage(dlg.FileName, _snapshotSettings._bConvertHighDynamicRangeTo8Bit))
+                    _messages.showFileSaveSuccessInfo(getTopMostWindow(), dlg.FileName);
+                else
+                    _messages.showFileSaveError(getTopMostWindow(), dlg.FileName);
+            }
+        }
+
+        // Saves the frame on screen in the format of the file's extension. A high dynamic range frame goes to a 16-bit
+        // TIFF unless it is to be 8 bits; other formats get it with 8 bits per channel.
+        private bool saveShownImage(string fileName, bool bTo8Bit)
+        {
+            int bits = 8;
+            Bitmap bmp = _imagePanel.getShownImageCopy(ref bits);
+            if (bmp == null)
+                return false;
+            try
+            {
+                ImageFormat format = VideoRecorder.stringToImgFormat(Path.GetExtension(fileName).TrimStart('.').ToLower());
+                if (format == null)
+                    return false;
+                if (Image.GetPixelFormatSize(bmp.PixelFormat) > 32)
+                {
+                    if (!bTo8Bit && format == ImageFormat.Tiff)
+                    {
+                        new TiffFile().saveGrayscale(bmp, fileName, bits, getMessageBundle());
+                        return true;
+                    }
+                    Bitmap bmp32 = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format32bppRgb);
+                    PixelFormatConverter.highBitRgbToRgb32(bmp, bits, bmp32);
+                    bmp.Dispose();
+                    bmp = bmp32;
+                }
+                bmp.Save(fileName, format);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Log.log("Saving the image " + fileName + " fails", ex);
+                return false;
+            }
+            finally
+            {
+                bmp.Dispose();
+            }
         }
 
         // ----------------------------------------------------------------------

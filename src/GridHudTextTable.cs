@@ -208,7 +208,7 @@ namespace IXVAVIO
         public Size measureString(string txt, Font font, Graphics g)
         {
             Size measure;
-            SizeF  im = Core.MeasureTextWithPadding(txt, font, g);
+            SizeF  im = Module1.MeasureTextWithPadding(txt, font, g);
 
             int iMeasureHeight = (int)Math.Ceiling(im.Height);
             float floatWidth = im.Width;
@@ -219,7 +219,7 @@ namespace IXVAVIO
 
         public SizeF measureStringF(string txt, Font font, Graphics g)
         {
-            SizeF SzF = Core.MeasureTextWithPadding(txt, font, g);
+            SizeF SzF = Module1.MeasureTextWithPadding(txt, font, g);
             return SzF;
         }
 

@@ -985,7 +985,7 @@ namespace IXVAVIO
 
 		private string[] getNamePositionNames(GridLine.NameRenderPos[] positions)
 		{
-			System.Collections.Generic.Dictionary<GridLine.NameRenderPos, string> renderPositionNameMap = GridLine.getRenderPositionNameMap();
+			var renderPositionNameMap = GridLine.getRenderPositionNameMap();
 			int num = positions.Length;
 			string[] array = new string[num];
 			int num2 = 0;

@@ -159,13 +159,13 @@ namespace IXVAVIO
 
             if (b.PixelFormat == PixelFormat.Format32bppArgb)
             {
-                if ( Module1.ave( rawImage, RawImage.RawImageFormat.cImageDbl, b.Width, b.Height ) )
+                if ( rawImage->isReAllocNeeded( RawImage.RawImageFormat.GRAY8, b.Width, b.Height ) )
                 {
-                    Module1.avf( rawImage, RawImage.RawImageFormat.cImageDbl, b.Width, b.Height );
+                    rawImage->allocate( RawImage.RawImageFormat.GRAY8, b.Width, b.Height );
                 }
-                byte* rawData = Module1.bic(rawImage);
+                byte* rawData = rawImage->getData();
 
-                PixelFormatConverter.rgb32AvgToUint8(b, rawData, Module1.bjh(rawImage));
+                PixelFormatConverter.rgb32AvgToUint8(b, rawData, rawImage->getStride());
                 
                 b.Dispose();
                 return rawImage;
@@ -235,6 +235,37 @@ namespace IXVAVIO
 		}
 
 		// private internal methods
+
+		// The file at the iterator into bmp (re-allocated when it does not fit): grayscale TIFFs of 8 to 16 bits as
+		// they are, other files as 32 bpp (or the 48/64 bpp they have)
+		private Bitmap loadBitmap( int iterator, Bitmap bmp, ImageInfo info )
+		{
+			string relfilename = (string)_imageFiles[iterator];
+			string file = _folder + relfilename;
+			int bits = 0;
+			string ext = Path.GetExtension( relfilename ).ToLower();
+			bool bGrayTiff = ( ext.Equals( ".tif" ) || ext.Equals( ".tiff" ) ) && _tiffFile.isGrayscale( file, ref bits );
+
+			Bitmap src = bGrayTiff ? _tiffFile.loadGrayscale( file ) : new Bitmap( file );
+			if( !bGrayTiff && PixelFormatConverter.getBitsPerChannel( src ) == 8 && src.PixelFormat != PixelFormat.Format32bppArgb && src.PixelFormat != PixelFormat.Format32bppRgb )
+			{
+				Bitmap src32 = new Bitmap( src );
+				src.Dispose();
+				src = src32;
+			}
+			bmp = PixelFormatConverter.copyWithReAlloc( src, bmp );
+			src.Dispose();
+
+			if( info != null )
+			{
+				info.Name = Path.GetFileNameWithoutExtension( relfilename );
+				info.TimeStamp = isTimeStampsKnownForAllFiles() ? (DateTime)_timeStamps[iterator] : DateTime.Now;
+				info.bGrayscale = bGrayTiff;
+				info.BitsPerChannel = bGrayTiff ? bits : PixelFormatConverter.getBitsPerChannel( bmp );
+				info.invalidateAnalysisMarkers();
+			}
+			return bmp;
+		}
 
 		private int buildImageList( string folder, string [] fileTypes )
 		{

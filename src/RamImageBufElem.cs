@@ -16,6 +16,14 @@ namespace IXVAVIO
         private DateTime _timeStamp;
         private DisplayList _gridDrawItems;
 
+        public unsafe RamImageBufElem(DateTime timeStamp, RawImage.RawImageFormat fmt, int width, int height, bool bBigEndian)
+        {
+            _pImage = RawImage.create(fmt, width, height);
+            _pImage->setBigEndian(bBigEndian);
+            _timeStamp = timeStamp;
+            _gridDrawItems = null;
+        }
+
         unsafe private void destroy()
         {
             _gridDrawItems = null;
@@ -24,9 +32,9 @@ namespace IXVAVIO
             if (pLocal != null)
             {
                 RawImage* p1 = pLocal;
-                MarshallingHelpers.destroyRawImageMembers(p1);
+                p1->free();
 
-                MarshallingHelpers.deleteMemberNative(p1, 40);
+                NativeHeap.delete(p1, 40);
                 _pImage = null;
             }
         }
@@ -37,7 +45,7 @@ namespace IXVAVIO
             _timeStamp = other._timeStamp;
             _gridDrawItems = other._gridDrawItems;
             RawImage* pOther = other._pImage;
-            return MarshallingHelpers.copyRawImage(_pImage, pOther);
+            return _pImage->copyFrom(pOther);
         }
 
         public unsafe RawImage* Image
@@ -50,8 +58,8 @@ namespace IXVAVIO
                 if (pLocal != null)
                 {
                     RawImage* p1 = pLocal;
-                    MarshallingHelpers.destroyRawImageMembers(p1);
-                    MarshallingHelpers.deleteMemberNative(p1, 40);
+                    p1->free();
+                    NativeHeap.delete(p1, 40);
                 }
                 _pImage = value;
             }
@@ -73,7 +81,7 @@ namespace IXVAVIO
                 var pLocal = _pImage;
                 if (pLocal != null)
                 {
-                    return Image_class_interface.getBitsPerChannel(pLocal);
+                    return pLocal->getBitsPerChannel();
                 }
                 return -1;
             }
@@ -81,7 +89,7 @@ namespace IXVAVIO
                 var pLocal = _pImage;
                 if (pLocal != null)
                 {
-                    Image_class_interface.setBitsPerChannel(pLocal, value);
+                    pLocal->setBitsPerChannel(value);
                 }
             }
         }

@@ -171,6 +171,58 @@ namespace IXVAVIO
 			return addSetting( "Gamma (Camera)", hwGamma.ToString("F2"), buffer );
 		}
 
+		private StringBuilder logCameraSettings( CameraSettings settings, ValueRange timeSpan, StringBuilder buffer )
+		{
+			DateTime beginTime = default( DateTime ), endTime = default( DateTime );
+			if( getBeginEndTimeByValueRange( timeSpan, ref beginTime, ref endTime ) )
+			{
+				addSetting( "Begin time", beginTime.ToString( "yyyy-MM-dd HH:mm:ss.fff" ), buffer );
+				addSetting( "End time", endTime.ToString( "yyyy-MM-dd HH:mm:ss.fff" ), buffer );
+			}
+			addSetting( "Camera model", settings._modelName, buffer );
+			addSetting( "Serial number", settings._serialNumber, buffer );
+			addSetting( "Shutter time", settings._shutterTime.ToString(), buffer );
+			addSetting( "Gain", settings._gain.ToString(), buffer );
+			addSetting( "Frame rate", settings._targetFps.ToString( "F2" ), buffer );
+			addSetting( "Sync mode", settings.syncModeToString(), buffer );
+			addSetting( "Sync polarity", settings.syncPolarityToString(), buffer );
+			addSetting( "Sync delay (us)", settings._triggerDelayUs.ToString( "F2" ), buffer );
+			addSetting( "Sync out", settings.syncOutToString(), buffer );
+			addSetting( "Laser IO output", settings.laserIoOutputEnabledToString(), buffer );
+			addSetting( "ROI", settings.roiSettingsToString(), buffer );
+			addSetting( "Binning", settings._binning, buffer );
+			addSetting( "Flip", intToBoolString( settings._flip ), buffer );
+			return addSetting( "Mirror", intToBoolString( settings._mirror ), buffer );
+		}
+		private StringBuilder logVideoExportSettings( ExportLoggedSettings exportSettings, StringBuilder buffer )
+		{
+			if( exportSettings.isExportAvgFpsDefined() )
+			{
+				addSetting( "Export average frame rate", Convert.ToDouble( exportSettings.getExportAvgFps() ).ToString( "F2" ), buffer );
+			}
+			if( exportSettings.isExportForcedFpsDefined() )
+			{
+				addSetting( "Export forced frame rate", Convert.ToDouble( exportSettings.getExportForcedFps() ).ToString( "F2" ), buffer );
+			}
+			return buffer;
+		}
+		// The log file in the folder, named with the tag; a log that exists already is kept and the new one
+		// is named with the begin time too
+		private string getLogFileNameWithFolderPath( string folder, string fileTag, ref DateTime beginTime, string logFile )
+		{
+			string name = string.IsNullOrWhiteSpace( fileTag ) ? logFile : fileTag + "_" + logFile;
+			string path = FileAndFolderNameService.withDirSeparator( folder ) + name;
+			if( File.Exists( path ) )
+			{
+				if( beginTime == default( DateTime ) )
+				{
+					beginTime = DateTime.Now;
+				}
+				path = FileAndFolderNameService.withDirSeparator( folder ) + beginTime.ToString( "yyyyMMdd-HHmmssfff" ) + "_" + name;
+			}
+			return path;
+		}
+
 		private void writeLogFile( StringBuilder contents, string toLogFile )
 		{
 			string txt = contents.ToString();

@@ -7,6 +7,11 @@ namespace IXVAVIO
         public PointF TopCorner;  // top left of bbox
         public SizeF TxtDim;      /* width, height */
 
+        // An empty box
+        public TextRenderBox()
+        {
+        }
+
         public TextRenderBox(TextRenderBox other)
         {
             TopCorner = other.TopCorner;

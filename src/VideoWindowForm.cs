@@ -138,13 +138,29 @@ namespace IXVAVIO
 
         public unsafe void displayImage(RamImageBufElem imgContainer)
         {
+            displayRawImage(imgContainer.Image);
+        }
+
+        // Function pointer of displayRawImage for the native capture engine
+        public IntPtr getRenderRawImageFuncPtr()
+        {
+            return System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(_rawImageRenderDelegate);
+        }
+
+        // Shows a frame of the capture engine (called on its thread); the first frame also sizes the window
+        public unsafe void displayRawImage(RawImage* pImgRaw)
+        {
             if (!_bIsInRunMode)
             {
                 _bIsInRunMode = true;
                 _imagePanel.setRun(true);
                 _imagePanel.setDrawingEnabledState(true);
             }
-            RawImage* pImgRaw = imgContainer.Image;
+            if (!_bVideoWindowSizeChangeDone && this.IsHandleCreated)
+            {
+                _bVideoWindowSizeChangeDone = true;
+                this.BeginInvoke(_adaptDisplayToImg, new Size(pImgRaw->getWidth(), pImgRaw->getHeight()));
+            }
             DispBufImg buf = _imagePanel.GetBitmap(false);
             if (buf != null)
             {
@@ -162,6 +178,15 @@ namespace IXVAVIO
             {
                 _imagePanel.DiscardBitmap(null);
             }
+        }
+
+        // Gives the window the size of the video (within the screen's working area) and fits the image to it
+        private void doAdaptDisplayToImageSize(ValueType imgSize)
+        {
+            Size size = (Size)imgSize;
+            Rectangle workingArea = System.Windows.Forms.Screen.FromControl(this).WorkingArea;
+            this.ClientSize = new Size(Math.Min(size.Width, workingArea.Width), Math.Min(size.Height, workingArea.Height));
+            onResize(this, EventArgs.Empty);
         }
 
         public void showWindow()

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -29,6 +30,7 @@ namespace IXVAVIO
         private LogWindow _log;
         private ConcurrentQueue<Command> _commandQueue;
         private State _state;
+        private IntPtr _pFuncRender;
 
         public unsafe WinMediaCapture(System.Windows.Forms.Form pParent, MessageBundle msgs, IWinMediaCaptureEvents pEventHandler, LogWindow logger)
         {
@@ -54,6 +56,55 @@ namespace IXVAVIO
                 _captureThread.Start(selectedCam.clone());
                 _commandQueue.Enqueue(Command.kOpenAndStartVideoCapture);
             }
+        }
+
+        // The capture engine: runs the commands of the queue (open and start capturing the device, stop, shut down) and hands
+        // each captured frame to the video window's render function.
+        private unsafe void captureThreadImpl(object selectedCam)
+        {
+            WinCaptureDevice device = (WinCaptureDevice)selectedCam;
+            MediaSourceReader reader = null;
+            MediaType lastType = new MediaType();
+            MediaType type;
+            RawImage frame = new RawImage();
+            bool bShutdown = false;
+            while (!bShutdown)
+            {
+                Command command;
+                while (_commandQueue.TryDequeue(out command))
+                {
+                    if (command == Command.kOpenAndStartVideoCapture)
+                    {
+                        _state = State.kTryingCameraConnection;
+                        reader = MediaFoundation.createSourceReader(device);
+                        _state = (reader != null) ? State.kCapturing : State.kIdle;
+                    }
+                    else if (command == Command.kStopVideoCapture)
+                    {
+                        reader = null;
+                        _state = State.kIdle;
+                    }
+                    else if (command == Command.kShutdown)
+                    {
+                        bShutdown = true;
+                    }
+                }
+                if (!bShutdown && _state == State.kCapturing && reader.readSample(&frame))
+                {
+                    reader.getCurrentMediaType(&type);
+                    if (Module1.AreMediaTypesDifferent(&type, &lastType))
+                    {
+                        logMsg("Web camera " + device.getFriendlyName() + ": " + type._width + " x " + type._height);
+                        lastType = type;
+                    }
+                    ((delegate* unmanaged[Stdcall]<RawImage*, void>)_pFuncRender)(&frame);
+                }
+                else if (!bShutdown)
+                {
+                    Thread.Sleep(20);
+                }
+            }
+            frame.free();
         }
 
         public void stopVideoCaptureEngineThread()

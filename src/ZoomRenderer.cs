@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
+using System.Drawing.Imaging;
 
 namespace IXVAVIO
 {
@@ -13,8 +14,8 @@ namespace IXVAVIO
         {
             _buffer = null;
 
-            _timeScaling = new ProfilerSample("Time scaling: " + ImgScalingMethod.BILINEAR);
-            _timeZoom = new ProfilerSample("Time zoom total: " + ImgScalingMethod.BILINEAR);
+            _timeScaling = new ProfilerSample("Time scaling: " + ImgScalingMethod.BilinearFloat);
+            _timeZoom = new ProfilerSample("Time zoom total: " + ImgScalingMethod.BilinearFloat);
             _bTimeScalingWritten = false;
             _bTimeZoomWritten = false;
 
@@ -28,7 +29,7 @@ namespace IXVAVIO
             for (uint i = 0; i < NumScalingThreads + 1; ++i)
             {
                 _scaleCommands[i] = new ScaleCommand();
-                _scaleCommands[i].setImageScalingMethod(ImgScalingMethod.BILINEAR);
+                _scaleCommands[i].setImageScalingMethod(ImgScalingMethod.BilinearFloat);
             }
 
             // create the scaling threads
@@ -66,6 +67,62 @@ namespace IXVAVIO
             }
 
             _numLinesPerThread = null;
+        }
+
+        // Zooms the part srcRect of src (32 bits per pixel) to the size of dstRect: the target lines are shared out between
+        // the scaling threads and this thread. Returns the buffer with the result at its top left corner.
+        public unsafe Bitmap zoom(Bitmap src, Rectangle srcRect, Rectangle dstRect)
+        {
+            _timeZoom.startTiming();
+            Bitmap dst = getOrResizeBuffer(ref dstRect);
+            BitmapData srcData = src.LockBits(new Rectangle(0, 0, src.Width, src.Height), ImageLockMode.ReadOnly, src.PixelFormat);
+            BitmapData dstData = dst.LockBits(new Rectangle(0, 0, dst.Width, dst.Height), ImageLockMode.WriteOnly, dst.PixelFormat);
+            try
+            {
+                ImgRect srcRegion = new ImgRect();
+                srcRegion.data = srcData.Scan0 + srcRect.Y * srcData.Stride + srcRect.X * 4;
+                srcRegion.stride = srcData.Stride;
+                srcRegion.bufferSize = srcData.Stride * srcRect.Height;
+                srcRegion.width = srcRect.Width;
+                srcRegion.height = srcRect.Height;
+                srcRegion.numLines = srcRect.Height;
+
+                ImgRect dstRegion = new ImgRect();
+                dstRegion.data = dstData.Scan0;
+                dstRegion.stride = dstData.Stride;
+                dstRegion.bufferSize = dstData.Stride * dstData.Height;
+                dstRegion.width = dstRect.Width;
+                dstRegion.height = dstRect.Height;
+
+                uint numJobs = NumScalingThreads + 1;
+                for (uint i = 0; i < numJobs; ++i)
+                {
+                    _numLinesPerThread[i] = (uint)dstRect.Height / numJobs + ((i < (uint)dstRect.Height % numJobs) ? 1u : 0u);
+                    dstRegion.numLines = (int)_numLinesPerThread[i];
+                    _scaleCommands[i].setSourceRegion(srcRegion);
+                    _scaleCommands[i].setTargetRegion(dstRegion);
+                    dstRegion.firstLine += dstRegion.numLines;
+                }
+
+                for (uint i = 0; i < NumScalingThreads; ++i)
+                {
+                    _scalerThreads[i].submitWork(_scaleCommands[i]);
+                }
+                _timeScaling.startTiming();
+                callScalingMethod(_scaleCommands[NumScalingThreads].getSourceRegion(), _scaleCommands[NumScalingThreads].getTargetRegion());
+                _timeScaling.stopTiming();
+                for (uint i = 0; i < NumScalingThreads; ++i)
+                {
+                    _scalerThreads[i].waitForWorkDone();
+                }
+            }
+            finally
+            {
+                src.UnlockBits(srcData);
+                dst.UnlockBits(dstData);
+            }
+            _timeZoom.stopTiming();
+            return dst;
         }
 
         // this is called every time a new vid frame has been fetched from cam AND the image is zoomed. -> AVOID HEAP ALLOCATIONS!

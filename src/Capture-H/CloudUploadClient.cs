@@ -152,7 +152,7 @@ namespace IXVAVIO
       var dataIdentifier = "20211110-214809529";
       var currentTimestampAsString = "1636573689537";
 
-      var expectedChecksumHexStr = "0e2008c0e3bf7f2260ffd71abfe4fcaf";
+      var expectedChecksumHexStr = "0bef96299de44b7142324e6d2329d165";
       var actualChecksumHexStr = computeTaskHeadersChecksum(settings, dataIdentifier,
         currentTimestampAsString, builder);
       bool isOk = expectedChecksumHexStr.CompareTo(actualChecksumHexStr) == 0;
@@ -216,8 +216,8 @@ namespace IXVAVIO
               var dataIdentifier = kMinus + temDateTimeDotNet.ToString("yyMMdd-HHmmss");
               settings.setWeldIdentifierPostfixTag(dataIdentifier);
 
-              // Always use https protocol
-              baseUrl = "https://cloud.example/weld/api/uploadVideo";
+              // The server address comes from the settings (use https)
+              baseUrl = settings.getServerUrl();
 
               // Capture can be slower than one millisecond: take creation time of the video file
               // and use its original timestamp in computing the identification string.

@@ -3,6 +3,9 @@ namespace IXVAVIO
   public enum IoLinesView : int
   {
     Laser,
-    Detailed
+    Detailed,
+    // the simplified (laser only) view is called Basic and Simplified too
+    Basic = Laser,
+    Simplified = Laser
   }
 }

@@ -8,7 +8,7 @@ namespace IXVAVIO
 {
     public partial class SerialPortListener: IDisposable
     {
-        private unsafe WinSerialPort* _pPort;
+        private WinSerialPort _pPort;
 
         private string _mutex;
 
@@ -26,7 +26,8 @@ namespace IXVAVIO
 
         public unsafe SerialPortListener(int responseBlockTimeMs)
         {
-            _pPort = default(WinSerialPort*);
+            _pPort = null;
+            _responseBlockTimeMs = responseBlockTimeMs;
             _mutex = "SerialPortListener mutex";
             _eventProcessor = null;
             _eventHandler = null;
@@ -111,7 +112,7 @@ namespace IXVAVIO
         public unsafe void closePort()
         {
             Monitor.Enter(_mutex);
-            WinSerialPort* pPort;
+            WinSerialPort pPort;
             Thread eventProcessor;
             try
             {
@@ -150,11 +151,11 @@ namespace IXVAVIO
                     //
                     // Disconnect the event-emitter and release the port handle: 
                     //
-                    WinSerialPort* iptr = _pPort;
+                    WinSerialPort iptr = _pPort;
                     if (iptr != null)
                     {
                         Helpers.removeCommMonitor(iptr);
-                        WinSerialPort.delete(iptr, 16UL);
+                        iptr.Dispose();
                     }
                     _pPort = null;
                 }

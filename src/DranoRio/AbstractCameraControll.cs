@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Windows.Forms;
 using System.Media;
 using System.Net.Mail;
 using System.Net.Http;
@@ -325,6 +326,7 @@ namespace IXVAVIO
         {
             System.Collections.ArrayList systems = new System.Collections.ArrayList();
             systems.Add(SYSTEM_BAUMER);
+            systems.Add(SYSTEM_GENERATORS);
             return systems;
         }
 
@@ -589,6 +591,15 @@ namespace IXVAVIO
                 System.Threading.Monitor.Exit(_monitor);
             }
             return ret;
+        }
+
+        // Convenience method to test if the system/API trigger mode is supported and external trigger is currently enabled.
+        [return: MarshalAs(UnmanagedType.U1)]
+        public unsafe bool isExternalTrigger()
+        {
+            int mode;
+            bool bPolarityHigh;
+            return this.isTriggerSupported() && this.getTriggerOn(&mode, &bPolarityHigh);
         }
 
         // Convenience method to test if the system/API trigger mode is supported and external trigger as ccurrently enabled.
@@ -941,10 +952,7 @@ namespace IXVAVIO
                     Bitmap bmpNextTarg = bufImgNext.Bmp;
 
                     // Allocate a new bitmap if the current one does not match the requested size and format.
-                    if (bmpNextTarg == null || bmpNextTarg.Width != xRes || bmpNextTarg.Height != yRes || bmpNextTarg.PixelFormat != pxlFormat)
-                    {
-                        bufImgNext.Bmp = new Bitmap(xRes, yRes, pxlFormat);
-                    }
+                    bufImgNext.Bmp = PixelFormatConverter.getOrReAllocateBmp(bmpNextTarg, pxlFormat, xRes, yRes);
                 }
                 return bufImgNext;
             }
@@ -1377,6 +1385,232 @@ namespace IXVAVIO
             settings.updateRoiSettings(roiCurr);
             settings._binning = sBinning; // Success - Update string value
             return true;
+        }
+
+        // Apply the camera settings to the open camera in the order the camera needs them: pixel format, binning (it changes the
+        // image size), mode and the ROI in it, flip and mirror, shutter, gain and gamma, look-up table, trigger and its delay,
+        // (Baumer) GPIO and FPS signal, frame rate (limited by the former), output line, auxiliary sync output and IO lines.
+        // Returns the settings updated with the values the camera took; throws a localized exception when a setting fails.
+        public unsafe CameraSettings SetCameraSettings(CameraSettings settings, IoLinesView ioLinesViewMode, LookupTableProgress progress, MessageBundle messages)
+        {
+            BaumerCameraControl camControl = this as BaumerCameraControl;
+
+            int[] formats = this.getFormatListInt();
+            if ((findIndexOfIntModeInArray(settings._format, formats) >= 0) && !this.setFormat(settings._format))
+            {
+                throw Module1.CreateLocalizedException(messages, "CameraErrorFormatFails");
+            }
+            settings._format = this.getFormat();
+            settings._bitDepth = this.getBitsPerPixelByFormat(settings._format);
+            settings._pixelFormatName = getGetEffectiveModeName(settings._format, formats, this.getFormatListString());
+
+            if ((camControl != null) && !String.IsNullOrWhiteSpace(settings._binning))
+            {
+                BinningExposureStartDelayControl delayControl;
+                if (!this.setPixelBinningMode(settings._binning, settings.getExposureStartDelayControlValues(&delayControl)))
+                {
+                    throw Module1.CreateLocalizedException(messages, "CameraErrorBinningFails");
+                }
+            }
+
+            if ((findIndexOfIntModeInArray(settings._modeBeforeROI, this.getModeListInt()) >= 0) && !this.setMode(settings._modeBeforeROI))
+            {
+                throw Module1.CreateLocalizedException(messages, "CameraErrorModeFails");
+            }
+            RoiProperty roi = this.isRoiSupported() ? this.getRoiMaxArea() : null;
+            if ((roi != null) && (settings._roiX1 > settings._roiX0) && (settings._roiY1 > settings._roiY0))
+            {
+                // A ROI of the settings file is moved onto the camera's ROI grid.
+                int xMax = roi.hsize;
+                int yMax = roi.vsize;
+                Rectangle region = Rectangle.FromLTRB(settings._roiX0, settings._roiY0, settings._roiX1, settings._roiY1);
+                roi.updateImageRegion(ref region);
+                if (!this.setCurrentArea(roi.roundValuesToGranularityLimits(xMax, yMax)))
+                {
+                    throw Module1.CreateLocalizedException(messages, "CameraErrorRoiFails");
+                }
+            }
+            updateCameraSettingsAfterAutoBinning(this, true, settings);
+            settings._videoModeName = getGetEffectiveModeName(settings._mode, this.getModeListInt(), this.getModeListString());
+
+            this.setFlip(settings._flip != 0);
+            this.setMirror(settings._mirror != 0);
+
+            if (this.isShutterSupported())
+            {
+                int shutterMin, shutterMax;
+                if (!this.getShutterRange(&shutterMin, &shutterMax) || !this.setShutter(clampInt((int)settings._shutterTime, shutterMin, shutterMax)))
+                {
+                    throw Module1.CreateLocalizedException(messages, "CameraErrorShutterFails");
+                }
+                settings._shutterTime = this.getShutter();
+            }
+
+            int gainMin, gainMax;
+            if (this.isGainSupported())
+            {
+                if ((settings._gain != CAMERA_INVALID_GAIN) && this.getGainRange(&gainMin, &gainMax))
+                {
+                    this.setGain(clampInt((int)settings._gain, gainMin, gainMax));
+                }
+                settings._gain = this.getGain();
+            }
+            if (this.isGammaSupported() && !settings._lookUpTableEnabled)
+            {
+                if (settings._gamma != CAMERA_INVALID_GAMMA)
+                {
+                    this.setGamma((float)settings._gamma);
+                }
+                settings._gamma = this.getGamma();
+            }
+
+            if (this.isLookUpTableSupported())
+            {
+                LUTSettings lutSettings = settings._lookUpTableEnabled ? this.getEffectiveLUTSettings() : null;
+                if ((lutSettings != null) && !this.setLookUpTable(Module1.BuildLookupTable(lutSettings), progress))
+                {
+                    throw Module1.CreateLocalizedException(messages, "CameraErrorLookUpTableFails");
+                }
+                this.setLookUpTableEnabled(lutSettings != null);
+            }
+
+            if (this.isTriggerSupported())
+            {
+                this.setTrigger(settings._triggerOn != 0, settings._triggerMode, settings._triggerPolarity != 0);
+                double delayMin, delayMax, delayInc;
+                if (this.isTriggerDelaySupported() && this.getTriggerDelayRange(&delayMin, &delayMax, &delayInc))
+                {
+                    this.setTriggerDelay(clampDouble(settings._triggerDelayUs, delayMin, delayMax));
+                    settings._triggerDelayUs = this.getTriggerDelay();
+                }
+            }
+
+            if (camControl != null)
+            {
+                camControl.setGpioOneIsOutput(settings._gpioLineOneIsOutput);
+                camControl.setFpsSignalGeneratorSettings(settings._fpsSignalSettings); // the frame rate below updates the signal
+            }
+
+            if (this.isTargetFrameRateControllable() && (settings._targetFps > CAMERA_INVALID_FPS))
+            {
+                if (!this.setTargetFrameRate(this.clipTargetFrameRateToMinMaxLimits(settings._targetFps)))
+                {
+                    throw Module1.CreateLocalizedException(messages, "CameraErrorFrameRateFails");
+                }
+                settings._targetFps = this.getTargetFrameRate();
+            }
+
+            if (this.isOutputLineControllable() && !String.IsNullOrWhiteSpace(settings._outTriggerSource))
+            {
+                this.setOutputLineSource(settings._outTriggerSource);
+                if (this.isOutputLineInvertable())
+                {
+                    this.setOutputLineInvertStatus(settings._outTriggerLineInverted);
+                }
+            }
+            if (this.isIoAuxSyncOutSupported() && !String.IsNullOrWhiteSpace(settings._auxSyncOutLineSource))
+            {
+                this.setIoAuxSelectedSyncSource(settings._auxSyncOutLineSource);
+            }
+
+            setBaumerIoLineSettingsOrDefaults(this, settings, ioLinesViewMode, messages);
+            return settings;
+        }
+
+        // Clip the frame rate to the camera's current limits; CAMERA_INVALID_FPS if the limits cannot be read.
+        public unsafe double clipTargetFrameRateToMinMaxLimits(double fps)
+        {
+            double fpsMin, fpsMax, fpsInc;
+            if (!this.getTargetFrameRateLimits(&fpsMin, &fpsMax, &fpsInc))
+            {
+                return CAMERA_INVALID_FPS;
+            }
+            return clampDouble(fps, fpsMin, fpsMax);
+        }
+
+        // Complete the camera model's default settings (global initial values, see CameraSettings) with the open camera's own
+        // values where the defaults have none: timer settings, format, mode, full ROI and binning.
+        public void getAndPrepareGlobalDefaultCameraSettings(AppConfig config, CameraSettings settings)
+        {
+            getAndStoreEffectiveCameraTimerSettings(config, settings);
+            int[] formats = this.getFormatListInt();
+            if (findIndexOfIntModeInArray(settings._format, formats) < 0)
+            {
+                settings._format = getFirstValueOfArray(formats, settings._format);
+            }
+            int[] modes = this.getModeListInt();
+            if (findIndexOfIntModeInArray(settings._modeBeforeROI, modes) < 0)
+            {
+                settings._modeBeforeROI = getFirstValueOfArray(modes, settings._modeBeforeROI);
+                settings._mode = settings._modeBeforeROI;
+            }
+            RoiProperty maxRoi = this.isRoiSupported() ? this.getRoiMaxArea() : null;
+            if ((maxRoi != null) && ((settings._roiX1 <= settings._roiX0) || (settings._roiY1 <= settings._roiY0)))
+            {
+                settings.updateRoiSettings(maxRoi);
+            }
+            if (String.IsNullOrWhiteSpace(settings._binning))
+            {
+                settings._binning = getFirstValueOfArray(this.getPixelBinningModes(), string.Empty);
+            }
+        }
+
+        // The capture rate limits of the camera model: a desired frame rate above the highest rate without binning switches the
+        // 2x2 binning on, after asking the user (until the user says No, or always when the advisory says so); binning switched on
+        // here is switched off again when the rate no longer needs it. The frame rate is then set and the settings updated.
+        // Returns OK when the settings changed, the user's No or Cancel, or None when nothing is to be done.
+        public unsafe DialogResult doApplyBinningCaptureRateLimits(AbstractCameraControll pCamera, CameraSettings settings, BinningAdvisoryControl advisory)
+        {
+            BaumerCameraControl camControl = pCamera as BaumerCameraControl;
+            if ((camControl == null) || (settings == null))
+            {
+                return DialogResult.None;
+            }
+            CaptureRateLimitState state = CaptureRateLimitState.getRateLimitStateByCamera(pCamera.getCameraUniqueName());
+            double noBinningMaxFps = CaptureRateLimits.getCaptureRateLimitsByCameraModel(camControl.getCachedCameraModel()).getMaxCaptureFpsLimits().getNoBinningMaxFps();
+            double desiredFps = advisory.getDesiredTargetFps();
+            bool bTwoByTwo = BaumerCameraControl.isTwoByTwoBinning(pCamera.getPixelBinningMode());
+            bool bSwitchOn;
+            if (!bTwoByTwo && (noBinningMaxFps > CAMERA_INVALID_FPS) && (desiredFps > noBinningMaxFps))
+            {
+                if (!advisory.isAlwaysShowHighFpsRequiresBinning() && (state.getLastAdvisoryAnswer() == DialogResult.No))
+                {
+                    return DialogResult.No;
+                }
+                DialogResult answer = advisory.getUiMessageContext().getMessageApi().showQuestion(advisory.getParentWindow(),
+                    new CaptionKey("CameraQuestionTitleHighFpsNeedsBinning"), new MessageKey("CameraQuestionHighFpsNeedsBinning"),
+                    MessageBoxButtons.YesNoCancel, desiredFps.ToString("0.##"));
+                state.setLastAdvisoryAnswer(answer);
+                if (answer != DialogResult.Yes)
+                {
+                    return answer;
+                }
+                bSwitchOn = true;
+            }
+            else if (bTwoByTwo && state.isBinningSetByRateLimits() && (desiredFps <= noBinningMaxFps))
+            {
+                bSwitchOn = false;
+            }
+            else
+            {
+                return DialogResult.None;
+            }
+
+            string sBinning = string.Empty;
+            foreach (string mode in pCamera.getPixelBinningModes())
+            {
+                if (BaumerCameraControl.isTwoByTwoBinning(mode) == bSwitchOn) sBinning = mode;
+            }
+            BinningExposureStartDelayControl delayControl;
+            if (!pCamera.setPixelBinningMode(sBinning, settings.getExposureStartDelayControlValues(&delayControl)))
+            {
+                return DialogResult.Abort;
+            }
+            state.setBinningSetByRateLimits(bSwitchOn);
+            pCamera.setTargetFrameRate(pCamera.clipTargetFrameRateToMinMaxLimits(desiredFps));
+            settings._targetFps = pCamera.getTargetFrameRate();
+            updateCameraSettingsAfterAutoBinning(pCamera, true, settings);
+            return DialogResult.OK;
         }
 
         private static double clampDouble(double theValue, double valueMin, double valueMax)

@@ -305,7 +305,7 @@ namespace IXVAVIO
 				if( (
 						this.isStartCameraToPausedMode()
 					&&	(
-							this._startStopButtonState != StartStopButtonState.CameraRunning
+							this._startStopButtonState != StartStopButtonState.CameraStreaming
 						||	bWaitforExternalCameraStartSignal == false
 						)
 					)
@@ -643,7 +643,7 @@ namespace IXVAVIO
 			if( this.statusStrip.IsHandleCreated )
 			{
 				this.statusStrip.BeginInvoke(
-					(TAutoDeleteUpdated) this._autoDelUpdate
+					this._autoDelUpdate
 					) ;
 			}
 		}
@@ -660,7 +660,7 @@ namespace IXVAVIO
 			if( this.statusStrip.IsHandleCreated )
 			{
 				this.statusStrip.BeginInvoke(
-					(TAutoDeleteSetScanningFolders) this._autoDelScanning
+					this._autoDelScanning
 					) ;
 			}
 		}
@@ -682,7 +682,7 @@ namespace IXVAVIO
 			if( this.statusStrip.IsHandleCreated )
 			{
 				this.statusStrip.BeginInvoke(
-					(TAutoDeleteSetDeletingFiles) this._autoDelDeleting
+					this._autoDelDeleting
 					) ;
 			}
 		}
@@ -699,7 +699,7 @@ namespace IXVAVIO
 			if( this.statusStrip.IsHandleCreated )
 			{
 				this.statusStrip.BeginInvoke(
-					(TAutoDeleteScanBegin) this._autoDelScanBegin
+					this._autoDelScanBegin
 					) ;
 			}
 		}
@@ -721,7 +721,7 @@ namespace IXVAVIO
 			if( this.statusStrip.IsHandleCreated )
 			{
 				this.statusStrip.BeginInvoke(
-					(TAutoDeleteScanEnds) this._autoDelScanEnds
+					this._autoDelScanEnds
 					) ;
 			}
 		}
@@ -917,6 +917,77 @@ namespace IXVAVIO
 				// confusing
 				this._imagePanel.resetImageAverageStats() ;
 			}
+		}
+
+		/**
+		 * Shows the gain controls with the camera's gain and valid range, or hides them when the camera has no gain.
+		 */
+		private unsafe void
+		syncGainControlsStateToCamera(
+			AbstractCameraControll	pCamera
+			)
+		{
+			int	gainMin	= 0, gainMax = 0 ;
+			if( pCamera != null
+			&&	pCamera.isGainSupported()
+			&&	pCamera.getGainRange( &gainMin, &gainMax )
+			)
+			{
+				int	gain	= pCamera.getGain() ;
+				this.showGainControls( true ) ;
+				this.enableGainControls( gain != AbstractCameraControll.CAMERA_INVALID_GAIN ) ;
+				this.toolStripTextBoxGain.Text	= ( gain != AbstractCameraControll.CAMERA_INVALID_GAIN ) ? gain.ToString() : "" ;
+				this.toolStripTextBoxGain.ToolTipText	= this._messages.getCameraGainWithValidRange( gainMin, gainMax ) ;
+			}
+			else
+			{
+				this.showGainControls( false ) ;
+			}
+		}
+
+		/**
+		 * Steps the camera gain towards the value, to the next gain the camera takes in that direction, and shows
+		 * and saves the gain the camera has then.
+		 */
+		private unsafe bool
+		updateUiAndCameraGain(
+			int	gainValue,
+			SequenceDirection	direction
+			)
+		{
+			AbstractCameraControll	pCamera	= this._camControll ;
+			int	gainMin	= 0, gainMax = 0 ;
+			if( pCamera == null || !pCamera.getGainRange( &gainMin, &gainMax ) )
+			{
+				this.enableGainControls( false ) ;
+				return	false ;
+			}
+
+			int	newGain	;
+			if( direction == SequenceDirection.kIncreasing )
+			{
+				newGain	= pCamera.incrementGainToNextValidValue( gainValue, gainMax ) ;
+			}
+			else if( direction == SequenceDirection.kDecreasing )
+			{
+				newGain	= pCamera.decrementGainToNextValidValue( gainValue, gainMin ) ;
+			}
+			else
+			{
+				newGain	= pCamera.getGain() ;
+			}
+
+			if( newGain == AbstractCameraControll.CAMERA_INVALID_GAIN )
+			{
+				this.enableGainControls( false ) ;
+				return	false ;
+			}
+
+			this.toolStripTextBoxGain.Text	= newGain.ToString() ;
+			this._cameraSettings._gain	= newGain ;
+			this._videoRecorder.updateSettingsLogsCameraGain( newGain ) ;
+			this._appConfig.saveUsersCameraGainSetting( pCamera.getCameraModel(), newGain ) ;
+			return	true ;
 		}
 
 		private bool
@@ -1180,7 +1251,7 @@ namespace IXVAVIO
 				this.enableSyncDelayControls( /* bEnabled */ false);
 			}
 
-			byte	ucShowSyncDelayControls	= (byte)(
+			byte	ucShowSyncDelayControls	= (
 					bSyncDelayShown == true
 				&&	pCamera != null
 				)
@@ -1294,7 +1365,7 @@ namespace IXVAVIO
 			return	this._serialPortListener	!= null
 				&&	this._serialPortListener.isPortOpen()
 				&&	this._serialPortListener.getDsrPinTriggerPolicy()
-				!=	SerialPortListener.TriggerPolicy.None
+				!=	SerialEventTriggerPolicy.kDisabled
 			?	true
 			:	false
 			;
@@ -1327,7 +1398,7 @@ namespace IXVAVIO
 			return	this._serialPortListener	!= null
 				&&	this._serialPortListener.isPortOpen()
 				&&	this._serialPortListener.getCtsPinTriggerPolicy()
-				!=	SerialPortListener.TriggerPolicy.None
+				!=	SerialEventTriggerPolicy.kDisabled
 			?	true
 			:	false
 			;

@@ -16,7 +16,7 @@ namespace IXVAVIO
 		                     ISerialPortEvents, IGridLineContextMenuAdapter, IFullScreenActions, IHistogramWindowEvents, IAutoDeleteEvents, IWinMediaCaptureEvents
 		{
 
-			public Form1(int procInstanceId, MessageBundle localizedMessages)
+			public unsafe Form1(int procInstanceId, MessageBundle localizedMessages)
 			{
 			    CAM_CONNECT_STATUS_OVERHEATED = -4;
 			    CAM_CONNECT_STATUS_START_FAILS = -3;
@@ -65,7 +65,7 @@ namespace IXVAVIO
 	                _camControll = null;
 
 	                _winMediaCapture = null;
-	                _mediaCaptureReEntryGuard = 0L;
+	                _mediaCaptureReEntryGuard = 0;
 	                initWinMediaCaptureDelegates();
 
 	                _currentImgResX = 0;
@@ -319,9 +319,10 @@ namespace IXVAVIO
 					toolStripTextZoom.Text = _zoomFactor*100.0+"";
 					initMultiToobarControls();
 					initViewMenuAndToolBarLastState(); // main win sizing dependent on toolbar and hud settings loaded above
+					applyUiTheme();
 					
-					menuItemRegistrationInfo.Enabled = false;
-					menuItemRegistrationInfo.Visible = false;
+					menuItemRegistrationInfo.Enabled = _trialPeriod.isOnTrialPeriod() || _trialPeriod.isRegistered();
+					menuItemRegistrationInfo.Visible = _trialPeriod.isOnTrialPeriod() || _trialPeriod.isRegistered();
 
 					// use last saved button state
 					initBottomStatusBarLastState();
@@ -597,7 +598,7 @@ namespace IXVAVIO
 				if (toolStripButtonStartStop.Visible)
 				{
 				    bool camPauseState = true;
-				    if (!comNotSelected && triggerOptions.getDsrPinTrigger() != SerialEventTriggerPolicy.Disable)
+				    if (!comNotSelected && triggerOptions.getDsrPinTrigger() != SerialEventTriggerPolicy.kDisabled)
 				    {
 				        camPauseState = false;
 				    }
@@ -648,7 +649,7 @@ namespace IXVAVIO
 				numDecimals = Math.Max(numDecimals, 0);
 				gridSettings.setNumOfGuideLineLabelDecimals(numDecimals);
 
-				if (_calibrationSettings.getMode() == CalibrationMode.Measure)
+				if (_calibrationSettings.getMode() == CalibrationSettings.Mode.Measurement)
 				{
 					double measurePixels, measureUnits;
 					measurePixels = _calibrationSettings.getMeasureHorizontalPixels();

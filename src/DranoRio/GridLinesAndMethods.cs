@@ -112,6 +112,92 @@ namespace IXVAVIO
         private int _idxGridHorizontal;
         private int _idxGridVertical;
 
+        private static string kImgSizeTag = "IMG_SIZE"; // config key IMAGE_PANEL_GRID_LINE_IMG_SIZE: the image size the lines were placed on
+
+        public ControllableGrid()
+        {
+            _userGridHorizontals = createGridLines("H", GridLine.Orientation.Horizontal);
+            _userGridVerticals = createGridLines("V", GridLine.Orientation.Vertical);
+            _userGridLines = new GridLine[_userGridHorizontals.Length + _userGridVerticals.Length];
+            _userGridHorizontals.CopyTo(_userGridLines, 0);
+            _userGridVerticals.CopyTo(_userGridLines, _userGridHorizontals.Length);
+            _clipLines = createNewLineArray(4);
+            _imgBoundingLines = createNewLineArray(4);
+        }
+
+        // Loads the lines saved by saveGridLines and the image size they were placed on
+        public void loadGridLines(AppConfig config, bool bGridLinesAllowed)
+        {
+            for (int idx = 0; idx < _userGridLines.Length; ++idx)
+            {
+                string lineConfig = config.ReadSetting(AppConfig.IMAGE_PANEL_GRID_LINE_ + _userGridLines[idx].Tag, null, true);
+                _userGridLines[idx].parseValuesFromString(lineConfig, config, bGridLinesAllowed);
+            }
+            _idxGridHorizontal = findNextLineToAddIndex(_userGridHorizontals);
+            _idxGridVertical = findNextLineToAddIndex(_userGridVerticals);
+
+            string[] size = (config.ReadSetting(AppConfig.IMAGE_PANEL_GRID_LINE_ + kImgSizeTag, null, true) ?? "").Split(';');
+            int width, height;
+            if (size.Length == 2 && int.TryParse(size[0], out width) && int.TryParse(size[1], out height))
+                _userGridPrevImgSize = new Size(width, height);
+        }
+
+        // A frame of another size is shown: re-scale the lines placed on the previous size, update the image bounds
+        public void updateImageSize(Size imgSize)
+        {
+            Size prevSize = (_userGridPrevImgSize != null) ? (Size)_userGridPrevImgSize : imgSize;
+            for (int idx = 0; idx < _userGridLines.Length; ++idx)
+            {
+                GridLine line = _userGridLines[idx];
+                if (prevSize.Width > 0 && prevSize.Width != imgSize.Width)
+                    line.reScalePosX(imgSize.Width, prevSize.Width);
+                if (prevSize.Height > 0 && prevSize.Height != imgSize.Height)
+                    line.reScalePosY(imgSize.Height, prevSize.Height);
+                line.updateLineSpanFromImageMinMax(0, imgSize.Width - 1, 0, imgSize.Height - 1);
+            }
+            _userGridPrevImgSize = imgSize;
+            _userGridCurrImgSize = imgSize;
+            updateImagesBoundingClipLines(new Rectangle(Point.Empty, imgSize));
+        }
+
+        // The camera ROI moved from prevRoi to newRoi: keep the lines on the same sensor pixels
+        public void translateLinesToNewRoi(Rectangle prevRoi, Rectangle newRoi)
+        {
+            Point ptNewRoiTopLeft = newRoi.Location;
+            for (int idx = 0; idx < _userGridLines.Length; ++idx)
+            {
+                GridLine line = _userGridLines[idx];
+                if (line.IsPositionSet)
+                {
+                    PointF pivot = line.PointRotateCenter;
+                    roiToRoiTranslation(ref pivot, prevRoi, ref ptNewRoiTopLeft);
+                    using (GridLineSelectGuard guard = new GridLineSelectGuard(line, true))
+                    {
+                        line.updateLinePosition(pivot.X, pivot.Y);
+                    }
+                }
+            }
+            _userGridPrevImgSize = newRoi.Size;
+        }
+
+        // Fills the HUD table: the position of each visible line (unless only deltas are wanted) and the distances of the delta settings, in units
+        public GridHudTextTable buildHudTable(GridSettings gridSettings, GridHudSettings hudSettings, GridHudTextTable table)
+        {
+            string unit = gridSettings.getUnitLabel();
+            string format = gridSettings.getGuideLineLabelNumberFormat();
+            float xPixelInUnits = (float)gridSettings.getXPixelInUnits();
+            float yPixelInUnits = (float)gridSettings.getYPixelInUnits();
+
+            table.reset();
+            if (!hudSettings.isShowOnlyDeltaValues())
+            {
+                addLineHudTextRows(_userGridHorizontals, "", yPixelInUnits, unit, format, table);
+                addLineHudTextRows(_userGridVerticals, "", xPixelInUnits, unit, format, table);
+            }
+            addLineHudDeltas(hudSettings.getLineDeltaDistSettings(), new PointF(xPixelInUnits, yPixelInUnits), unit, format, table);
+            return table;
+        }
+
         public GridLine[] getGridLines() { return _userGridLines; }
         public GridLine[] getHorizontalGridLines() { return _userGridHorizontals; }
         public GridLine[] getVerticalGridLines() { return _userGridVerticals; }
@@ -662,6 +748,40 @@ namespace IXVAVIO
 
 
         /*       Bounds        */
+        private GridLine[] createGridLines(string tagPrefix, GridLine.Orientation orientation)
+        {
+            GridLine[] lines = new GridLine[4];
+            for (int idx = 0; idx < lines.Length; ++idx)
+                lines[idx] = new GridLine(tagPrefix + (idx + 1), orientation);
+            return lines;
+        }
+        private int findNextLineToAddIndex(GridLine[] lines)
+        {
+            int idx = findFirstHiddenGridLineIndex(lines);
+            return (idx < 0) ? lines.Length - 1 : idx;
+        }
+        private void saveRect(System.ValueType size, AppConfig config)
+        {
+            if (size != null)
+            {
+                Size sz = (Size)size;
+                config.WriteSetting(AppConfig.IMAGE_PANEL_GRID_LINE_ + kImgSizeTag, sz.Width + ";" + sz.Height, null, true);
+            }
+        }
+        private Line2D[] updateBoundingLines(System.ValueType rect, Line2D[] bounds)
+        {
+            Rectangle r = (Rectangle)rect;
+            return updateBounds(r.Location, new Point(r.Right - 1, r.Bottom - 1), bounds);
+        }
+        // Moves pt from the coordinates of the previous ROI to those of the ROI with the new top left corner; returns the move
+        private Point roiToRoiTranslation(ref PointF pt, System.ValueType prevRoi, ref Point ptNewRoiTopLeft)
+        {
+            Rectangle prev = (Rectangle)prevRoi;
+            Point delta = new Point(prev.X - ptNewRoiTopLeft.X, prev.Y - ptNewRoiTopLeft.Y);
+            pt.X += delta.X;
+            pt.Y += delta.Y;
+            return delta;
+        }
         private Line2D[] createNewLineArray(int numLines)
         {
             Line2D[] ls = new Line2D[numLines];
@@ -694,10 +814,48 @@ namespace IXVAVIO
             return (px >= 0 && px < xWidth && py >= 0 && py < yHeight);
         }
     }
+    // Host side flip (upside down), mirror (left to right) and both, in place, on gray images without row padding
     public class Effects
     {
         public Effects()
         {
+        }
+
+        public static unsafe void flipUint8(byte* pImg, int width, int height) { flip(pImg, width, height); }
+        public static unsafe void mirrorUint8(byte* pImg, int width, int height) { mirror(pImg, width, height); }
+        public static unsafe void flipMirrorUint8(byte* pImg, int width, int height) { reverse(pImg, (long)width * height); }
+        public static unsafe void flipUint16(ushort* pImg, int width, int height) { flip(pImg, width, height); }
+        public static unsafe void mirrorUint16(ushort* pImg, int width, int height) { mirror(pImg, width, height); }
+        public static unsafe void flipMirrorUint16(ushort* pImg, int width, int height) { reverse(pImg, (long)width * height); }
+
+        private static unsafe void flip<T>(T* pImg, int width, int height) where T : unmanaged
+        {
+            for (int y = 0; y < height / 2; y++)
+            {
+                T* pTop = pImg + (long)y * width;
+                T* pBottom = pImg + (long)(height - 1 - y) * width;
+                for (int x = 0; x < width; x++)
+                {
+                    T tmp = pTop[x]; pTop[x] = pBottom[x]; pBottom[x] = tmp;
+                }
+            }
+        }
+
+        private static unsafe void mirror<T>(T* pImg, int width, int height) where T : unmanaged
+        {
+            for (int y = 0; y < height; y++)
+            {
+                reverse(pImg + (long)y * width, width);
+            }
+        }
+
+        // Flip and mirror together: the whole buffer in reverse order
+        private static unsafe void reverse<T>(T* p, long count) where T : unmanaged
+        {
+            for (long i = 0, j = count - 1; i < j; i++, j--)
+            {
+                T tmp = p[i]; p[i] = p[j]; p[j] = tmp;
+            }
         }
     }
 	#region Grid Settings and GridLine Math

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Security;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace IXVAVIO
 {
@@ -325,6 +327,69 @@ namespace IXVAVIO
             DateTime timeNow) {
             TimeSpan timeElapsed = timeNow - lastProgCloseTime;
             return timeElapsed.TotalHours < -2.0;
+        }
+
+        // Writes the state to the stream, encrypted and signed with the secret key; truncates and closes the stream.
+        private void encryptTrialStateTo(TrialPeriodInfo info, string secretKey, Stream stream) {
+            try {
+                byte[] data = Encoding.UTF8.GetBytes(info.serialize());
+                using (Aes aes = Aes.Create()) {
+                    aes.Key = deriveKey(secretKey, "aes");
+                    aes.GenerateIV();
+                    byte[] encrypted = aes.CreateEncryptor().TransformFinalBlock(data, 0, data.Length);
+                    byte[] signature = sign(secretKey, aes.IV, encrypted);
+                    stream.SetLength(0);
+                    stream.Write(aes.IV, 0, aes.IV.Length);
+                    stream.Write(encrypted, 0, encrypted.Length);
+                    stream.Write(signature, 0, signature.Length);
+                }
+            } finally {
+                stream.Close();
+            }
+        }
+
+        // Reads the state; unreadable or altered data poisons the trial and throws.
+        private TrialPeriodInfo decryptTrialStateFrom(IsolatedStorageFile isoFile, string secretKey) {
+            try {
+                byte[] content;
+                using (Stream stream = isoFile.OpenFile(kDataFilePathName, FileMode.Open, FileAccess.Read)) {
+                    content = new byte[stream.Length];
+                    stream.Read(content, 0, content.Length);
+                }
+                byte[] iv = new byte[16];
+                byte[] encrypted = new byte[Math.Max(content.Length - 16 - 32, 0)];
+                Array.Copy(content, iv, Math.Min(16, content.Length));
+                Array.Copy(content, 16, encrypted, 0, encrypted.Length);
+                byte[] signature = new byte[content.Length - 16 - encrypted.Length];
+                Array.Copy(content, 16 + encrypted.Length, signature, 0, signature.Length);
+                if (encrypted.Length == 0 || Convert.ToBase64String(sign(secretKey, iv, encrypted)) != Convert.ToBase64String(signature)) {
+                    throw new CryptographicException("Trial state signature mismatch");
+                }
+                using (Aes aes = Aes.Create()) {
+                    aes.Key = deriveKey(secretKey, "aes");
+                    aes.IV = iv;
+                    byte[] data = aes.CreateDecryptor().TransformFinalBlock(encrypted, 0, encrypted.Length);
+                    return TrialPeriodInfo.deserialize(Encoding.UTF8.GetString(data));
+                }
+            } catch (Exception e) {
+                _bDataPoisoned = true;
+                _osLastErrorMessage = e.Message;
+                throw getLocalizedException("TrialPeriodErrorIntegrityBroken");
+            }
+        }
+
+        private static byte[] deriveKey(string secretKey, string purpose) {
+            using (Rfc2898DeriveBytes derive = new Rfc2898DeriveBytes(secretKey + purpose, Encoding.UTF8.GetBytes(kMessage), 1000)) {
+                return derive.GetBytes(32);
+            }
+        }
+
+        private static byte[] sign(string secretKey, byte[] iv, byte[] encrypted) {
+            using (HMACSHA256 hmac = new HMACSHA256(deriveKey(secretKey, "mac"))) {
+                hmac.TransformBlock(iv, 0, iv.Length, null, 0);
+                hmac.TransformFinalBlock(encrypted, 0, encrypted.Length);
+                return hmac.Hash;
+            }
         }
 
         private SecurityException getLocalizedException(String messageKey) {

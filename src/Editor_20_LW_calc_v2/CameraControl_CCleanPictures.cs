@@ -196,7 +196,7 @@ namespace IXVAVIO
 			if (_inputFolder != null && _inputFolder.Length > 0)
 			{
 				string[] supportedExt = { ".tif", ".tiff" };
-            _folder = new ImageFileBuffer(_inputFolder);
+            _folder = new ImageFileBuffer(_inputFolder, supportedExt);
 				if (_folder.getNumOfFrames() <= 0)
 				{
                 _folder.Dispose();
@@ -256,6 +256,32 @@ namespace IXVAVIO
 			}
 			
 			return false;
+		}
+
+		// Plays the folder's images one after the other (from the first again after the last) as frames at the set frame rate.
+		// The images come gray: gray TIFF images as they are, colour images averaged to 8-bit gray.
+		private unsafe void threadFuncPlaybackImpl(object param)
+		{
+			RawImage image = new RawImage();
+			while (_bPlaybackAllowed)
+			{
+				RawImage* pFrame = _folder.getNextFrame(ref _idxFrame, &image, _info);
+				if (pFrame != null)
+				{
+					_imgProcParams._timeStamp = _info.TimeStamp;
+					_imgProcParams._pImg = pFrame->getData();
+					_imgProcParams._width = pFrame->getWidth();
+					_imgProcParams._heigth = pFrame->getHeight();
+					_imgProcParams._bpp = _info.BitsPerChannel;
+					_imgProcParams._bytesPerPxl = (_info.BitsPerChannel + 7) / 8;
+					_imgProcParams._bGrayscale = true;
+					_imgProcParams._bFlip = _bFlip;
+					_imgProcParams._bMirror = _bMirror;
+					processCapturedImage(_imgProcParams, _gammaCtrl);
+				}
+				_fpsController.doFrameRateLimitionBySleeping();
+			}
+			image.free();
 		}
 
 		public override void StopCamera()

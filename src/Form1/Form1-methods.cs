@@ -374,6 +374,21 @@ namespace IXVAVIO {
 			startupTimer.Start();
 		}
 
+		// Puts the window where it was when the program closed, if a screen shows that place
+		private void restoreMainFormPreviousDesktopPosition(int procInstanceId)
+		{
+			bool bMaximized = false;
+			Rectangle bounds = _appConfig.loadWindowPosAndSize(ref bMaximized);
+			if (!bounds.IsEmpty && Screen.FromRectangle(bounds).WorkingArea.IntersectsWith(bounds))
+			{
+				DesktopBounds = bounds;
+			}
+			if (bMaximized)
+			{
+				WindowState = FormWindowState.Maximized;
+			}
+		}
+
 		private void syncRecordButtonGraphicsToRecordingState(Form1.RecordButtonState state)
 		{
             updateRecAndTriggerButton(state);
@@ -386,7 +401,7 @@ namespace IXVAVIO {
 		{
             lock (_videoRecorder)
             {
-                RecordButtonState state = (_videoRecorder.isRecording() ? RecordButtonState.RecOn : RecordButtonState.RecOff);
+                RecordButtonState state = (_videoRecorder.isRecording() ? RecordButtonState.RecordOn : RecordButtonState.RecordOff);
                 syncRecordButtonGraphicsToRecordingState(state);
             }
         }

@@ -27,6 +27,12 @@ namespace IXVAVIO {
             leaveFullscreenMode();
         }
 
+        // An alarm of the image analysis: shown on the live view
+        public virtual void onAlertEvent(string msg)
+        {
+            _imagePanel.triggerAlert(msg);
+        }
+
         public virtual void actionFocusParent()
         {
             this.Focus();

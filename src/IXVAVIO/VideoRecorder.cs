@@ -24,6 +24,7 @@ namespace IXVAVIO
         private string _vpxEncMutex;
         private VpxEnc _vpxEnc;
         private double _inAvgFpsHint;
+        private int _fixedFps;                                  // WebM export at a forced frame rate, 0 = frame timestamps
         private long _numUpdatesRealFrameRateReliable;          // Required to detect when it is safe to trust that real FR is measured correctly
         private VideoRecSettings _settings;
         private string _tgtPath;
@@ -67,6 +68,7 @@ namespace IXVAVIO
             _vpxEncMutex = "WebmVideoEncMutex";
             _vpxEnc = null;
             _inAvgFpsHint = 0;
+            _fixedFps = 0;
             _numUpdatesRealFrameRateReliable = 0;
             _settings = null;
             _tgtPath = null;
@@ -190,7 +192,7 @@ namespace IXVAVIO
                 _currentVideoFilename = string.Empty;
                 _fileExt = "." + _settings.getMediaFormat();
                 _imgFormat = stringToImgFormat(_settings.getMediaFormat());
-                Enum videoFormat = FourCcMap.ParseVideoFormatName(_settings.getMediaFormat());
+                Enum videoFormat = Module1.ParseVideoFormatName(_settings.getMediaFormat());
                 _videoFormat = videoFormat;
 
                 if (VideoFormat.kVp8VideoInWebM.Equals(videoFormat))                // WebM is encoded via the vpxEnc member
@@ -235,7 +237,7 @@ namespace IXVAVIO
                     ramMode = _settings.getRamRecordingMode();
                     _ramRecorder.clear();
                     _ramRecorder.reConfigure(ramMode, createRamRecorderTimeLimits(_settings));
-                    if (ramMode != RamRecordingMode.SinglePass)
+                    if (ramMode != RamRecordingMode.SinglePassRecord)
                         _maxFrameLimit = 0;  // Fixed frame limit is disabled unless single-pass mode
 
                     _bContinuousRamRingRecord = (ramMode == RamRecordingMode.ContinuosRingBuffer);
@@ -326,9 +328,69 @@ namespace IXVAVIO
             }
         }
 
+        public unsafe bool storeRamGray8(DateTime time, byte* pImg, int xRes, int yRes)
+        {
+            try {
+                if( _dst != Dst.Ram )
+                    return false;
+
+                RamRecorder ramRecorder = _ramRecorder;
+	            if(	ramRecorder != null &&
+		                _isRecording &&
+		                !_hasErrors &&
+                        !_ramAutoSaveTriggered )
+	            {
+                    if( doSkipThisFrame() )
+                        return true;           // Forget about this frame - user requested frame rate limiting
+
+		            if( ramRecorder.storeGray8( time, pImg, xRes, yRes) )
+		                _framesSaved++;
+
+                    return true;
+	            }
+
+	            return false;
+            }
+            catch (Exception ex) {
+                _hasErrors = true;
+	            _ramSaveException = ex;
+	            return false;
+            }
+        }
+
         public unsafe bool storeRamGray16(DateTime time, ushort* pImg, int xRes, int yRes, int bits)
         {
             return storeRamGray16(time, pImg, xRes, yRes, bits, false);
+        }
+
+        public unsafe bool storeRamGray16(DateTime time, ushort* pImg, int xRes, int yRes, int bits, bool bBigEndian)
+        {
+            try {
+                if( _dst != Dst.Ram )
+                    return false;
+
+                RamRecorder ramRecorder = _ramRecorder;
+	            if(	ramRecorder != null &&
+		                _isRecording &&
+		                !_hasErrors &&
+                        !_ramAutoSaveTriggered )
+	            {
+                    if( doSkipThisFrame() )
+                        return true;           // Forget about this frame - user requested frame rate limiting
+
+		            if( ramRecorder.storeGray16( time, pImg, xRes, yRes, bits, bBigEndian) )
+		                _framesSaved++;
+
+                    return true;
+	            }
+
+	            return false;
+            }
+            catch (Exception ex) {
+                _hasErrors = true;
+	            _ramSaveException = ex;
+	            return false;
+            }
         }
 
         public bool storeRamBmp(DateTime time, System.Drawing.Bitmap bmp, int bits)
@@ -487,6 +549,51 @@ namespace IXVAVIO
             return false;
         }
 
+        // Encodes a frame into the WebM video (called with _vpxEncMutex held); the first frame creates the folder
+        // and the video file, named like the first image of an image recording
+        private bool storeFrameToVideo(Bitmap image, DateTime timeStamp, int bitsPerPixel)
+        {
+            if( _framesSaved == 0 )
+            {
+                string trgRootDir = _nameService.createAndGetSaveDirectory(timeStamp);
+                Interlocked.Exchange( ref _timeTickFirstFrame, timeStamp.Ticks );
+                _tgtPath = trgRootDir;
+                Log.log("VideoRecorder: Starting WebM recording to " + trgRootDir);
+                throwIfDestDirectoryForbidden(trgRootDir, _forbiddenFolder);       // Will throw when blocked
+
+                _currentVideoFilename = _nameService.getNewFilename(trgRootDir, timeStamp, _fileExt);
+                _settingsLog.updateCurrentRecordingFolder(trgRootDir);
+                _vpxEnc.doOpenOnFirstFrame(_currentVideoFilename, image);
+                if( _fixedFps > 0 )
+                    _vpxEnc.enableFixedFpsMode(_fixedFps, 1);
+            }
+
+            double fpsHint = Interlocked.CompareExchange(ref _inAvgFpsHint, 0, 0);
+            if( fpsHint > 0 )
+                _vpxEnc.setAvgFrameRateHint(fpsHint);
+
+            Interlocked.Exchange( ref _timeTickCurrentFrame, timeStamp.Ticks );
+            _vpxEnc.encodeFrameToFile(image, bitsPerPixel, new FrameTimeSpan(timeStamp.Ticks, -1));     // end -1: not known yet
+            _framesSaved++;
+            return true;
+        }
+
+        // RAM buffering times (boxed uint seconds) of the settings; 0 seconds means undefined
+        private RamRecorderTimeLimits createRamRecorderTimeLimits(VideoRecSettings settings)
+        {
+            RamRecorderTimeLimits limits = new RamRecorderTimeLimits();
+            limits.MaxBufferTimeT1 = secondsOrNull(settings.getRamBufferTimeLimitSeconds());
+            limits.MaxBufferTimeT2 = secondsOrNull(settings.getRamBufferPostBufferTimeLimitSeconds());
+            if( settings.getRamRecordingMode() == RamRecordingMode.ContinuosRingBuffer )
+                limits.MaxBufferTimeContinuous = secondsOrNull(settings.getRamBufferContinuousLimitSeconds());
+            return limits;
+        }
+
+        private static ValueType secondsOrNull(uint seconds)
+        {
+            return (seconds > 0) ? (ValueType)seconds : null;
+        }
+
         // Returns true if a recording is ongoing
         public bool isRecording()
         {
@@ -511,7 +618,7 @@ namespace IXVAVIO
             {
                 if(_maxFrameLimit > 0)
                 {
-                    if(isRecordingToRam() && _ramRecorder.RecordingMode != RamRecordingMode.SinglePass)
+                    if(isRecordingToRam() && _ramRecorder.RecordingMode != RamRecordingMode.SinglePassRecord)
                         return false;
 
                     // This makes storage more predictable, as skip frames don't affect this number
@@ -633,7 +740,7 @@ namespace IXVAVIO
                 VideoRecSettings settingsLocalRef = _settings;
                 if( settingsLocalRef != null )
                 {
-                    if( settingsLocalRef.captureToRAM() && settingsLocalRef.getRamRecordingMode() == RamRecordingMode.SinglePass ) {
+                    if( settingsLocalRef.captureToRAM() && settingsLocalRef.getRamRecordingMode() == RamRecordingMode.SinglePassRecord ) {
                         if( _settings.useRamBufferAutoSaveImages() )
                         {
                             return true;
@@ -695,6 +802,11 @@ namespace IXVAVIO
             _gridDrawItemsCache = cache;
         }
 
+        public void setFixedFrameRate(int fps)
+        {
+            _fixedFps = fps;
+        }
+
         public void setInputFrameRateHint(double fps)
         {
             Interlocked.Exchange(ref _inAvgFpsHint, fps);
@@ -730,7 +842,7 @@ namespace IXVAVIO
 
             imgFormat = imgFormat.ToLower();
 
-            String webmExtension = FourCcMap.GetVideoContainerName(VideoFormat.kVp8VideoInWebM);
+            String webmExtension = Module1.GetVideoContainerName(VideoFormat.kVp8VideoInWebM);
             if(!imgFormat.Equals("jpg") && !imgFormat.Equals("png") && !imgFormat.Equals("bmp") && !imgFormat.Equals("tif") && !imgFormat.Equals(webmExtension)) {
 
                 if(imgFormat.Equals("jpeg"))           // Map jpeg to jpg
@@ -779,14 +891,14 @@ namespace IXVAVIO
             Array.Copy(imgSupport, mediaSupport, imgSupport.Length);
 
             // Append the video container formats
-            mediaSupport[imgSupport.Length] = FourCcMap.GetVideoFileExtension(VideoFormat.kVp8VideoInWebM);
-            mediaSupport[imgSupport.Length + 1] = FourCcMap.GetVideoFileExtension(VideoFormat.kUncompressedAvi);
+            mediaSupport[imgSupport.Length] = Module1.GetVideoFileExtension(VideoFormat.kVp8VideoInWebM);
+            mediaSupport[imgSupport.Length + 1] = Module1.GetVideoFileExtension(VideoFormat.kUncompressedAvi);
 
             return mediaSupport;
         }
 
         // Converts a user-facing string to the ImageFormat to be used internally
-        private static ImageFormat stringToImgFormat(string formatIdString)
+        internal static ImageFormat stringToImgFormat(string formatIdString)
         {
             // Image formats that are supported by .NET interface methods
             if(formatIdString.Equals("jpg") || formatIdString.Equals("jpeg"))

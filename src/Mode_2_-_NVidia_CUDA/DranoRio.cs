@@ -380,6 +380,14 @@ namespace IXVAVIO
             }
         }
 
+        // Shown by the scanner thread when deleting stops because of an error
+        private void showErrorMessage(string errorText)
+        {
+            System.Windows.Forms.MessageBox.Show(errorText,
+                _messages.getLocalizedString("OldFileDeleteErrorCritical"),
+                System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+        }
+
         private bool abortScanning(FileDeleteThread deleter)
         {
             return Interlocked.Read(ref _allowRun) != kRunAllowed

@@ -332,6 +332,8 @@ namespace IXVAVIO
             DiagnosticLog diagLog = _diagnosticsLog;
             if (diagLog != null)
                 diagLog.saveLog();
+            if (_trialPeriod != null)
+                _trialPeriod.saveTrialPeriodState(_appConfig);
             if (_camControll != null)
             {
                 this.stopCameraTempPollTimer();
@@ -739,7 +741,7 @@ namespace IXVAVIO
 
         public virtual void onExportDialogClosed(CloseReason closeReason)
         {
-            if (_imagePlayer.isConnectedToInput() && _imagePlayer.getSource() == ImagePlayer.SOURCE.FROM_RAM_RECORDER)
+            if (_imagePlayer.isConnectedToInput() && _imagePlayer.getSource() == IVideoBuffer.Src.Ram)
             {
                 conditionallyReStartCameraAndRamRecording(this, null);
             }
@@ -763,7 +765,7 @@ namespace IXVAVIO
                         return false;
                     }
 
-                    if (_camControll.IsCameraStart() && _startStopButtonState == StartStopButtonStates.Stop)
+                    if (_camControll.IsCameraStart() && _startStopButtonState == StartStopButtonState.CameraStreaming)
                     {
                         _videoRecorder.setNumberOfFramesStoredByVideoExporterThread(0);
                         startVideoRecord();
@@ -776,10 +778,10 @@ namespace IXVAVIO
 
         private bool isRecordEnabledByExternalComSignalState()
         {
-            SerialPortListener.SerialPortListener serial = _serialPortListener;
+            SerialPortListener serial = _serialPortListener;
             if (serial != null && serial.isPortOpen())
             {
-                if (serial.getCtsPinTriggerPolicy() != SerialPortListener.SerialPortListener.CtsPinPolicy.IGNORE)
+                if (serial.getCtsPinTriggerPolicy() != SerialEventTriggerPolicy.kDisabled)
                     return serial.isCtsPinInActiveState();
             }
             return true;

@@ -200,7 +200,7 @@ namespace IXVAVIO
 
                             bool bAutoStartPrePost = (!bRecWasOn && videoRecSettings.captureToRAM() && videoRecSettings.getRamRecordingMode() == RamRecordingMode.PreAndPostTriggerBufferRecord);
                             if (videoRecSettings.captureToRAM() && videoRecSettings.getRamRecordingMode() == RamRecordingMode.ContinuosRingBuffer ||
-                                (videoRecSettings.captureToRAM() && videoRecSettings.getRamRecordingMode() == RamRecordingMode.DirectRecord || bAutoStartPrePost))
+                                (videoRecSettings.captureToRAM() && videoRecSettings.getRamRecordingMode() == RamRecordingMode.SinglePassRecord || bAutoStartPrePost))
                             {
                                 lock (_videoRecorder)
                                 {
@@ -543,6 +543,95 @@ namespace IXVAVIO
                 this._camReconnectorState = CameraReConnectorState.Idle;
             }
             _bCamReConnectPaused = false;
+        }
+
+        // Camera watch dog: a camera that stops answering is closed, then opened again on each tick until it answers
+        void timerCameraReConnect_Tick(object sender, EventArgs e)
+        {
+            if (_bCamReConnectPaused || Interlocked.Exchange(ref _timerCamWatchDogLock, 1) != 0)
+            {
+                return;
+            }
+            try
+            {
+                AbstractCameraControll cam = _camControll;
+                if (cam == null)
+                {
+                    stopCameraReConnectWatchDog();
+                }
+                else if (_camReconnectorState == CameraReConnectorState.Monitoring)
+                {
+                    if (!cam.isCameraAlive())
+                    {
+                        AbstractCameraControll.logMsg("CAM WD: Camera lost >>> re-connecting");
+                        _startStopButtonStateWhenCamLost = _startStopButtonState;
+                        _camReconnectorState = CameraReConnectorState.ReConnecting;
+                        _camReConnectDotCounter = 0;
+                        _camQuikcReConnectStartedAt = DateTime.Now;
+                        cameraReConnectDoFullCameraCloseAndUpdateUI();
+                    }
+                }
+                else if (_camReconnectorState == CameraReConnectorState.ReConnecting)
+                {
+                    _imagePanel.setNoImageText(localize("StatusBarConnectionLost") + new string('.', (int)(++_camReConnectDotCounter % 4)));
+                    _imagePanel.Invalidate();
+                    int status = openAndStartCamera(cam.getCameraIndex(), AbstractCameraControll.CameraScanHint.ScanBeforeOpen,
+                                                    AbstractCameraControll.BinningLimitsPolicy.IgnoreLimits);
+                    if (status >= CAM_CONNECT_STATUS_OK)
+                    {
+                        AbstractCameraControll.logMsg("CAM WD: Re-connected after " + (DateTime.Now - _camQuikcReConnectStartedAt).TotalSeconds + " sec");
+                        this.toolStripButtonStartStop.Enabled = _bStartStopButtonAllowed;
+                        setStartStopButtonState(getStartStopStateByCamOpenStatus(status));
+                        setSrcCamButtonState(true);
+                        setInitialImagePanelWaitingText(cam, _imagePanel);
+                        _imagePanel.setRun(true);
+                    }
+                }
+            }
+            finally
+            {
+                Interlocked.Exchange(ref _timerCamWatchDogLock, 0);
+            }
+        }
+
+        // Camera temperature: shown on the status bar, warnings shown and logged, the camera stopped at the stop limit
+        unsafe void timerCamTempUpdate_Tick(object sender, EventArgs e)
+        {
+            if (Interlocked.Exchange(ref _timerCamTempUpdateLock, 1) != 0)
+            {
+                return;
+            }
+            try
+            {
+                AbstractCameraControll cam = _camControll;
+                bool bLimitExceeded = false;
+                double temp = readCurrentCameraTemperature(cam, &bLimitExceeded);
+                if (temp == AbstractCameraControll.CAMERA_TEMP_UNKNOWN)
+                {
+                    return;
+                }
+                if (_bShowCameraTemp)
+                {
+                    updateStatusBarCameraTempLabel(temp, bLimitExceeded);
+                }
+                TemperatureWarning warning = _tempMonitor.updateTemperature(temp, bLimitExceeded);
+                if (warning != null)
+                {
+                    timerCamTempUpdate.Stop();
+                    showAndLogCameraTemperatureWarning(warning, _tempMonitor, cam.getOpenCameraFullName(), _diagnosticsLog);
+                    timerCamTempUpdate.Start();
+                }
+                if (_tempMonitor.shouldStopCamera() && cam.IsCameraStart())
+                {
+                    stopRecAndAnalysis();
+                    cam.StopCamera();
+                    setStartStopButtonState(StartStopButtonState.CameraPaused);
+                }
+            }
+            finally
+            {
+                Interlocked.Exchange(ref _timerCamTempUpdateLock, 0);
+            }
         }
 
         void cameraReConnectDoFullCameraCloseAndUpdateUI()

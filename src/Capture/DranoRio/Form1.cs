@@ -145,11 +145,128 @@ namespace IXVAVIO
         }
 
 
+        // Opens the camera of the camera control with the user's settings and starts it, unless it is to wait in
+        // paused mode; gives one of the CAM_CONNECT_STATUS_* codes
+        int openAndStartCamera(int idx, AbstractCameraControll.CameraScanHint scanHint, AbstractCameraControll.BinningLimitsPolicy limitsPolicy)
+        {
+            AbstractCameraControll cam = _camControll;
+            if (cam == null)
+            {
+                return CAM_CONNECT_STATUS_UNKNOWN_SYSTEM;
+            }
+            if (_tempMonitor.shouldStopCamera())
+            {
+                return CAM_CONNECT_STATUS_OVERHEATED;
+            }
+            cam.resetCaptureRateAndBinningLimitsChecksState();
+            if (!cam.OpenCamera(getLastCameraOpenParams(scanHint)))
+            {
+                return CAM_CONNECT_STATUS_START_FAILS;
+            }
+            if (string.IsNullOrEmpty(cam.getCameraModel()))
+            {
+                return CAM_CONNECT_STATUS_MODEL_READ_FAILS;
+            }
+            applyCameraSettings(null);
+            initGridAndDrawItemsCache(cam);
+            if (limitsPolicy == AbstractCameraControll.BinningLimitsPolicy.DoCheckLimits)
+            {
+                BinningAdvisoryControl advisory = getDefaultBinningAdvisoryOptionsByCameraSettings();
+                if (cam.doApplyBinningCaptureRateLimits(cam, _cameraSettings, advisory) == DialogResult.OK)
+                {
+                    _appConfig.SaveCameraSettings(_cameraSettings, true, null);
+                }
+            }
+
+            cam.SetCallback();
+            int status = CAM_CONNECT_STATUS_OK;
+            if (isStartCameraToPausedMode())
+            {
+                status = CAM_CONNECT_STATUS_OK_WAITING_START;
+            }
+            else if (!cam.StartCamera(_capErrorCallback))
+            {
+                return CAM_CONNECT_STATUS_START_FAILS;
+            }
+            syncGainControlsStateToCamera(cam);
+            syncSyncDelayControlsToCamera(cam);
+            syncFpsTuneControlsToCamera(cam);
+            startCameraReConnectWatchDog(cam);
+            startCameraTempPollTimer(cam);
+            return status;
+        }
+
+
+        void menuItemOpenCamera_Click(System.Object sender, System.EventArgs e)
+        {
+            if (_camControll != null)
+            {
+                _messages.showCloseCameraBeforeOpenWarning(getTopMostWindow());
+                return;
+            }
+            SelectCameraForm dlg = new SelectCameraForm(_supportedCameras, _fpsCamera, _diagnosticsLog);
+            dlg.StartPosition = getDialogStartPos();
+            if (dlg.ShowDialog(getTopMostWindow()) == DialogResult.OK && dlg.getSelectedSystem() != null)
+            {
+                string system = dlg.getSelectedSystem();
+                int idx = dlg.getSelectedIndex();
+                AbstractCameraControll.setSystem(system);
+                if (openCamera(system, idx, null, false))
+                {
+                    _appConfig.SetLastCameraSystem(system);
+                    _appConfig.SetLastCameraIndex(idx);
+                    _appConfig.SetLastCameraUniqueId(_camControll.getCameraUniqueName());
+                }
+                else
+                {
+                    _messages.showCameraOpenErrorWithNote(getTopMostWindow());
+                }
+            }
+        }
+
+
+        void menuItemSettingsCamera_Click(System.Object sender, System.EventArgs e)
+        {
+            AbstractCameraControll cam = _camControll;
+            if (cam == null)
+            {
+                _messages.showOpenCameraFirstWarning(getTopMostWindow());
+                return;
+            }
+            pauseCameraReConnectWatchDog();
+            stopCameraTempPollTimer();
+            try
+            {
+                CameraSettingsForm dlg = new CameraSettingsForm(cam, _appConfig.loadIoLinesViewMode(), _cameraSettings, getMessageBundle());
+                dlg.StartPosition = getDialogStartPos();
+                if (dlg.ShowDialog(getTopMostWindow()) == DialogResult.OK)
+                {
+                    _cameraSettings = dlg.getCameraSettings();
+                    _appConfig.SaveCameraSettings(_cameraSettings, true, null);
+                    _videoRecorder.updateSettingsLog(_cameraSettings, cam.getEffectiveLUTSettings());
+                    if (dlg.wasMaxRoiButtonSetByUser())
+                    {
+                        _imagePanel.updateCurrentCameraRoi(cam.getCurrentArea());
+                        actionZoomFit();
+                    }
+                }
+                syncGainControlsStateToCamera(cam);
+                syncSyncDelayControlsToCamera(cam);
+                syncFpsTuneControlsToCamera(cam);
+            }
+            finally
+            {
+                unpauseCameraReConnectWatchDog();
+                startCameraTempPollTimer(cam);
+            }
+        }
+
+
         StartStopButtonState getStartStopStateByCamOpenStatus(int openStatusCode)
         {
             return  (openStatusCode == CAM_CONNECT_STATUS_OK)
-                    ? Form1.StartStopButtonState.StopConnected
-                    : Form1.StartStopButtonState.StartConnect;
+                    ? Form1.StartStopButtonState.CameraStreaming
+                    : Form1.StartStopButtonState.CameraPaused;
         }
 
 
@@ -358,7 +475,7 @@ namespace IXVAVIO
 
                                 if (!_appConfig.isEnabled(AppConfig.TOOLS_CTRL_ALLOW_CAM_RECONNECT, false))
                                 {
-                                    if (this.timerCameraReConnect.Enabled || _camReconnectorState != CameraReConnectorState.Off)
+                                    if (this.timerCameraReConnect.Enabled || _camReconnectorState != CameraReConnectorState.Idle)
                                     {
                                         stopCameraReConnectWatchDog();
                                     }
@@ -615,7 +732,7 @@ namespace IXVAVIO
             {
                 _trialPeriod = new TrialPeriodMonitor(this.getMessageBundle());
             }
-            _trialPeriod.setRegistered(true);
+            _trialPeriod.setRegistered(false);
 
 
             int sysIdCheck = _appConfig.CheckSysID();
@@ -635,7 +752,7 @@ namespace IXVAVIO
                 }
             }
 
-            Log.log("SysID " + Convert.ToString(sysIdCheck) + " registered " + Convert.ToString(true));
+            Log.log("SysID " + Convert.ToString(sysIdCheck) + " registered " + Convert.ToString(sysIdCheck == 0));
 
             if (sysIdCheck == 0)
             {
@@ -701,6 +818,7 @@ namespace IXVAVIO
                                     MessageBoxButtons.OK,
                                     MessageBoxIcon.Information);
 
+                        timerTrialCheck.Start();
                         return true;
                     }
                 }
@@ -713,7 +831,7 @@ namespace IXVAVIO
 
             sysIdCheck = _appConfig.CheckSysID();
 
-            Log.log("Reg SysID " + Convert.ToString(sysIdCheck) + " registered " + Convert.ToString(true));
+            Log.log("Reg SysID " + Convert.ToString(sysIdCheck) + " registered " + Convert.ToString(sysIdCheck == 0));
 
             if (sysIdCheck == 0)
             {
@@ -940,6 +1058,10 @@ namespace IXVAVIO
             }
             finally
             {
+                if (_trialPeriod.isOnTrialPeriod())
+                {
+                    this.timerTrialCheck.Start();
+                }
             }
         }
 

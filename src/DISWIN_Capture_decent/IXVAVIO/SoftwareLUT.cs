@@ -137,6 +137,48 @@ namespace IXVAVIO
 			}
             return null;
         }
+        //maps B, G and R of a 32-bit image in place; no table (look-up disabled meanwhile) leaves it as it is
+        private unsafe Bitmap mapRgb32(ushort[] lut, Bitmap bmp)
+        {
+            if (lut == null)
+                return bmp;
+            using (BitmapReadWriteLock bmpLock = new BitmapReadWriteLock(bmp))
+            {
+                BitmapData data = bmpLock.getLockProperties();
+                for (int y = 0; y < bmp.Height; y++)
+                {
+                    byte* p = (byte*)data.Scan0 + y * data.Stride;
+                    for (int x = 0; x < bmp.Width; x++, p += 4)
+                    {
+                        p[0] = (byte)lut[p[0]];
+                        p[1] = (byte)lut[p[1]];
+                        p[2] = (byte)lut[p[2]];
+                    }
+                }
+            }
+            return bmp;
+        }
+        //maps B, G and R (raw values of bitsPerChannel bits) of a 64-bit image in place
+        private unsafe Bitmap mapRgb64(ushort[] lut, Bitmap bmp, int bitsPerChannel)
+        {
+            if (lut == null)
+                return bmp;
+            using (BitmapReadWriteLock bmpLock = new BitmapReadWriteLock(bmp))
+            {
+                BitmapData data = bmpLock.getLockProperties();
+                for (int y = 0; y < bmp.Height; y++)
+                {
+                    ushort* p = (ushort*)((byte*)data.Scan0 + y * data.Stride);
+                    for (int x = 0; x < bmp.Width; x++, p += 4)
+                    {
+                        p[0] = lut[p[0]];
+                        p[1] = lut[p[1]];
+                        p[2] = lut[p[2]];
+                    }
+                }
+            }
+            return bmp;
+        }
         private bool updateLookupEnabledState()
         {
 			lock (_cacheMutex)

@@ -10,6 +10,25 @@ using IXVAVIO;
 
 internal partial class Module1
 {
+	// Counters that make the names of the settings log and software LUT locks unique
+	internal static int anb;
+	internal static int anc;
+
+	// Seconds the user interface waits for the image player to take a command
+	internal static readonly double yi = 5.0;
+
+	// Only one process of a program instance runs at a time
+	internal static readonly bool ww = true;
+
+	// Command line of the installer's initial setup run
+	internal static unsafe readonly sbyte* wv = (sbyte*)Marshal.StringToHGlobalAnsi("-InitialSetup");
+
+	// Start-up failure before the log could be opened
+	internal static void asm(Exception e)
+	{
+		MessageBox.Show("The program could not open its log file: " + e.Message, ReplaceCaptureBrandName("Capture-H"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+	}
+
 	internal static unsafe string[] ReadStringArray(NativeStd.cy* modes)
 	{
 		if (bcb(modes) > 0ul)
@@ -61,6 +80,14 @@ internal partial class Module1
 		return cameraTimerSetting;
 	}
 
+	// Fills the binning exposure start delays; nothing has been read back from the camera yet
+	internal static unsafe void azn(BinningExposureStartDelayControl* control, uint exposureStartDelayDefault, uint exposureStartDelayBinning)
+	{
+		control->_exposureStartDelayDefault = exposureStartDelayDefault;
+		control->_exposureStartDelayBinning = exposureStartDelayBinning;
+		control->_exposureStartDelayRegValue = 0u;
+	}
+
 	internal static unsafe void CopyTimerSettingsToNative(CameraTimerSettings camSettings, BaumerTimerSettings* baumerSettings)
 	{
 		using (CLangString timerName = new CLangString(camSettings.getTimerName()))
@@ -78,7 +105,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IsPointInsideBitmap(Point point, BitmapDesc* bmpDesc)
 	{
-		Size size = arr(bmpDesc);
+		Size size = BmpHelpers.getBmpSize(bmpDesc);
 		return point.X >= 0 && point.Y >= 0 && point.X <= size.Width && point.Y <= size.Height;
 	}
 
@@ -329,6 +356,16 @@ internal partial class Module1
 		}
 		cAPTURESOFTWAREVERSIONOLD = AppConfig.CAPTURE_SOFTWARE_VERSION;
 		cfg.WriteSetting(cAPTURESOFTWAREVERSIONOLD, appConfigSwVersionString, null, true);
+	}
+
+	// The program's entry: hands the command line to WinMain as the C runtime did
+	[STAThread]
+	internal static unsafe int Main(string[] args)
+	{
+		using (CLangString cmdLine = new CLangString(string.Join(" ", args)))
+		{
+			return WinMain(null, null, cmdLine.c_str, 1);
+		}
 	}
 
 	[STAThread]
@@ -594,6 +631,12 @@ internal partial class Module1
 		return str;
 	}
 
+	// Bytes per pixel of the image's format
+	internal static unsafe int GetBitsPerPixel(RawImage* e)
+	{
+		return GetBitsPerPixel(e, e->getFormat());
+	}
+
 	internal static unsafe int GetBitsPerPixel(RawImage* e, RawImage.RawImageFormat format)
 	{
 		switch (format)
@@ -630,6 +673,11 @@ internal partial class Module1
 		return 0;
 	}
 
+	internal static unsafe int GetPixelBitDepth(RawImage* e)
+	{
+		return GetPixelBitDepth(e, e->getFormat());
+	}
+
 	internal static unsafe int GetPixelBitDepth(RawImage* e, RawImage.RawImageFormat format)
 	{
 		int num;
@@ -660,6 +708,12 @@ internal partial class Module1
 			sequenceDirection = SequenceDirection.kDecreasing;
 		}
 		return sequenceDirection;
+	}
+
+	// Bitwise or of two serial port event masks
+	internal static uint blu(uint a, uint b)
+	{
+		return a | b;
 	}
 
 	internal static uint ApplySerialEventMask(SerialPortSettings settings, uint eventMask)
@@ -817,6 +871,14 @@ internal partial class Module1
 			sizeF = g.MeasureString(txt, font, pointF, StringFormat.GenericTypographic);
 		}
 		return sizeF;
+	}
+
+	// Centers the form on its owner, or on its screen when it has none
+	internal static void CenterOnOwner(Form form)
+	{
+		Rectangle area = (form.Owner != null) ? form.Owner.Bounds : Screen.FromControl(form).WorkingArea;
+		form.StartPosition = FormStartPosition.Manual;
+		form.Location = new Point(area.X + (area.Width - form.Width) / 2, area.Y + (area.Height - form.Height) / 2);
 	}
 
 	internal static unsafe HMONITOR__* GetFormMonitor(Form form)

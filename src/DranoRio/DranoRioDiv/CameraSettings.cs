@@ -65,6 +65,31 @@ namespace IXVAVIO
 
       public CameraTimerSettings _timerSettings;
 
+      // New settings of a camera model with the global initial values (the camera's own values are set by getAndPrepareGlobalDefaultCameraSettings).
+      public CameraSettings(String model)
+      {
+         bool bHik = Array.IndexOf(HikCameraControl.kKnowHikCameraModels, model) >= 0;
+         _ioLinesView = IoLinesView.Laser;
+         _modelName = model;
+         _vendor = String.Empty;
+         _serialNumber = String.Empty;
+         _binning = String.Empty;
+         _pixelFormatName = String.Empty;
+         _videoModeName = String.Empty;
+         _shutterTime = GLOBAL_INITIAL_SHUTTER_TIME;
+         _targetFps = bHik ? GLOBAL_INITIAL_FRAME_RATE_HIK : GLOBAL_INITIAL_FRAME_RATE_VCX;
+         _cameraReConnectInterval = bHik ? GLOBAL_INITIAL_RE_CONNECT_TIME_HIK : GLOBAL_INITIAL_RE_CONNECT_TIME_VCX;
+         _gain = AbstractCameraControll.CAMERA_INVALID_GAIN;
+         _gamma = AbstractCameraControll.CAMERA_INVALID_GAMMA;
+         _outTriggerSource = String.Empty;
+         _auxSyncOutLineSource = String.Empty;
+         _ioLineSettings = new List<IoLineSettings>();
+         _ioDefaultAuxSyncOutLineSettings = new IoLineSettings();
+         _fpsSignalSettings = FpsSignalSettings.getDefaultSettings(model);
+         _exposureOffsetDelays = String.Empty;
+         _timerSettings = null;
+      }
+
       public String getNameOfCameraTimerOrEmpty()
       {
          CameraTimerSettings timerSettings = _timerSettings;
@@ -126,6 +151,7 @@ namespace IXVAVIO
          cloned_settings._exposureStartDelayDefault = this._exposureStartDelayDefault;
          cloned_settings._exposureStartDelayBinning = this._exposureStartDelayBinning;
 
+         cloned_settings._fpsSignalSettings = new FpsSignalSettings(this._fpsSignalSettings);
          cloned_settings._exposureOffsetDelays = String.Copy(this._exposureOffsetDelays);
          cloned_settings._strobeLineDurationUs = this._strobeLineDurationUs;
 

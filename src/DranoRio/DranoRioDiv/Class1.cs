@@ -107,6 +107,19 @@ namespace IXVAVIO
       {
          return new FpsSignalSettings(_fpsSignalSettings[kDefaultSettings]);
       }
+
+      // The camera model's own default settings, or the general defaults under the model's name.
+      public static FpsSignalSettings getDefaultSettings(String cameraModel)
+      {
+         FpsSignalSettings settings;
+         if (cameraModel != null && _fpsSignalSettings.TryGetValue(cameraModel, out settings))
+         {
+            return new FpsSignalSettings(settings);
+         }
+         settings = getDefaultSettings();
+         settings.setCameraModel(cameraModel != null ? cameraModel : String.Empty);
+         return settings;
+      }
    }
 
    public partial class CLangString : IDisposable
@@ -185,6 +198,23 @@ namespace IXVAVIO
             uRet = cLangString.toByteArray();
          }
          return uRet;
+      }
+
+      // The ANSI bytes of the string (without the terminating zero), or null if no string is set.
+      public unsafe byte[] toByteArray()
+      {
+         if (_pStr == null)
+         {
+            return null;
+         }
+         int nBytes = 0;
+         while (_pStr[nBytes] != 0)
+         {
+            ++nBytes;
+         }
+         byte[] bytes = new byte[nBytes];
+         Marshal.Copy(_handle, bytes, 0, nBytes);
+         return bytes;
       }
 
       private unsafe void setStr(String managedString)

@@ -95,6 +95,33 @@ namespace IXVAVIO
             return (uint) result;
         }
 
+        // Gamma-corrects a value of [0, maxValue]: the table index (value * normalizer, rounded) and the table values are
+        // 16.16 fixed point
+        public uint applyUint(uint value, uint normalizer, uint maxValue)
+        {
+            return (uint) (((ulong) _gammaLut[((ulong) value * normalizer + 0x8000) >> 16] * maxValue) >> 16);
+        }
+
+        // In place, on an image without row padding
+        public unsafe void applyUint8(byte* pImg, int width, int height)
+        {
+            uint normalizer = getIndexRangeNormalizer(255);
+            for (long i = (long) width * height - 1; i >= 0; i--)
+            {
+                pImg[i] = (byte) applyUint(pImg[i], normalizer, 255);
+            }
+        }
+
+        public unsafe void applyUint16(ushort* pImg, int width, int height, int bitsPerPixel)
+        {
+            uint maxValue = (uint) ((1 << bitsPerPixel) - 1);
+            uint normalizer = getIndexRangeNormalizer((int) maxValue);
+            for (long i = (long) width * height - 1; i >= 0; i--)
+            {
+                pImg[i] = (ushort) applyUint(pImg[i], normalizer, maxValue);
+            }
+        }
+
 
 		public void logGammaTableToFile()      // used for plotting gamma correction graphics
         {

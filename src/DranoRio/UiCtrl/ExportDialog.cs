@@ -41,6 +41,9 @@ namespace IXVAVIO
         // Combo item is displayed as the name of the video format (instead of an enum constant):
         private string _webmVideoItem;
         private string _aviVideoItem;
+        // Progress window and frame rate statistics of the running export:
+        private ExportProgress _progressWin;
+        private FrameStats _exportStats;
 
         // Constructs the export dialog UI and initalizes its controls with user preferences
         public ExportDialog(IMainFormUI myParent, MessageBundle pBundle)
@@ -412,7 +415,7 @@ namespace IXVAVIO
 
             VideoFormat selectedVideoFormat = getSelectedVideoFormat();
             CloudUploadTask cloudTask = null;
-            if (selectedVideoFormat == VideoFormat.kVp8VideoInWebM)
+            if (radioButtonVideo.Checked && selectedVideoFormat == VideoFormat.kVp8VideoInWebM)
             {
                 CloudUploadSettings cloudProps = cfg.loadCloudUploadSettings();
                 DateTime creationTime = System.DateTime.Now;
@@ -1093,20 +1096,122 @@ namespace IXVAVIO
             return hh;
         }
 
+        /// <summary>
+        /// Export thread started by buttonOk_Click: builds the export parameters from the dialog's choices, runs the
+        /// exporter and passes the pause and abort requests of the progress window on to it.
+        /// args: [0] ExportProgress, [1] bool video, [2] video file or images folder tag, [3] forced fps or null,
+        /// [4] shortest frame interval ms, [5] average frame display ticks, [6] VideoRecSettings, [7] VideoFormat or null,
+        /// [8] average fps without gaps.
+        /// </summary>
+        private void exportThread(object threadArgs)
+        {
+            object[] args = (object[])threadArgs;
+            _progressWin = (ExportProgress)args[0];
+            while (!_progressWin.Visible)
+            {   // The progress window takes the updates once it is shown
+                System.Threading.Thread.Sleep(10);
+            }
+            string videoFileOrTag = (string)args[2];
+            VideoRecSettings settings = (VideoRecSettings)args[6];
+            System.Enum videoFormat = (System.Enum)args[7];
+
+            VideoExporterParams exportParams = new VideoExporterParams(getMessageBundle());
+            exportParams.setFrameIndexRange(_frameStart - 1, _frameStop - 1);
+            exportParams.setSettingsLog(_buffer.cloneCurrentSettingsLogOrNull());
+            exportParams.setGridDrawStyles(GridDrawItemsCache.getDrawStyles());
+            exportParams.setAviForcedFps((ValueType)args[3]);
+            if (useAviVideo(videoFormat))
+            {
+                exportParams.setAviFilename(videoFileOrTag);
+                exportParams.setAviMinFrameDurationMilliSec((ValueType)args[4]);
+            }
+            else if (useWebMVideo(videoFormat))
+            {
+                // The naming policy gives the chosen file: its folder, no sub-folder, no tags, the name as a literal time format
+                settings.setMediaFormat(Module1.GetVideoContainerName(VideoFormat.kVp8VideoInWebM));
+                settings.setBasePath(getCurrentDestFolder(null, videoFileOrTag));
+                settings.setCreateSubDirs(false);
+                settings.setIncludeTagInFilenames(false);
+                settings.setIncludeUserIdInFilenames(false);
+                settings.setImgTimestampFormat(System.Text.RegularExpressions.Regex.Replace(
+                        System.IO.Path.GetFileNameWithoutExtension(videoFileOrTag), ".", "\\$0"));
+            }
+            else
+            {
+                settings.setDirTag(videoFileOrTag);
+                if (Module1.IsVideoFormatMatch(settings.getMediaFormat(), VideoFormat.kVp8VideoInWebM))
+                {
+                    settings.setMediaFormat(VideoRecSettings.DEFAULT_MEDIA_FORMAT);
+                }
+            }
+            exportParams.setVideoRecSettings(settings);
+
+            _exportStats = new FrameStats();
+            string startError = _exportThread.startExport(_buffer, exportParams, this);
+            if (startError != null)
+            {
+                videoExporterError(localize("MainErrorTitleVideoExport"), startError);
+                return;
+            }
+
+            bool bPaused = false;
+            while (_exportThread.isExportInProgressLockless())
+            {
+                if (_bAbortExport)
+                {
+                    _exportThread.abortExport();
+                }
+                else if (_bExportPaused != bPaused)
+                {
+                    bPaused = _bExportPaused;
+                    if (bPaused)
+                        _exportThread.pauseExport();
+                    else
+                        _exportThread.resumeExport();
+                }
+                System.Threading.Thread.Sleep(50);
+            }
+        }
+
+        // The exporter calls these from its thread; the progress window may have been closed by the user
+        private bool isProgressWindowOpen()
+        {
+            return _progressWin.Visible;
+        }
+
         // VideoExporterThread callback comms
         public virtual void videoExporterProgressUpdate(int frameIdx, int numOfFamesSaved, int totalNumberOfFrames, string imageName)
         {
-            ;
+            _exportStats.incrementByFrame();
+            if (isProgressWindowOpen())
+            {
+                _progressWin.updateProgress(frameIdx + 1, numOfFamesSaved, totalNumberOfFrames, imageName,
+                                            _exportStats.getStatsAsFormattedString(getMessageBundle()));
+            }
         }
 
         public virtual void videoExporterExportEnds(int totalNumberFramesSaved) 
         {
-            ;
+            // The video was taken at its first frame's time, if known
+            DateTime firstFrameTime = default(DateTime);
+            ValueType videoTakenTime = null;
+            if (_buffer.getTimeStamp(_frameStart - 1, ref firstFrameTime))
+            {
+                videoTakenTime = firstFrameTime;
+            }
+            if (isProgressWindowOpen())
+            {
+                _progressWin.beginCloudUploadIfEnabled(videoTakenTime);
+            }
         }
 
         public virtual void videoExporterError(String title, String reason) 
         {
-            ;
+            MessageBox.Show(reason, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            if (isProgressWindowOpen())
+            {
+                _progressWin.threadSafeClose();
+            }
         }
 
         private void comboBoxVideoFormat_SelectedIndexChanged(Object sender, EventArgs e)

@@ -81,7 +81,7 @@ namespace IXVAVIO
             if ( DisplayList.hasCommands(drawItems) )
             {
                 var pixelFormat     = bmp.PixelFormat;
-                if ( PixelFormatConverter.isBmpReAllocNeeded(_bmpClone, pixelFormat, bmp.Width, bmp.Height) ) {
+                if ( AbstractCameraControll.NeedToReallocBitmap(_bmpClone, bmp.Width, bmp.Height, pixelFormat) ) {
                     _bmpClone       = new Bitmap(bmp.Width, bmp.Height, pixelFormat);
                 }
                 PixelFormatConverter.copy(bmp, _bmpClone);
@@ -181,6 +181,27 @@ namespace IXVAVIO
         public static byte colorToGray8( Color color ) {
             return (byte) Math.Max( Math.Min( (uint)( color.R * 0.30 + color.G * 0.59 + color.B * 0.11 ), 
                                         255), 0);
+        }
+
+        /// <summary>
+        /// Average gray level of a bitmap (weights of colorToGray8), in [0, 255].
+        /// </summary>
+        /// <param name="bmp"></param>
+        /// <returns></returns>
+        public static unsafe double computeAverageLuminance( Bitmap bmp ) {
+            var data                    = bmp.LockBits( new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb );
+            double sum                  = 0;
+            try {
+                for ( int y=0; y < data.Height; y++ ) {
+                    byte* p             = (byte*)data.Scan0 + y * data.Stride;
+                    for ( int x=0; x < data.Width; x++, p += 4 )
+                        sum            += p[2] * kColChannelsToGrayDouble[0] + p[1] * kColChannelsToGrayDouble[1] + p[0] * kColChannelsToGrayDouble[2];
+                }
+            }
+            finally {
+                bmp.UnlockBits(data);
+            }
+            return sum / ( (double)data.Width * data.Height );
         }
 
         /// <summary>

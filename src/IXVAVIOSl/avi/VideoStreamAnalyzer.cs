@@ -38,6 +38,11 @@ namespace IXVAVIO
 
 			_duration = TimeSpan.Zero;
 
+			// Spans of an earlier analysis go
+			_streamSpans.Clear();
+			_activeSpan = new VideoStreamSpan();
+			_streamSpans.Add(_activeSpan);
+
 			int tmpIdx;
 			DateTime tmpTime;
 			DateTime lastTimeStamp;

@@ -217,7 +217,7 @@ namespace IXVAVIO
 
         private StartStopButtonState _startStopButtonState;
         private StartStopButtonState _startStopButtonStateWhenCamLost;
-        private UiUpdateState  _externalStartStopEnabledState = UiUpdateState.Unknown;
+        private UiUpdateState  _externalStartStopEnabledState;
         private bool _lastExternalStartStopCommand = false;
         private long _numberOfExternalStartStopCommands = 0;
         private long _externalStartStopReEntryGuard = 0;

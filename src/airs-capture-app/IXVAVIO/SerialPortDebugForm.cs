@@ -101,8 +101,12 @@ namespace IXVAVIO
             SerialPinTriggerState.Signal signal
                 = _pinRi.updateAndGenerateTrigger(pinState);
 
-            bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
-            _eventHandler.serialPortRingIndicatorEventTriggered(bSignalIsOn);
+            // Only real signals are reported, like the listener thread does
+            if (signal != SerialPinTriggerState.Signal.kNoAction)
+            {
+                bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
+                _eventHandler.serialPortRingIndicatorEventTriggered(bSignalIsOn);
+            }
         }
 
         private void checkBoxDsrStartStop_CheckedChanged(object sender, EventArgs e)
@@ -116,8 +120,12 @@ namespace IXVAVIO
             SerialPinTriggerState.Signal signal
                 = _pinDsr.updateAndGenerateTrigger(pinState);
 
-            bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
-            _eventHandler.serialPortDsrEventTriggered(bSignalIsOn);
+            // Only real signals are reported, like the listener thread does
+            if (signal != SerialPinTriggerState.Signal.kNoAction)
+            {
+                bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
+                _eventHandler.serialPortDsrEventTriggered(bSignalIsOn);
+            }
         }
 
         private void checkBoxCstRecOnOff_CheckedChanged(object sender, EventArgs e)
@@ -131,8 +139,12 @@ namespace IXVAVIO
             SerialPinTriggerState.Signal signal
                 = _pinCts.updateAndGenerateTrigger(pinState);
 
-            bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
-            _eventHandler.serialPortCtsEventTriggered(bSignalIsOn);
+            // Only real signals are reported, like the listener thread does
+            if (signal != SerialPinTriggerState.Signal.kNoAction)
+            {
+                bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
+                _eventHandler.serialPortCtsEventTriggered(bSignalIsOn);
+            }
         }
     } //class
 } //ns

@@ -519,6 +519,44 @@ namespace IXVAVIO
             return clipRotatedLineByBounds(boundingLines, _uiContacts, _boundsClippedLine);
         }
 
+        // Clips the (rotated) line by the 4 bounding lines (0 top, 1 right, 2 bottom, 3 left, see ControllableGrid.updateBounds):
+        // the two hit points go to 'contacts' and 'outLine'; outLine is empty when the line does not cross the bounds.
+        public Line2D clipRotatedLineByBounds(Line2D[] bounds, System.Tuple<ContactPoint, ContactPoint> contacts, Line2D outLine)
+        {
+            Line2D line = getRotatedGridLine();
+            ContactPoint[] hits = new ContactPoint[] { contacts.Item1.invalidate(), contacts.Item2.invalidate() };
+            int numHits = 0;
+
+            if (_bPositionSet && Line2D.isDefined(line))
+            {
+                for (int id = 0; id < bounds.Length && numHits < 2; ++id)
+                {
+                    Line2D bound = bounds[id];
+                    if (!bound.isDefined() || line.isParallel(bound))
+                        continue;
+
+                    PointF pt = bound.isHorizontal() ? new PointF(line.solveCoorX(bound.getBegin().Y), bound.getBegin().Y)
+                                                     : new PointF(bound.getBegin().X, line.solveCoorY(bound.getBegin().X));
+                    if (!bound.isPointBetweenLineCoordRange(pt) || !line.isPointBetweenLineCoordRange(pt))
+                        continue;
+
+                    // a line through a corner hits two bounds at the same point
+                    if (numHits == 1 && Line2D.getDistanceOfPoints(hits[0].getPoint(), pt) < 0.5f)
+                        continue;
+
+                    hits[numHits++].assign(bound, pt, id);
+                }
+            }
+
+            if (numHits < 2)
+            {
+                hits[0].invalidate();
+                return outLine.makeEmpty();
+            }
+
+            return outLine.setFromPoints(hits[0].getPoint(), hits[1].getPoint());
+        }
+
         public ContactPoint findTopBoundsContact(System.Tuple< ContactPoint, ContactPoint > contacts, ContactPoint cp)
         {
             if (!ContactPoint.areDefined(contacts))
@@ -909,7 +947,7 @@ namespace IXVAVIO
             private PointF _ptEnd;
             private PointF _ptRotateCenter;
             private float _rotationAngle;
-            private Line2D _cachedRotatedLine;
+            private Line2D _cachedRotatedLine = new Line2D();
         }
     }
 }

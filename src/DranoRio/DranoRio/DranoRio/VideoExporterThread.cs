@@ -100,7 +100,7 @@ namespace IXVAVIO
         /// <returns>Null if successful, else error message text in localized form.</returns>
         public string startExport(IVideoBuffer buffer, VideoExporterParams @params, IVideoExporterEvents eventHandler)
         {
-            using (msclr.@lock mutex = new msclr.@lock(_workerMutex))
+            lock (_workerMutex)
             {
                 if (_bExportInProgress)
                 {
@@ -167,7 +167,7 @@ namespace IXVAVIO
             if(_bExportPaused)
                 return true;          // Is paused already, no need for mutex set operation
             // State could be changed in parallel from abort, need mutex anyway to be on safe side
-            using (msclr.@lock mutex = new msclr.@lock(_workerMutex))
+            lock (_workerMutex)
             {
                 if (!_bExportInProgress)
                     return false;
@@ -186,7 +186,7 @@ namespace IXVAVIO
             if (!_bExportPaused)
                 return true;       // Not paused, no need for mutex operation either
             // State could be changed in parallel from abort, need mutex anyway to be on safe side
-            using (msclr.@lock mutex = new msclr.@lock(_workerMutex))
+            lock (_workerMutex)
             {
                 if (!_bExportInProgress)
                     return false;  // Video capture abort happened
@@ -213,7 +213,7 @@ namespace IXVAVIO
         public bool abortExport()
         {
             Thread latestWorker;
-            using (msclr.@lock mutex = new msclr.@lock(_workerMutex))
+            lock (_workerMutex)
             {
                 latestWorker = _worker;
                 _bAbortExport = true;
@@ -235,7 +235,7 @@ namespace IXVAVIO
         public bool isAborted()
         {
             bool bAborted;
-            using (msclr.@lock mutex = new msclr.@lock(_workerMutex))
+            lock (_workerMutex)
             {
                 bAborted = _bAbortExport;
             }
@@ -250,7 +250,7 @@ namespace IXVAVIO
         public bool isExportInProgress()
         {
             bool bExportIsOngoing;
-            using (msclr.@lock mutex = new msclr.@lock(_workerMutex))
+            lock (_workerMutex)
             {
                 bExportIsOngoing = _bExportInProgress;
             }
@@ -332,6 +332,8 @@ namespace IXVAVIO
                                 pDiscard.Dispose();
                         }
 
+                        if (exportParams.getAviForcedFps() != null)
+                            pVideoFile.setFixedFrameRate(Convert.ToInt32(exportParams.getAviForcedFps()));   // a forced frame rate applies to WebM too
                         pVideoFile.start(settings, null);
                     }
                     else
@@ -390,7 +392,7 @@ namespace IXVAVIO
                     }
                     _signalHandler = null;
                     _buffer = null;
-                    using (msclr.@lock mutex = new msclr.@lock(_workerMutex))
+                    lock (_workerMutex)
                     {
                         _worker = null;
                         _bExportInProgress = false;
@@ -455,7 +457,7 @@ namespace IXVAVIO
                         else if (pVideoFile != null)
                         {
                             int bits = -1;
-                            if (_buffer.VideoSrc == IVideoBuffer.Src.Frame)   // Source Matrox MIL
+                            if (_buffer.VideoSrc == IVideoBuffer.Src.Camera)   // Source Matrox MIL
                             {
                                 bits = frameProperties.BitsPerChannel;
                             }
@@ -553,7 +555,7 @@ namespace IXVAVIO
                 //
                 _signalHandler = null;
                 _buffer = null;
-                using (msclr.@lock mutex = new msclr.@lock(_workerMutex))
+                lock (_workerMutex)
                 {
                     _worker = null;
                     _bExportInProgress = false;

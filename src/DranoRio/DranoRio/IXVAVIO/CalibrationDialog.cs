@@ -38,7 +38,6 @@ namespace IXVAVIO
         private Label labelCalibrationProject;
         private Label labelCalibrateBy;
         private Label labelCalibrationTime;
-        private const int DEFAULT_GRID_LINE_SPACE_LIMIT_PX = 8;
         private System.ComponentModel.Container components;
         private Label[] _unitLabels;
         private Control[] _measurementElements;
@@ -509,11 +508,6 @@ namespace IXVAVIO
 
 
 
-        private Double getPixelsBetweenGridLines(double unitInPixels, double gridSpacingInUnits)
-        {
-            return unitInPixels * gridSpacingInUnits;
-        }
-
         private void buttonCalibrate_Click(object sender, EventArgs e)
         {
             this._gridSettings = new GridSettings();
@@ -641,7 +635,7 @@ namespace IXVAVIO
             settings.setMeasureVerticalUnits(decimal.ToDouble(this.numericUpDownVertValue.Value));
             settings.setMeasureVerticalPixels(this._userGuidelineSpacings.getHorizontalLineSpacing());
 
-            Configuration config = Configuration.getMainConfiguration();
+            AppConfig config = Configuration.getMainConfiguration();
             config.saveCalibrationSettings(settings);
         }
 

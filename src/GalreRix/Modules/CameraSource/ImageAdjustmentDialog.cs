@@ -1126,6 +1126,29 @@ namespace IXVAVIO {
             this.updateAdjustedImgViews(this._pAdjustedIwh, true);
         }
 
+        //set the gain limits and the current gain of the source, it also becomes the original gain (a source without a controllable gain keeps the gain controls disabled)
+        [return: MarshalAs(UnmanagedType.U1)]
+        private unsafe bool initializeGainControls(AbstractAdjustableSource pSource) {
+            if(pSource.isGainControllable() == false) {
+                return true;
+            }
+
+            int nGainMin, nGainMax;
+            if(pSource.getGainMinMaxRange(&nGainMin, &nGainMax) == false) {
+                return false;
+            }
+
+            int nGain = pSource.getGain();
+            if((nGain < nGainMin) || (nGain > nGainMax)) { //the source did not report a valid gain
+                return false;
+            }
+
+            this.updateGainMinMax(nGainMin, nGainMax);
+            this.numericUpDownGain.Value = new decimal(nGain); //moves the gain slider too
+            this._origGain = nGain;
+            return true;
+        }
+
         private void updateGainMinMax(int gainMin, int gainMax) {
             this.numericUpDownGain.Minimum = new decimal(gainMin);
             this.numericUpDownGain.Maximum = new decimal(gainMax);
@@ -1464,7 +1487,7 @@ namespace IXVAVIO {
                 return bmp; //return the same bitmap we are constructing a reference counted copy of this bitmap so we don't need to worry about unlocking it
             } else if(bmp.PixelFormat == PixelFormat.Format64bppArgb) { //need to quantanize (non linear quantanization - use gamma to compensated that) the bits
                 Bitmap imgCopy = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format32bppRgb);
-                PixelFormatConverter.quantizeRgb64ToRgb32(bmp, bitsPerPixel, imgCopy);
+                PixelFormatConverter.highBitRgbToRgb32(bmp, bitsPerPixel, imgCopy);
                 return imgCopy;
             }
             return null;
@@ -1749,6 +1772,34 @@ namespace IXVAVIO {
             }
         }
 
+        //the source may accept only some gain values: step its gain towards 'gain' within its limits and show the gain it reached, true if that is not 'gain' (the value was rounded)
+        [return: MarshalAs(UnmanagedType.U1)]
+        private unsafe bool roundGainValueToSourcesLimits(int gain, AbstractAdjustableSource pSource) {
+            int nGainMin, nGainMax;
+            if(pSource.getGainMinMaxRange(&nGainMin, &nGainMax) == false) {
+                return false;
+            }
+
+            int nValidGain;
+            if(gain > pSource.getGain()) {
+                nValidGain = pSource.incrementGainToNextValidValue(gain, nGainMax);
+            } else {
+                nValidGain = pSource.decrementGainToNextValidValue(gain, nGainMin);
+            }
+
+            if((nValidGain < nGainMin) || (nValidGain > nGainMax) || (nValidGain == gain)) { //not rounded, or the source failed (then setting the gain reports the error)
+                return false;
+            }
+            this.numericUpDownGain.Value = new decimal(nValidGain);
+            return true;
+        }
+
+        //the hardware may round the gamma, show the gamma the source actually took
+        [return: MarshalAs(UnmanagedType.U1)]
+        private bool setHwGammaOfSource(float gamma, AbstractAdjustableSource pSource) {
+            return ((pSource.setHwGamma(gamma) == true) && (this.updateGammaUiWithHwGammaLimits(pSource, 0) == true));
+        }
+
         private void numericUpDownSetGrayA_ValueChanged(object sender, EventArgs e) {
         }
 
@@ -2016,6 +2067,29 @@ namespace IXVAVIO {
         private string localize(string messageKey) {
             return this._messages.getLocalizedString(messageKey);
         }
+
+        //switches the camera between its look-up table and its hardware gamma, then captures the original and the adjusted image again as on load (this sets up the gamma and the look-up table for the new state)
+        private void buttonEnableDisable_Click(object sender, EventArgs e) {
+            this.labelGainRounded.Visible = false;
+            this.disableUiControls(); //do not allow any UI changes while the images are captured again
+            if(this._bErrors == false) {
+                this._bLookUpTableEnabled = !this._bLookUpTableEnabled;
+                this.updateButtonEnableDisableState(this._bLookUpTableEnabled, this._pSource.getVideoSourceType());
+
+                //the histogram bars work only with the look-up table, the original image is captured without the hardware gamma
+                bool bIsHwGammaControl = this.isUsingHwGamma(this._bLookUpTableEnabled, this._pSource);
+                this._origImgHistogramPanel.setEnabled(!bIsHwGammaControl);
+                this._adjImgHistogramPanel.setEnabled(!bIsHwGammaControl);
+                if((bIsHwGammaControl == true) && (this._pSource.setHwGamma(1.0f) == false)) {
+                    this.goToErrorStateAndShowError();
+                    return;
+                }
+
+                Thread.VolatileWrite(ref this._iDoPerformFormInitialization, (uint)kDoTrue);
+                this.doBeginOriginalImgUpdate();
+            }
+        }
+
         private void updateButtonEnableDisableState([MarshalAs(UnmanagedType.U1)] bool bEnabled, VideoSource videoSource) {
             if(bEnabled == true) {
                 this.buttonEnableDisable.Text = this._messages.getLocalizedString("ImageAdjustmentDisabled");
@@ -2035,6 +2109,32 @@ namespace IXVAVIO {
             this.numericUpDownGamma.Maximum = (decimal)3.00;
             this.labelGammaMin.Text = "0.30";
             this.labelGammaMax.Text = "3.00";
+        }
+
+        //limits the gamma controls to the hardware gamma range of the source and shows 'scaledGamma' (gamma * kGammaScale), 0 shows the current hardware gamma of the source
+        [return: MarshalAs(UnmanagedType.U1)]
+        private unsafe bool updateGammaUiWithHwGammaLimits(AbstractAdjustableSource pSource, int scaledGamma) {
+            float fGammaMin, fGammaMax;
+            if(pSource.getHwGammaMinMaxRange(&fGammaMin, &fGammaMax) == false) {
+                return false;
+            }
+
+            int nMin = this.hwGammaToScaledGamma(fGammaMin);
+            int nMax = this.hwGammaToScaledGamma(fGammaMax);
+            int nGamma = (scaledGamma != 0) ? (scaledGamma) : (this.hwGammaToScaledGamma(pSource.getHwGamma()));
+            if((nGamma < nMin) || (nGamma > nMax)) { //the source did not report a valid gamma
+                return false;
+            }
+
+            this.trackBarGamma.Minimum = nMin;
+            this.trackBarGamma.Maximum = nMax;
+            this.numericUpDownGamma.Minimum = Decimal.Divide(nMin, ImageAdjustmentDialog.kGammaScale);
+            this.numericUpDownGamma.Maximum = Decimal.Divide(nMax, ImageAdjustmentDialog.kGammaScale);
+            this.labelGammaMin.Text = this.numericUpDownGamma.Minimum.ToString("0.00");
+            this.labelGammaMax.Text = this.numericUpDownGamma.Maximum.ToString("0.00");
+            this.trackBarGamma.Value = nGamma;
+            this.trackBarGamma_Scroll(null, null);
+            return true;
         }
 
         private int hwGammaToScaledGamma(float hwGamma) {

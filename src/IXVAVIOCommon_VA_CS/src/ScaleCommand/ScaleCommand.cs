@@ -9,18 +9,41 @@ public unsafe partial class ScaleCommand:IDisposable
 
 	private ImgScalingMethod _scalingMethod;
 
+	public unsafe ScaleCommand()
+	{
+		this._pScaleSrc = (ImgRect*)NativeHeap.alloc(32uL);
+		this._pScaleTgt = (ImgRect*)NativeHeap.alloc(32uL);
+		*this._pScaleSrc = new ImgRect();
+		*this._pScaleTgt = new ImgRect();
+		this._scalingMethod = ImgScalingMethod.BilinearFloat;
+	}
+	public unsafe void copyValuesFrom(ScaleCommand other)
+	{
+		*this._pScaleSrc = *other._pScaleSrc;
+		*this._pScaleTgt = *other._pScaleTgt;
+		this._scalingMethod = other._scalingMethod;
+	}
+	public unsafe void setSourceRegion(ImgRect region)
+	{
+		*this._pScaleSrc = region;
+	}
+	public unsafe void setTargetRegion(ImgRect region)
+	{
+		*this._pScaleTgt = region;
+	}
+
 	private unsafe void freeRegions()
 	{
 		ImgRect* ptr = this._pScaleSrc;
 		if (ptr != null)
 		{
-			Module1.delete(ptr, 32uL);
+			NativeHeap.delete(ptr, 32uL);
 			this._pScaleSrc = null;
 		}
 		ptr = this._pScaleTgt;
 		if (ptr != null)
 		{
-			Module1.delete(ptr, 32uL);
+			NativeHeap.delete(ptr, 32uL);
 			this._pScaleTgt = null;
 		}
 	}

@@ -60,6 +60,14 @@ public unsafe class ScalerThread : IDisposable
 			this._waitWorkSignal.Set();
 		}
 	}
+	// Waits until the work submitted last is done
+	public void waitForWorkDone()
+	{
+		while (Interlocked.Read(ref this._workState) != 0L)
+		{
+			Thread.Sleep(0);
+		}
+	}
 	private unsafe void doWork(object param)
 	{
 		ScaleCommand scaleCommand = new ScaleCommand();
@@ -88,22 +96,7 @@ public unsafe class ScalerThread : IDisposable
 				}
 				ImgRect* srcRegion = scaleCommand.getSourceRegion();
 				ImgRect* tgtRegion = scaleCommand.getTargetRegion();
-				ImgScalingMethod imageScalingMethod = scaleCommand.getImageScalingMethod();
-				if (imageScalingMethod != ImgScalingMethod.bilinear)
-				{
-					if (imageScalingMethod != ImgScalingMethod.Bilinear2)
-					{
-						Module1.bla(srcRegion, tgtRegion);
-					}
-					else
-					{
-						Module1.bkz(srcRegion, tgtRegion);
-					}
-				}
-				else
-				{
-					Module1.bky(srcRegion, tgtRegion);
-				}
+				ImageScaler.scaleByAlgoBilinear_NoBounds(srcRegion, tgtRegion);
 				Interlocked.Exchange(ref this._workState, 0L);
 			}
 			if (Interlocked.Read(ref this._dieThreadCommand) != 0L)

@@ -89,13 +89,98 @@ public partial class RamImageBuf : IVideoBuffer
                 _startTime = myTime;
                 _bFirstFrame = false;
             }
-            RamImageBufElem nextFreeBuffer = getNextFreeBuffer(myTime, RawImage.RawImageFormat.Gray16, xRes, yRes, false);
+            RamImageBufElem nextFreeBuffer = getNextFreeBuffer(myTime, RawImage.RawImageFormat.GRAY16, xRes, yRes, false);
             if (nextFreeBuffer != null)
             {
                 nextFreeBuffer.BitsPerChannel = 12;
-                Module1.avk(nextFreeBuffer.Image);
-                ushort* ptr = Module1.bji(nextFreeBuffer.Image);
+                nextFreeBuffer.Image->getDataSize();
+                ushort* ptr = nextFreeBuffer.Image->getDataUint16();
                 PixelFormatConverter.uint12ToUint16(pImg, ptr, xRes, yRes);
+                return 1;
+            }
+            return 0;
+        }
+
+        public unsafe int storeGray8(DateTime myTime, byte* pImg, int xRes, int yRes)
+        {
+            if (!isInsertOfNewImagesAllowed() || pImg == null)
+            {
+                return 0;
+            }
+            if (_bFirstFrame)
+            {
+                _startTime = myTime;
+                _bFirstFrame = false;
+            }
+            RamImageBufElem nextFreeBuffer = getNextFreeBuffer(myTime, RawImage.RawImageFormat.GRAY8, xRes, yRes, false);
+            if (nextFreeBuffer != null)
+            {
+                nextFreeBuffer.BitsPerChannel = 8;
+                Buffer.MemoryCopy(pImg, nextFreeBuffer.Image->getData(), nextFreeBuffer.Image->getDataSize(), (long)xRes * yRes);
+                return 1;
+            }
+            return 0;
+        }
+
+        public unsafe int storeGray16(DateTime myTime, ushort* pImg, int xRes, int yRes, int bits, bool bBigEndian)
+        {
+            if (!isInsertOfNewImagesAllowed() || pImg == null)
+            {
+                return 0;
+            }
+            if (_bFirstFrame)
+            {
+                _startTime = myTime;
+                _bFirstFrame = false;
+            }
+            RamImageBufElem nextFreeBuffer = getNextFreeBuffer(myTime, RawImage.RawImageFormat.GRAY16, xRes, yRes, bBigEndian);
+            if (nextFreeBuffer != null)
+            {
+                nextFreeBuffer.BitsPerChannel = bits;
+                Buffer.MemoryCopy(pImg, nextFreeBuffer.Image->getData(), nextFreeBuffer.Image->getDataSize(), (long)xRes * yRes * 2);
+                return 1;
+            }
+            return 0;
+        }
+
+        // 64/48 bpp bitmaps (gray in every channel) are kept as GRAY16, 24 bpp as RGB8, others (32 bpp) as RGBA8
+        public unsafe int storeBmp(DateTime myTime, Bitmap bmp, int bits)
+        {
+            if (!isInsertOfNewImagesAllowed() || bmp == null)
+            {
+                return 0;
+            }
+            if (_bFirstFrame)
+            {
+                _startTime = myTime;
+                _bFirstFrame = false;
+            }
+            int pxlBytes = Image.GetPixelFormatSize(bmp.PixelFormat) / 8;
+            bool bHighBit = pxlBytes > 4;
+            RawImage.RawImageFormat fmt = bHighBit ? RawImage.RawImageFormat.GRAY16 : (pxlBytes == 3 ? RawImage.RawImageFormat.RGB8 : RawImage.RawImageFormat.RGBA8);
+            RamImageBufElem nextFreeBuffer = getNextFreeBuffer(myTime, fmt, bmp.Width, bmp.Height, false);
+            if (nextFreeBuffer != null)
+            {
+                nextFreeBuffer.BitsPerChannel = bHighBit ? bits : 8;
+                RawImage* pImg = nextFreeBuffer.Image;
+                using (BitmapReadLock bmpLock = new BitmapReadLock(bmp))
+                {
+                    BitmapData data = bmpLock.getLockProperties();
+                    for (int y = 0; y < bmp.Height; y++)
+                    {
+                        byte* pSrc = (byte*)data.Scan0 + y * data.Stride;
+                        byte* pDst = pImg->getData() + y * pImg->getStride();
+                        if (bHighBit)
+                        {
+                            for (int x = 0; x < bmp.Width; x++)
+                                ((ushort*)pDst)[x] = *(ushort*)(pSrc + x * pxlBytes);
+                        }
+                        else
+                        {
+                            Buffer.MemoryCopy(pSrc, pDst, pImg->getStride(), pImg->getStride());
+                        }
+                    }
+                }
                 return 1;
             }
             return 0;
@@ -468,9 +553,35 @@ public partial class RamImageBuf : IVideoBuffer
             SingleBuffer,
             RingBuffer
         }
+        // The frame at the iterator (oldest first) into bmp (re-allocated when it does not fit); grid and guide lines
+        // are burnt into the stored frame first when the export asks for them
+        private unsafe Bitmap loadFrame(int iterator, Bitmap bmp, ImageInfo info)
+        {
+            if (_buffer == null || iterator < 0 || iterator >= _numOfImages)
+            {
+                return null;
+            }
+            RamImageBufElem elem = (RamImageBufElem)_buffer[getTranslatedRingBufIdx(iterator)];
+            if (_bRenderGridAndGuideLines)
+            {
+                elem.renderGridDrawItemsToSelf(_gridRenderStyles, _txtBitmapsCache);
+            }
+            bmp = PixelFormatConverter.rawImageToBmp(elem.Image, bmp);
+            if (info != null)
+            {
+                RawImage.RawImageFormat fmt = elem.Image->getFormat();
+                info.Name = null;       // files are named by their timestamps
+                info.TimeStamp = elem.TimeStamp;
+                info.BitsPerChannel = elem.BitsPerChannel;
+                info.bGrayscale = (fmt == RawImage.RawImageFormat.GRAY8 || fmt == RawImage.RawImageFormat.GRAY16);
+                info.invalidateAnalysisMarkers();
+            }
+            return bmp;
+        }
+
         private bool isReAllocNeeded(Bitmap bmp, PixelFormat pxlFormat, int xRes, int yRes)
         {
-            return PixelFormatConverter.isBmpReAllocNeeded(bmp, pxlFormat, xRes, yRes);
+            return AbstractCameraControll.NeedToReallocBitmap(bmp, xRes, yRes, pxlFormat);
         }
 
         private bool isMaxMemoryLimitReached()
@@ -507,9 +618,9 @@ public partial class RamImageBuf : IVideoBuffer
                         return storeGridDrawItems(ramImageBufElem);
                     }
                     RamImageBufElem ramImageBufElem2 = (RamImageBufElem)_buffer[_ringStartIdx];
-                    if (Module1.ave(ramImageBufElem2.Image, fmt, xRes, yRes))
+                    if (ramImageBufElem2.Image->isReAllocNeeded(fmt, xRes, yRes))
                     {
-                        Module1.avf(ramImageBufElem2.Image, fmt, xRes, yRes);
+                        ramImageBufElem2.Image->allocate(fmt, xRes, yRes);
                     }
                     _ringStartIdx = _ringStartIdx + 1;
                     if (_ringStartIdx >= _buffer.Count)
@@ -518,7 +629,7 @@ public partial class RamImageBuf : IVideoBuffer
                     }
                     DateTime timeStamp = ((RamImageBufElem)_buffer[_ringStartIdx]).TimeStamp;
                     _startTime = timeStamp;
-                    Module1.bkw(ramImageBufElem2.Image, bBigEndian);
+                    ramImageBufElem2.Image->setBigEndian(bBigEndian);
                     ramImageBufElem2.TimeStamp = time;
                     return storeGridDrawItems(ramImageBufElem2);
                 }
@@ -549,7 +660,7 @@ public partial class RamImageBuf : IVideoBuffer
 
         private unsafe void updateMemCountersForNewImg(RawImage* pImg)
         {
-            int num = (int)Module1.avk(pImg);
+            int num = (int)pImg->getDataSize();
             Interlocked.Add(ref _memUsage, num + (long)_ramBufElemByteSize + 48);
             Interlocked.Increment(ref _numOfImages);
             updateCachedBufferingTimeUsagePercents();
@@ -583,6 +694,28 @@ public partial class RamImageBuf : IVideoBuffer
                 return _startTime;
             }
             return ramImageBufElem.TimeStamp;
+        }
+
+        // A share of the available physical memory
+        private unsafe long decideMemLimit()
+        {
+            MEMORYSTATUSEX memStatus = new MEMORYSTATUSEX();
+            memStatus.dwLength = (uint)sizeof(MEMORYSTATUSEX);
+            Module1.GlobalMemoryStatusEx(&memStatus);
+            Interlocked.Exchange(ref _totPhysicalMem, (long)memStatus.ullTotalPhys);
+            Interlocked.Exchange(ref _totPhysicalMemAvail, (long)memStatus.ullAvailPhys);
+            return (long)(memStatus.ullAvailPhys * _memLimitAsFloat);
+        }
+
+        // The buffered time span in percents of the time limit (seconds)
+        private void updateCachedBufferingTimeUsagePercents()
+        {
+            ValueType limit = _bufferingTimeLimit;
+            if (limit != null)
+            {
+                double limitSeconds = Convert.ToDouble(limit);
+                Interlocked.Exchange(ref _bufferingTimeUsagePercents, BufferedTimeSpan.TotalSeconds / limitSeconds * 100.0);
+            }
         }
 
         private void resetBufferingTimeUsagePercents()

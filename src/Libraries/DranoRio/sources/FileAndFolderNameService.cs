@@ -114,7 +114,7 @@ namespace IXVAVIO
         }
 
 
-        public static ValueType findAnyIllegalPathOrFileNameChar(string str)
+        public static char? findAnyIllegalPathOrFileNameChar(string str)
         {
             if (str == null || str.Length == 0)
             {
@@ -142,7 +142,7 @@ namespace IXVAVIO
         }
 
 
-        public static ValueType findAnyIllegalPathNameChar(string path)
+        public static char? findAnyIllegalPathNameChar(string path)
         {
             if (path != null && path.Length > 0)
             {
@@ -164,13 +164,13 @@ namespace IXVAVIO
         }
 
 
-        public static ValueType findAnyIllegalFileNameChar(string fileName)
+        public static char? findAnyIllegalFileNameChar(string fileName)
         {
             if (fileName != null && fileName.Length > 0)
             {
                 char[] illegalInFilename = Path.GetInvalidFileNameChars();
                 int index = fileName.IndexOfAny(illegalInFilename);
-                return index >= 0 ? fileName[index] : (ValueType)null;
+                return index >= 0 ? fileName[index] : (char?)null;
             }
             else
             {

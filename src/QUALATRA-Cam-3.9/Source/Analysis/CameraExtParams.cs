@@ -14,6 +14,19 @@ namespace IXVAVIO
 
         private CultureInfo _numFormat;
 
+        public unsafe CameraExtParams()
+        {
+            _p = (CameraExternalParams*)NativeHeap.alloc(48ul);
+            *_p = new CameraExternalParams();
+            _numFormat = CultureInfo.InvariantCulture;
+        }
+
+        // Take the values of the other parameters.
+        public unsafe void updateFrom(CameraExtParams other)
+        {
+            *_p = *other._p;
+        }
+
         protected virtual void Dispose(bool disposing)
         {
             release();

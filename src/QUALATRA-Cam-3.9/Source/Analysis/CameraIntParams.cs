@@ -29,6 +29,24 @@ namespace IXVAVIO
 
         private CultureInfo _numFormat;
 
+        public unsafe CameraIntParams()
+        {
+            _p = (CameraInternalParams*)NativeHeap.alloc(136ul);
+            *_p = new CameraInternalParams();
+            _pPlanarRes = (double*)NativeHeap.alloc(2 * sizeof(double));
+            _pPlanarRes[0] = 0.0;
+            _pPlanarRes[1] = 0.0;
+            _numFormat = CultureInfo.InvariantCulture;
+        }
+
+        // Take the values of the other parameters.
+        public unsafe void updateFrom(CameraIntParams other)
+        {
+            *_p = *other._p;
+            _pPlanarRes[0] = other._pPlanarRes[0];
+            _pPlanarRes[1] = other._pPlanarRes[1];
+        }
+
         protected virtual void Dispose(bool disposing)
         {
             release();

@@ -85,6 +85,7 @@ namespace IXVAVIO
             double maxValue = val;
             val = Math.Max(this._maxMeasuredTemp, temperature);
             this._maxMeasuredTemp = val;
+            base.setLineValue(getLineValue());
             return ((val != maxValue) ? true : false);
         }
 

@@ -24,6 +24,11 @@ namespace IXVAVIO
 
         }
 
+        public Line2D(PointF p1, PointF p2)
+        {
+            setFromPoints(p1, p2);
+        }
+
         public Line2D setFromFloats(float x1, float y1, float x2, float y2)
         {
             var pt1 = new PointF(x1, y1);

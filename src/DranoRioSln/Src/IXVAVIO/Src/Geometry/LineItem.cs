@@ -7,6 +7,13 @@ namespace IXVAVIO
         PointF _ptBegin;
         PointF _ptEnd;
 
+        // Points in relative image coordinates [0, 1]
+        public LineItem(PointF ptBegin, PointF ptEnd)
+        {
+            _ptBegin = ptBegin;
+            _ptEnd = ptEnd;
+        }
+
         public override unsafe void render(DrawItemStyles styles, RawImage* pImg, TextBitmapsCache cache)
         {
             var maxCoords = getImgMaxCoords(pImg);

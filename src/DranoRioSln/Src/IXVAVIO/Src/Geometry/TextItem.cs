@@ -10,6 +10,20 @@ namespace IXVAVIO
         SizeF _txtDimensions;
         int _idxOrder;
 
+        public TextItem()
+        {
+            _txt = string.Empty;
+        }
+
+        // ptTopCorner in relative image coordinates [0, 1]; idxOrder: index of the text in its display list (the TextBitmapsCache slot)
+        public TextItem(string txt, PointF ptTopCorner, SizeF txtDimensions, int idxOrder)
+        {
+            _txt = txt;
+            _ptTopCorner = ptTopCorner;
+            _txtDimensions = txtDimensions;
+            _idxOrder = idxOrder;
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public bool isEmpty()
         {

@@ -1,0 +1,10 @@
+namespace IXVAVIO
+{
+    // Localization key of a message box text
+    public class MessageKey : FilteredKeyValue
+    {
+        public MessageKey(string key) : base(key)
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace IXVAVIO
+{
+    // Status texts of the auto-delete for a view: written by the scanner and deleter threads
+    public class AutoDeleteStats
+    {
+        private volatile string _statusTxt = "";
+        private volatile string _scanTxt = "";
+        private volatile string _fileTxt = "";
+        private volatile int _bufferFullnessPercents = 0;
+
+        public void setStatusTxt(string txt)            { _statusTxt = txt; }
+        public string getStatusTxt()                    { return _statusTxt; }
+        public void setScanTxt(string folder)           { _scanTxt = folder; }
+        public string getScanTxt()                      { return _scanTxt; }
+        public void setFileTxt(string fileName)         { _fileTxt = fileName; }
+        public string getFileTxt()                      { return _fileTxt; }
+        public void setBufferFullness(int percents)     { _bufferFullnessPercents = percents; }
+        public int getBufferFullness()                  { return _bufferFullnessPercents; }
+    }
+}

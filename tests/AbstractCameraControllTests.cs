@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Threading;
+using Xunit;
+
+namespace IXVAVIO.Tests
+{
+    // The camera controls share static state (system, image update callbacks): their tests run one after the other.
+    [CollectionDefinition("Camera")]
+    public class CameraCollection { }
+
+    [Collection("Camera")]
+    public class AbstractCameraControllTests : IDisposable
+    {
+        // Receives the frames of the image update callbacks as the main window does
+        internal class FrameSink
+        {
+            public List<DispBufImg> Frames = new List<DispBufImg>();
+
+            public DispBufImg getBitmap(bool bIsTheImagePlayer)
+            {
+                return new DispBufImg();
+            }
+
+            public void imageUpdate(DispBufImg img, DateTime timestamp, bool bGrayscale, VideoSource source)
+            {
+                lock (Frames)
+                {
+                    if (img != null) Frames.Add(img);
+                }
+            }
+
+            public int count()
+            {
+                lock (Frames) return Frames.Count;
+            }
+
+            public void waitForFrames(int n)
+            {
+                for (int i = 0; i < 100 && count() < n; i++) Thread.Sleep(50);
+                Assert.True(count() >= n, "frames received: " + count());
+            }
+        }
+
+        // Selects the camera system, opens its first camera the way the main window does, and starts it
+        internal static AbstractCameraControll openAndStartCamera(string system, FrameSink sink)
+        {
+            Assert.True(AbstractCameraControll.setSystem(system));
+            AbstractCameraControll camera = AbstractCameraControll.getCameraControll(new FpsCounter(4), null);
+            camera.setCameraIndexAndUniqueId(0, null);
+            camera.SetImageUpdate(sink.imageUpdate);
+            camera.SetImageUpdateGetBitmap(sink.getBitmap);
+            Assert.True(camera.OpenCamera(camera.getLastCameraOpenParams(AbstractCameraControll.CameraScanHint.ScanBeforeOpen)));
+            Assert.True(camera.SetCallback());
+            Assert.True(camera.StartCamera(null));
+            return camera;
+        }
+
+        public void Dispose()
+        {
+            AbstractCameraControll.RelaseCameraControls();
+        }
+
+        [Fact]
+        public void setCameraSettingsAppliesRoiGainAndFrameRate()
+        {
+            FrameSink sink = new FrameSink();
+            AbstractCameraControll camera = openAndStartCamera(AbstractCameraControll.SYSTEM_BAUMER, sink);
+            CameraSettings settings = new CameraSettings("VCXU-15M");
+            settings._roiX0 = 102; // moved onto the ROI grid of 4 pixels
+            settings._roiY0 = 50;
+            settings._roiX1 = 742;
+            settings._roiY1 = 530;
+            settings._gain = 6;
+            settings._targetFps = 1000.0; // above the limit of 480 rows
+
+            CameraSettings applied = camera.SetCameraSettings(settings, IoLinesView.Laser, null, null);
+
+            RoiProperty roi = camera.getCurrentArea();
+            Assert.Equal(new Rectangle(100, 50, 640, 480), new Rectangle(roi.hpos, roi.vpos, roi.hsize, roi.vsize));
+            Assert.Equal(new Rectangle(100, 50, 640, 480), Rectangle.FromLTRB(applied._roiX0, applied._roiY0, applied._roiX1, applied._roiY1));
+            Assert.Equal(6, camera.getGain());
+            Assert.Equal(8, applied._bitDepth);
+            Assert.Equal(495.0, applied._targetFps, 6);
+
+            int nBefore = sink.count();
+            sink.waitForFrames(nBefore + 3);
+            camera.StopCamera();
+            DispBufImg frame = sink.Frames[sink.count() - 1];
+            Assert.Equal(new Size(640, 480), frame.Bmp.Size);
+            Assert.Equal(8, frame.BitsPerChannel);
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using Xunit;
+
+namespace IXVAVIO.Tests
+{
+    public class RamImageBufTests
+    {
+        // Gray values of a 32 bpp (8 bits) or 64 bpp (raw N bits) frame, row by row
+        internal static unsafe int[] readGray(Bitmap bmp)
+        {
+            bool bHighBits = bmp.PixelFormat == PixelFormat.Format64bppArgb;
+            int[] values = new int[bmp.Width * bmp.Height];
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, bmp.PixelFormat);
+            for (int y = 0; y < bmp.Height; y++)
+            {
+                byte* pRow = (byte*)data.Scan0 + y * data.Stride;
+                for (int x = 0; x < bmp.Width; x++)
+                    values[y * bmp.Width + x] = bHighBits ? ((ushort*)pRow)[x * 4] : pRow[x * 4];
+            }
+            bmp.UnlockBits(data);
+            return values;
+        }
+
+        // Mono's System.Drawing (libgdiplus) has no 48/64 bpp bitmaps: frames of more than 8 bits cannot be shown there
+        internal static void skipIfNoHighBitBitmaps(int bits)
+        {
+            bool bSupported = true;
+            try
+            {
+                new Bitmap(1, 1, PixelFormat.Format64bppArgb).Dispose();
+            }
+            catch (NotImplementedException)
+            {
+                bSupported = false;
+            }
+            Skip.If(bits > 8 && !bSupported, "this host's System.Drawing has no 64 bpp bitmaps");
+        }
+
+        // Frames of 3 x 2 pixels one second apart, at most 2 seconds of them
+        [SkippableTheory]
+        [InlineData(8, false)]
+        [InlineData(8, true)]
+        [InlineData(12, false)]
+        [InlineData(12, true)]
+        public unsafe void storedGrayFramesLoadBackWithTheirPixelsAndTimestamps(int bits, bool bRing)
+        {
+            skipIfNoHighBitBitmaps(bits);
+            GridDrawItemsCache.createDefaultStyles();
+            DateTime t0 = new DateTime(2024, 1, 2, 3, 4, 5);
+            using (RamImageBuf buf = new RamImageBuf())
+            {
+                Assert.True(buf.reConfigure(bRing ? RamImageBuf.BufferingMode.RingBuffer : RamImageBuf.BufferingMode.SingleBuffer));
+                buf.BufferingTimeLimit = 2u;
+                int[] accepted = new int[4];
+                for (int k = 0; k < 4; k++)
+                {
+                    byte[] gray8 = new byte[6];
+                    ushort[] gray16 = new ushort[6];
+                    for (int i = 0; i < 6; i++)
+                    {
+                        gray8[i] = (byte)(40 * k + i);
+                        gray16[i] = (ushort)(1000 * k + i);
+                    }
+                    fixed (byte* p8 = gray8)
+                    fixed (ushort* p16 = gray16)
+                    {
+                        accepted[k] = (bits == 8) ? buf.storeGray8(t0.AddSeconds(k), p8, 3, 2) : buf.storeGray16(t0.AddSeconds(k), p16, 3, 2, bits, false);
+                    }
+                }
+
+                // the fourth frame is past the time limit: a single buffer refuses it, a ring drops the oldest frame for it
+                Assert.Equal(new int[] { 1, 1, 1, bRing ? 1 : 0 }, accepted);
+                Assert.Equal(3, buf.getNumOfFrames());
+                int first = bRing ? 1 : 0;
+                ImageInfo info = new ImageInfo();
+                for (int it = 0; it < 3; it++)
+                {
+                    int k = first + it;
+                    Bitmap bmp = buf.getFrame(it, null, info);
+                    Assert.Equal(t0.AddSeconds(k), info.TimeStamp);
+                    Assert.Equal(bits, info.BitsPerChannel);
+                    Assert.True(info.bGrayscale);
+                    int step = (bits == 8) ? 40 : 1000;
+                    Assert.Equal(new int[] { step * k, step * k + 1, step * k + 2, step * k + 3, step * k + 4, step * k + 5 }, readGray(bmp));
+                }
+            }
+        }
+
+        // The export asks for guide lines and HUD texts: they are drawn into the stored gray frames
+        [Fact]
+        public unsafe void gridLinesAndTextsAreBurntIntoTheFramesForExport()
+        {
+            GridDrawItemsCache.createDefaultStyles();
+            DisplayList items = new DisplayList(new Size(32, 16));      // the largest pixel coordinates of a 33 x 17 frame
+            items.addLine(new Line2D(new PointF(0, 8), new PointF(32, 8)));
+            items.addText("88", new TextRenderBox(new PointF(0, 0), new SizeF(16, 8)));
+            GridDrawItemsCache cache = new GridDrawItemsCache();
+            cache.update(items);
+
+            using (RamImageBuf buf = new RamImageBuf())
+            {
+                buf.connectToGridItemsCache(cache);
+                byte[] black = new byte[33 * 17];
+                fixed (byte* p = black)
+                {
+                    Assert.Equal(1, buf.storeGray8(DateTime.Now, p, 33, 17));
+                }
+                buf.setRenderGridAndGuideLines(true);
+                int[] gray = readGray(buf.getFrame(0, null, new ImageInfo()));
+
+                for (int x = 20; x < 33; x++)                  // right of the text
+                    Assert.Equal(255, gray[8 * 33 + x]);
+                Assert.Equal(0, gray[12 * 33 + 30]);
+                int textPixels = 0;
+                for (int y = 0; y < 8; y++)
+                    for (int x = 0; x < 20; x++)
+                        if (gray[y * 33 + x] > 0) textPixels++;
+                Assert.True(textPixels > 10, "text pixels: " + textPixels);
+            }
+        }
+    }
+}
