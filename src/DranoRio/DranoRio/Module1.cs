@@ -446,7 +446,8 @@ internal partial class Module1
 			}
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
-			Thread.CurrentThread.ApartmentState = ApartmentState.STA;
+			if (Thread.CurrentThread.GetApartmentState() != ApartmentState.STA)	// Mono refuses to set it on a running thread
+				Thread.CurrentThread.ApartmentState = ApartmentState.STA;
 			Application.Run(new Form1(num1, messageBundle));
 			return 0;
 		}
