@@ -731,7 +731,7 @@ namespace IXVAVIO
         public override ArrayList getCameraNames()
         {
             ArrayList names = new ArrayList();
-            if (_pGrabber != null)
+            if (_pGrabber != null && Module1.BaumerGrabber_ScanDevices(_pGrabber) == 0)
             {
                 string[] devices = Module1.ReadStringArray(Module1.BaumerGrabber_GetDeviceNames(_pGrabber));
                 if (devices != null)
