@@ -67,7 +67,7 @@ namespace IXVAVIO
                 for (int y = 0; y < bmp.Height; y++)
                 {
                     byte* pPxl = (byte*)data.Scan0 + y * data.Stride;
-                    for (int x = 0; x < bmp.Width; x++, pPxl += pxlBytes)
+                    for (int x = 0; x < data.Width; x++, pPxl += pxlBytes)
                     {
                         for (int c = 0; c < 3; c++)
                         {
@@ -96,7 +96,7 @@ namespace IXVAVIO
                 for (int y = 0; y < dst.Height; y++)
                 {
                     uint* pDst = (uint*)((byte*)data.Scan0 + y * data.Stride);
-                    for (int x = 0; x < dst.Width; x++, pSrc++)
+                    for (int x = 0; x < data.Width; x++, pSrc++)
                     {
                         uint v = (gammaLut != null) ? gammaLut.applyUint(*pSrc, normalizer, 255) : *pSrc;
                         pDst[x] = 0xFF000000u | (v << 16) | (v << 8) | v;
@@ -121,7 +121,7 @@ namespace IXVAVIO
                 for (int y = 0; y < dst.Height; y++)
                 {
                     ulong* pDst = (ulong*)((byte*)data.Scan0 + y * data.Stride);
-                    for (int x = 0; x < dst.Width; x++, pSrc++)
+                    for (int x = 0; x < data.Width; x++, pSrc++)
                     {
                         ulong v = (gammaLut != null) ? gammaLut.applyUint(*pSrc, normalizer, maxValue) : *pSrc;
                         pDst[x] = kOpaqueRgb64 | (v << 32) | (v << 16) | v;
@@ -159,7 +159,7 @@ namespace IXVAVIO
                 {
                     byte* pSrc = (byte*)srcData.Scan0 + y * srcData.Stride;
                     uint* pDst = (uint*)((byte*)dstData.Scan0 + y * dstData.Stride);
-                    for (int x = 0; x < src.Width; x++, pSrc += pxlBytes)
+                    for (int x = 0; x < srcData.Width; x++, pSrc += pxlBytes)
                     {
                         ushort* p = (ushort*)pSrc;
                         uint b = Math.Min((uint)(p[0] >> shift), 255u);
@@ -181,7 +181,7 @@ namespace IXVAVIO
                 {
                     byte* pSrc = (byte*)data.Scan0 + y * data.Stride;
                     byte* pRow = pDst + (long)y * dstStride;
-                    for (int x = 0; x < src.Width; x++, pSrc += 4)
+                    for (int x = 0; x < data.Width; x++, pSrc += 4)
                     {
                         pRow[x] = (byte)((pSrc[0] + pSrc[1] + pSrc[2]) / 3);
                     }
