@@ -139,7 +139,7 @@ namespace IXVAVIO
 			}
 
 			_cumulErrorTics = _cumulErrorTics - diff + _frameTgtTics;
-			_lastTimerTics = t;
+			_lastTimerTics = _lastTimerTics + diff; // the end of the wait
 		}
 
 		// private internal
