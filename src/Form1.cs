@@ -975,6 +975,7 @@ namespace IXVAVIO
             else text = _waitingPictureText;
 
             pPanel.setNoImageText(text);
+            pPanel.Invalidate();
         }
 
         //-------------------------------
