@@ -240,9 +240,10 @@ namespace IXVAVIO
             {
                 CameraSettingsForm dlg = new CameraSettingsForm(cam, _appConfig.loadIoLinesViewMode(), _cameraSettings, getMessageBundle());
                 dlg.StartPosition = getDialogStartPos();
-                if (dlg.ShowDialog(getTopMostWindow()) == DialogResult.OK)
+                DialogResult result = dlg.ShowDialog(getTopMostWindow());
+                _cameraSettings = dlg.getCameraSettings(); // Cancel gives back the settings the camera had before
+                if (result == DialogResult.OK)
                 {
-                    _cameraSettings = dlg.getCameraSettings();
                     _appConfig.SaveCameraSettings(_cameraSettings, true, null);
                     _videoRecorder.updateSettingsLog(_cameraSettings, cam.getEffectiveLUTSettings());
                     if (dlg.wasMaxRoiButtonSetByUser())
