@@ -278,7 +278,7 @@ namespace IXVAVIO
             }
         }
 
-        // Output value of each 12-bit sensor level: gain (dB), gamma, the pixel format's bit depth, then the look-up table.
+        // Output value of each 12-bit sensor level: gain (dB), gamma, the 12-bit look-up table, then the pixel format's bit depth.
         private int[] getLevels()
         {
             if (_levels == null)
@@ -289,8 +289,8 @@ namespace IXVAVIO
                 for (int level = 0; level < 4096; level++)
                 {
                     double value = Math.Min(1.0, level * gainFactor / 4095.0);
-                    int output = (int)Math.Round(Math.Pow(value, 1.0 / _gamma) * ((1 << bits) - 1));
-                    _levels[level] = _bLutEnabled ? Math.Min(_lut[output], (1 << bits) - 1) : output;
+                    int output = (int)Math.Round(Math.Pow(value, 1.0 / _gamma) * 4095.0);
+                    _levels[level] = (_bLutEnabled ? Math.Min((int)_lut[output], 4095) : output) >> (12 - bits);
                 }
             }
             return _levels;
