@@ -273,6 +273,7 @@ namespace IXVAVIO
 					this._cameraSettings._gain	= originalGain ;
 				}
 
+				this._cameraSettings._lookUpTableEnabled	= bLutEnabled ;
 				if( !bLutEnabled )
 				{
 					float	gamma	= this._camControll.getGamma() ;

@@ -24,6 +24,7 @@ namespace IXVAVIO
                 return null;
             }
             settings._ioLinesView = loadIoLinesViewMode();
+            settings._lookUpTableEnabled = isEnabled(CAM_LOOK_UP_TABLE_ENABLED, false); // set by the image adjustment
             FpsSignalSettings fpsSignal = settings._fpsSignalSettings;
             if (fpsSignal != null)
             {
