@@ -1466,7 +1466,8 @@ namespace IXVAVIO
 
             if (this.isLookUpTableSupported())
             {
-                LUTSettings lutSettings = settings._lookUpTableEnabled ? this.getEffectiveLUTSettings() : null;
+                // the camera's table has its own bit depth (as the image adjustment uploads it)
+                LUTSettings lutSettings = settings._lookUpTableEnabled ? Configuration.getMainConfiguration().loadLUTSettings(this.getLookUpTableBitDepth(), string.Empty) : null;
                 if ((lutSettings != null) && !this.setLookUpTable(Module1.BuildLookupTable(lutSettings), progress))
                 {
                     throw Module1.CreateLocalizedException(messages, "CameraErrorLookUpTableFails");

@@ -632,7 +632,7 @@ namespace IXVAVIO
                     {
                         return saved;
                     }
-                    LUTSettings converted = new LUTSettings(bitsPerPixel, configTag);
+                    LUTSettings converted = saved.clone();
                     converted.convertRangesToDifferentBitDepth(bitsPerPixel, saved);
                     return converted;
                 }
