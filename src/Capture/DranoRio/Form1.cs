@@ -44,7 +44,7 @@ namespace IXVAVIO
 				{
 					Cursor.Current = Cursors.WaitCursor;
 
-					if ((!string.IsNullOrEmpty(system)) && (null != AbstractCameraControll.getCameraControll(_fpsCamera, _diagnosticsLog)))
+					if ((!string.IsNullOrEmpty(system)) && AbstractCameraControll.setSystem(system) && (null != AbstractCameraControll.getCameraControll(_fpsCamera, _diagnosticsLog)))
 					{
 
 						_imagePanel.setRun(false);				
