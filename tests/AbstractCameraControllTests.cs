@@ -91,5 +91,30 @@ namespace IXVAVIO.Tests
             Assert.Equal(new Size(640, 480), frame.Bmp.Size);
             Assert.Equal(8, frame.BitsPerChannel);
         }
+
+        [Fact]
+        public void cameraSettingsUploadTheImageAdjustmentsLookUpTable()
+        {
+            AppConfig config = Configuration.getMainConfiguration(9702);
+            LUTSettings lut = new LUTSettings(8, string.Empty);
+            lut.getMappedRanges().makeTwoPointRangeByMinMax(80, 255); // black shown as gray 80
+            config.saveLUTSettings(lut);
+            config.saveCameraLookupTableEnabled(true);
+            FrameSink sink = new FrameSink();
+            AbstractCameraControll camera = openAndStartCamera(AbstractCameraControll.SYSTEM_BAUMER, sink);
+            CameraSettings settings = config.GetCameraSettings("VCXU-15M", true, null, true);
+            config.saveCameraLookupTableEnabled(false);
+            settings._roiY1 = 2; // one full row pair: the test pattern has all gray levels in it
+
+            camera.SetCameraSettings(settings, IoLinesView.Laser, null, null);
+
+            int nBefore = sink.count();
+            sink.waitForFrames(nBefore + 2);
+            camera.StopCamera();
+            Bitmap bmp = sink.Frames[sink.count() - 1].Bmp;
+            int darkest = 255;
+            for (int x = 0; x < bmp.Width; x++) darkest = Math.Min(darkest, bmp.GetPixel(x, 0).R);
+            Assert.InRange(darkest, 79, 81);
+        }
     }
 }
