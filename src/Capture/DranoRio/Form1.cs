@@ -400,35 +400,36 @@ namespace IXVAVIO
                 &&  !toolStripTextBoxGain.Focused
                 &&  !toolStripTextBoxSyncDelay.Focused)
             {
+                // The key code without the modifier bits (Mono's KeyValue keeps them, e.g. Shift with '+')
                 // '=' or '+' or Page Up (33)
-                if ((e.KeyValue == 187) || (e.KeyValue == 107) || (e.KeyValue == 33))
+                if (((int)e.KeyCode == 187) || ((int)e.KeyCode == 107) || ((int)e.KeyCode == 33))
                 {
                     toolStripButtonZoomPlus_Click(null,null);
                 }
                 // '-' or '_' or Page Down (34)
-                else if ((e.KeyValue == 189) || (e.KeyValue == 109) || (e.KeyValue == 34))
+                else if (((int)e.KeyCode == 189) || ((int)e.KeyCode == 109) || ((int)e.KeyCode == 34))
                 {
                     toolStripButtonZoomMinus_Click(null,null);
                 }
-                else if (e.KeyValue == 37)
+                else if ((int)e.KeyCode == 37)
                 {
                     _imagePanel.scrollLeft(10);
                 }
-                else if (e.KeyValue == 38)
+                else if ((int)e.KeyCode == 38)
                 {
                     _imagePanel.scrollUp(10);
                 }
-                else if (e.KeyValue == 39)
+                else if ((int)e.KeyCode == 39)
                 {
                     _imagePanel.scrollRight(10);
                 }
-                else if (e.KeyValue == 40)
+                else if ((int)e.KeyCode == 40)
                 {
                     _imagePanel.scrollDown(10);
                 }
                 // Alt + ENTER or CTRL + numpad separator or F10
-                else if (	(e.Alt && (e.KeyValue == (char)13))
-                        || 	(e.Control && (e.KeyValue == (char)108))
+                else if (	(e.Alt && ((int)e.KeyCode == (char)13))
+                        || 	(e.Control && ((int)e.KeyCode == (char)108))
                         || 	(e.KeyCode == (Keys.F10)))
                 {
                     if (!_bFullscreen)
@@ -440,7 +441,7 @@ namespace IXVAVIO
                         leaveFullscreenMode();
                     }
                 }
-                else if (_bFullscreen && (e.KeyValue == 27))
+                else if (_bFullscreen && ((int)e.KeyCode == 27))
                 {
                     leaveFullscreenMode();
                 }
