@@ -91,6 +91,12 @@ namespace IXVAVIO.Tests
                 showFrame(panel, 50, 25, 10, 5);
                 Assert.Equal(4.0f, panel.getZoomForFittingImageToPanel());
 
+                // zoomed in beyond the panel the scroll bars show, and fitting still takes the whole panel
+                panel.AutoScroll = true;
+                panel.CreateControl();
+                panel.SetZoomFactor(8.0f);
+                Assert.Equal(4.0f, panel.getZoomForFittingImageToPanel());
+
                 panel.SetZoomFactor(2.0f);
                 Bitmap shot = panel.screenshot();
                 Assert.Equal(Color.White.ToArgb(), shot.GetPixel(21, 11).ToArgb());
