@@ -503,6 +503,11 @@ namespace IXVAVIO
             }
         }
 
+        public Double getAverageFps()
+        {
+            return _avgFps;
+        }
+
         public String getFpsWithLabel( Double fps )
         {
             return _label + fps.ToString("0.0");
