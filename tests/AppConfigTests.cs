@@ -53,6 +53,8 @@ namespace IXVAVIO.Tests
             calibration.setHorizontalPixelEqualsUnits(0.125);
             calibration.setMode(CalibrationSettings.Mode.Conversion);
             config.saveCalibrationSettings(calibration);
+            Assert.Equal("", config.getEffectiveCalibratedBy()); // saved settings are no calibration yet
+            config.WriteSetting(AppConfig.CALIBRATION_DONE_AT_LEAST_ONCE, "true", null, true);
 
             LUTSettings lut = new LUTSettings(12, LUTSettings.kSwSettingsTag);
             lut.setGamma(150);

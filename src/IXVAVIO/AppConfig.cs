@@ -571,7 +571,6 @@ namespace IXVAVIO
             WriteSetting("CALIBRATION_MODE", s.getMode().ToString(), null, true);
             writeNumber("CALIBRATION_LABELS_DECIMALS", s.getLabelsDecimalPrecision());
             writeNumber("CALIBRATION_LINE_LABELS_DECIMALS", s.getLinesLabelDecimalPrecision());
-            writeBool(CALIBRATION_DONE_AT_LEAST_ONCE, true);
         }
 
         // The operator recorded with recordings and exports: who calibrated, once a calibration has been done

@@ -637,6 +637,7 @@ namespace IXVAVIO
 
             AppConfig config = Configuration.getMainConfiguration();
             config.saveCalibrationSettings(settings);
+            config.WriteSetting(AppConfig.CALIBRATION_DONE_AT_LEAST_ONCE, "true", null, true);
         }
 
         private void textBoxUnit_KeyUp(object sender, KeyEventArgs e)
