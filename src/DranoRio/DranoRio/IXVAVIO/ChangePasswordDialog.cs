@@ -25,11 +25,11 @@ namespace IXVAVIO
 
             Button buttonOk = new Button();
             buttonOk.Text = messages.getLocalizedString("ButtonOk");
-            buttonOk.Location = new Point(136, 100);
+            buttonOk.Location = new Point(156, 100);
             buttonOk.Click += new EventHandler(buttonOk_Click);
             Button buttonCancel = new Button();
             buttonCancel.Text = messages.getLocalizedString("ButtonCancel");
-            buttonCancel.Location = new Point(220, 100);
+            buttonCancel.Location = new Point(240, 100);
             buttonCancel.DialogResult = DialogResult.Cancel;
             Controls.Add(buttonOk);
             Controls.Add(buttonCancel);
@@ -37,7 +37,7 @@ namespace IXVAVIO
             AcceptButton = buttonOk;
             CancelButton = buttonCancel;
             Text = messages.getLocalizedString("ChangePasswordTitle");
-            ClientSize = new Size(306, 134);
+            ClientSize = new Size(326, 134);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;
@@ -50,10 +50,10 @@ namespace IXVAVIO
             Label label = new Label();
             label.Text = _messages.getLocalizedString(labelKey);
             label.Location = new Point(8, 12 + row * 28);
-            label.Size = new Size(120, 20);
+            label.Size = new Size(140, 20);
             TextBox textBox = new TextBox();
             textBox.PasswordChar = '*';
-            textBox.Location = new Point(136, 10 + row * 28);
+            textBox.Location = new Point(156, 10 + row * 28);
             textBox.Size = new Size(160, 20);
             Controls.Add(label);
             Controls.Add(textBox);
