@@ -63,6 +63,16 @@ namespace IXVAVIO.Tests
         }
 
         [Fact]
+        public void aRegionSelectedInTheViewBecomesTheCameraRoiOnItsGrid()
+        {
+            AbstractCameraControll camera = openAndStartCamera(AbstractCameraControll.SYSTEM_BAUMER, new FrameSink());
+            camera.StopCamera(); // as the ROI menu of the main window does
+            Rectangle region = new Rectangle(123, 80, 201, 179);
+            RoiProperty roi = camera.setCurrentArea(ref region);
+            Assert.Equal(new Rectangle(124, 80, 200, 178), new Rectangle(roi.hpos, roi.vpos, roi.hsize, roi.vsize));
+        }
+
+        [Fact]
         public void setCameraSettingsAppliesRoiGainAndFrameRate()
         {
             FrameSink sink = new FrameSink();

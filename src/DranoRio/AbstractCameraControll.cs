@@ -625,6 +625,9 @@ namespace IXVAVIO
             RoiProperty property = this.getCurrentArea();
             if (property == null) return null;
             property.updateImageRegion(ref region);
+            RoiProperty maxRoi = this.getRoiMaxArea();
+            if (maxRoi == null) return null;
+            property.roundValuesToGranularityLimits(maxRoi.hsize, maxRoi.vsize); // The camera takes only regions on its ROI grid.
             if (!setCurrentArea(property)) return null;
             return this.getCurrentArea();
         }
