@@ -193,6 +193,7 @@ namespace IXVAVIO
             syncFpsTuneControlsToCamera(cam);
             startCameraReConnectWatchDog(cam);
             startCameraTempPollTimer(cam);
+            toolStripButtonStartStop.Enabled = isCanStartStopButtonEnabled(true);
             return status;
         }
 
