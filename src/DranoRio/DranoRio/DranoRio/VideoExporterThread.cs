@@ -334,7 +334,7 @@ namespace IXVAVIO
 
                         if (exportParams.getAviForcedFps() != null)
                             pVideoFile.setFixedFrameRate(Convert.ToInt32(exportParams.getAviForcedFps()));   // a forced frame rate applies to WebM too
-                        pVideoFile.start(settings, null);
+                        pVideoFile.start(settings, exportParams.getGridDrawStyles());
                     }
                     else
                     {
