@@ -437,7 +437,7 @@ internal partial class Module1
 			{
 				string mainFormTitle = Form1.getProgramMainFormTitle(num1, messageBundle);
 				mutex = new Mutex(true, mainFormTitle, out createdNew);
-				if (!createdNew)
+				if (!createdNew || !TakeSystemMutexName(mainFormTitle))
 				{
 					mutex = null;
 					ActivateExistingWindow(mainFormTitle);
