@@ -320,7 +320,7 @@ internal partial class Module1
 	internal static void ShowConfigErrorDialog(string titleKey, string msgKey, MessageBundle bundle, string configFile)
 	{
 		string str = bundle.getLocalizedString(titleKey);
-		MessageBox.Show(ReplaceCaptureBrandName(string.Format(bundle.getLocalizedString(msgKey), configFile)), ReplaceCaptureBrandName(str), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+		MessageBox.Show(string.Format(ReplaceCaptureBrandName(bundle.getLocalizedString(msgKey)), configFile), ReplaceCaptureBrandName(str), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
