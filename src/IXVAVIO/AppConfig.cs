@@ -316,7 +316,7 @@ namespace IXVAVIO
         public void numConversionUnitTest()
         {
             float value = -1234.5625f;
-            if (strToFloat(value.ToString(getDefaultNumberLocale())) != value)
+            if (strToFloat(value.ToString("R", getDefaultNumberLocale())) != value)
             {
                 Log.log("Error: number conversion of the settings fails for " + value);
             }
