@@ -67,7 +67,8 @@ internal partial class Module1
 		return index == 0 ? bounds.Width : (index == 1 ? bounds.Height : 0);
 	}
 
-	// Only WM_CLOSE (0x10) is posted: the form closes once its current message is handled
+	// Only WM_CLOSE (0x10) is posted: the form closes once its current message is handled, also when it is disabled
+	// (as on Windows; Mono ignores Close() on a disabled form)
 	internal static unsafe int PostMessageA(HWND__* window, uint msg, int wParam, int lParam)
 	{
 		Form form = Control.FromHandle(new IntPtr(window)) as Form;
@@ -75,7 +76,7 @@ internal partial class Module1
 		{
 			return 0;
 		}
-		form.BeginInvoke(new MethodInvoker(form.Close));
+		form.BeginInvoke(new MethodInvoker(delegate { form.Enabled = true; form.Close(); }));
 		return 1;
 	}
 
