@@ -445,7 +445,7 @@ namespace IXVAVIO
                     leaveFullscreenMode();
                 }
                 // ctrl+alt+A
-                else if (e.Control && e.Alt && (e.KeyValue == 'A'))
+                else if (e.Control && e.Alt && (e.KeyCode == Keys.A))	// Mono's KeyValue holds the modifiers too
                 {
                     Form pwdForm = CameraSettingsForm.CreatePwdDialog(this.Icon, this.getMessageBundle());
                     pwdForm.StartPosition = getDialogStartPos();
@@ -495,7 +495,7 @@ namespace IXVAVIO
                     }
                 }
                 // ctrl+alt+L
-                else if (e.Control && e.Alt && (e.KeyValue == 'L'))
+                else if (e.Control && e.Alt && (e.KeyCode == Keys.L))	// Mono's KeyValue holds the modifiers too
                 {
                     Form pwdForm = CameraSettingsForm.CreatePwdDialog(this.Icon, this.getMessageBundle());
                     pwdForm.StartPosition = getDialogStartPos();
