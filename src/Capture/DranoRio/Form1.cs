@@ -665,7 +665,7 @@ namespace IXVAVIO
                     string exeDirectory = AppConfig.getExeDirectory();
                     if (!path.StartsWith("\\"))
                     {
-                        return exeDirectory + "\\" + path;
+                        return exeDirectory + Path.DirectorySeparatorChar + path;
                     }
                     else
                     {
