@@ -1105,7 +1105,7 @@ namespace IXVAVIO
     private void CameraSettingsForm_KeyDown(object sender, KeyEventArgs e)
     {
       // Config editor with ctrl + alt + a
-      if (e.Control && e.Alt && e.KeyValue == 65)
+      if (e.Control && e.Alt && e.KeyCode == Keys.A)	// Mono's KeyValue holds the modifiers too
       {
         // we simply use a text box dedicated for password input
         // it is displayed with a pwd char instead of the written text.
@@ -1123,7 +1123,7 @@ namespace IXVAVIO
         }
       }
       // save default settings with ctrl + alt + d
-      else if (e.Control && e.Alt && e.KeyValue == 68)
+      else if (e.Control && e.Alt && e.KeyCode == Keys.D)	// Mono's KeyValue holds the modifiers too
       {
         // we simply use a text box dedicated for password input
         // it is displayed with a pwd char instead of the written text.
