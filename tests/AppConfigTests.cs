@@ -90,7 +90,12 @@ namespace IXVAVIO.Tests
             Assert.Equal(1, config.CheckSysID());
             config.WriteSetting(AppConfig.REGISTER_CODE, "bm90IGEgc2lnbmF0dXJl", null, true);
             Assert.Equal(4, config.CheckSysID());
+            // the installation's trial key signs its trial length: a longer trial set in the settings breaks it
             config.WriteSetting("TRIAL_PERIOD_LENGTH_DAYS", "30", null, true);
+            config.WriteSetting("TRIAL_PERIOD_SECRET_KEY", new AppConfig(0).ReadSetting("TRIAL_PERIOD_SECRET_KEY", null, true), null, true);
+            Assert.NotEmpty(config.getTrialPeriodSecretKey());
+            config.WriteSetting("TRIAL_PERIOD_LENGTH_DAYS", "60", null, true);
+            Assert.Empty(config.getTrialPeriodSecretKey());
             Assert.Equal(2, config.CheckSysID());
             Assert.False(config.CheckAccess(""));
             Assert.False(config.CheckAccess("admin"));

@@ -17,7 +17,7 @@ namespace IXVAVIO.Tests
         {
             AppConfig config = AppConfigTests.newInstanceConfig(9101);
             config.WriteSetting("TRIAL_PERIOD_LENGTH_DAYS", "30", null, true);
-            config.WriteSetting("TRIAL_PERIOD_SECRET_KEY", "0f1e2d3c", null, true);
+            config.WriteSetting("TRIAL_PERIOD_SECRET_KEY", new AppConfig(0).ReadSetting("TRIAL_PERIOD_SECRET_KEY", null, true), null, true);
             IsolatedStorageFile store = getProgramStore();
             if (store.FileExists(kStateFile))
             {

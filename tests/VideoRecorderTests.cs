@@ -14,6 +14,12 @@ namespace IXVAVIO.Tests
     {
         private static readonly MessageBundle kMessages = new MessageBundle(new ActiveLocale(), new ActiveLocale().getLocalizedResources());
 
+        // The main window creates the draw styles that a recorder uses
+        public VideoRecorderTests()
+        {
+            GridDrawItemsCache.createDefaultStyles();
+        }
+
         [DllImport("vpx")] private static extern IntPtr vpx_codec_vp8_dx();
         [DllImport("vpx")] private static extern int vpx_codec_dec_init_ver(IntPtr ctx, IntPtr iface, IntPtr cfg, IntPtr flags, int ver);
         [DllImport("vpx")] private static extern int vpx_codec_decode(IntPtr ctx, byte[] data, uint size, IntPtr userPriv, IntPtr deadline);

@@ -5,16 +5,17 @@ using System.Text;
 
 namespace IXVAVIO
 {
-    // Trial period and registration data of the installation. A registration code is the vendor's RSA signature
-    // of this machine's system id and the registration fields; the program holds only the vendor's public key.
+    // Trial period and registration data of the installation. The trial's secret key is the vendor's RSA signature of
+    // the trial length of the installation, and a registration code the vendor's signature of this machine's system
+    // id and the registration fields; the program holds only the vendor's public key.
     public partial class AppConfig
     {
         public static readonly string REGISTER_CODE = "REGISTER_CODE";
 
         private static readonly string kVendorPublicKey =
-            "<RSAKeyValue><Modulus>mGV6Cv2CJasQWjwO5x+18kD2xapIM9a/4wONmPKmWHYd0zY/OGdHIHRzFG9X2QbEsRaW18byUtbBL0JQXCRi5b5r4Ze3YNfvQq3RR/Dbk0mIlntQe" +
-            "ge9YTBB/SkuCJXiNgptr8uxkhaX6CkxfHAr87iRK3L/LfjmISjXdXnD3SUoIpuszw3q1CKZNfufOvjcJY7HqD4RkO8Kkvr6qwvlM+SjXwWtsM/4L2rgLNJTynqSaFLhPQYsn" +
-            "BL2uZJCq685T8VAY8XMYe7o8dQ7cbVOaP7qgjF7r9LCll3I+yKWOABthM+7KnGTeN9i5R+6q8L9yCHZhA3OgObSedHlx4bRCQ==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+            "<RSAKeyValue><Modulus>1CHHzwdMfT1SGSMFlHu0NBbgPpwY5uT9tx5v0nQwblUdtm0OJeJ/eKusCw2BSB9h812ejbKEGYiYYOE97Y/lyL5bJqHxc8I0OV7TUg9Vri/uQgfPPoTsN/gj" +
+            "v5nLYLbxC6opDX5r3GiC244xBMFIyTX8Wq5bsRc4qRm8o4WcaxEXpF1tU8LxMnt/IR5huxyWv39rQ6DmhD1HFuy9OrOLkXePD1GiaKf2jSbL+/AyoS2WglsK" +
+            "+oZzGkYDW9i0Z75JIRSUNKLfLUyGEwC8EmOoOFlfpSRjNb8WMGIfQ6j3zKRIK+oNyFU+Qedd9h/smmYAtXLFHrOaYyAL+ldYi7+LMw==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
 
         // SHA-256 of the vendor's service password
         private static readonly string kServicePasswordHash = "3b3c109b060af36e20ca6f875fa44feeb0fa5af5e5bffc53ecf5c2cb495ec72b";
@@ -25,10 +26,12 @@ namespace IXVAVIO
             return Math.Max(readInt("TRIAL_PERIOD_LENGTH_DAYS", 0), 0);
         }
 
-        // Key of the trial state; empty means the installation's integrity is broken
+        // Key of the trial state: the vendor's signature of the trial length; empty when it is missing or does not
+        // match the length, i.e. the installation's integrity is broken
         public string getTrialPeriodSecretKey()
         {
-            return readString("TRIAL_PERIOD_SECRET_KEY", string.Empty);
+            string key = readString("TRIAL_PERIOD_SECRET_KEY", string.Empty);
+            return isSignedByVendor("TRIAL_PERIOD_LENGTH_DAYS=" + getTrialPeriodLengthInDays(), key) ? key : string.Empty;
         }
 
         // 0 registered; 1 no registration code; 2 the installation's licence data is broken;
@@ -49,18 +52,26 @@ namespace IXVAVIO
             {
                 return 1;
             }
+            return isSignedByVendor(getRegistrationData(sysId), code) ? 0 : 4;
+        }
+
+        private static bool isSignedByVendor(string data, string signature)
+        {
             try
             {
                 using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
                 {
                     rsa.FromXmlString(kVendorPublicKey);
-                    byte[] data = Encoding.UTF8.GetBytes(getRegistrationData(sysId));
-                    return rsa.VerifyData(data, CryptoConfig.MapNameToOID("SHA256"), Convert.FromBase64String(code.Trim())) ? 0 : 4;
+                    return rsa.VerifyData(Encoding.UTF8.GetBytes(data), CryptoConfig.MapNameToOID("SHA256"), Convert.FromBase64String(signature.Trim()));
                 }
             }
             catch (FormatException)
             {
-                return 4;
+                return false;
+            }
+            catch (CryptographicException)
+            {
+                return false;
             }
         }
 
