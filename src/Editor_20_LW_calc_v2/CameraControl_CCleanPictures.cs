@@ -196,7 +196,7 @@ namespace IXVAVIO
 			if (_inputFolder != null && _inputFolder.Length > 0)
 			{
 				string[] supportedExt = { ".tif", ".tiff" };
-            _folder = new ImageFileBuffer(_inputFolder, supportedExt);
+            _folder = new ImageFileBuffer(FileAndFolderNameService.withDirSeparator(_inputFolder), supportedExt);
 				if (_folder.getNumOfFrames() <= 0)
 				{
                 _folder.Dispose();
