@@ -882,10 +882,23 @@ namespace IXVAVIO
             }
             string fileName = folder + DateTime.Now.ToString(Module1.GetTimestampFormat(Module1.GetDefaultTimestampResolution()))
                                      + "." + settings._imageFormat;
-            if (saveShownImage(fileName, settings._bConvertHighDynamicRangeTo8Bit))
+            if (!saveShownImage(fileName, settings._bConvertHighDynamicRangeTo8Bit))
+                messages.showSnapshotSaveFailsError(getTopMostWindow(), fileName);
+            else if (!settings._showSnapshotPreview)
                 messages.showSnapshotSaveSuccessInfo(getTopMostWindow(), fileName);
             else
-                messages.showSnapshotSaveFailsError(getTopMostWindow(), fileName);
+            {
+                // The snapshot is shown by the system's image viewer, as the user manual is
+                try
+                {
+                    System.Diagnostics.Process.Start(fileName);
+                }
+                catch (Exception ex)
+                {
+                    Log.log("Error showing the snapshot", ex);
+                    messages.showSnapshotSaveSuccessInfo(getTopMostWindow(), fileName);
+                }
+            }
         }
 
         // ----------------------------------------------------------------------
