@@ -38,20 +38,6 @@ namespace IXVAVIO
             }
         }
 
-        // Lets the serial debug window drive the pin trigger states of this listener
-        public void connectDebugForm(SerialDebugForm debugForm)
-        {
-            Monitor.Enter(_mutex);
-            try
-            {
-                debugForm.connectToPins(_ringIndicatorPin, _dsrPin, _ctsPin);
-            }
-            finally
-            {
-                Monitor.Exit(_mutex);
-            }
-        }
-
         // Listener thread: waits for pin events, runs the new pin levels through the pin trigger states
         // and reports the resulting signals (not "no action") to the event handler
         private void serialPortEventHandlerThreadFunc(object logWindow)

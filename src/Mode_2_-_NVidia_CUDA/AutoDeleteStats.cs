@@ -9,12 +9,8 @@ namespace IXVAVIO
         private volatile int _bufferFullnessPercents = 0;
 
         public void setStatusTxt(string txt)            { _statusTxt = txt; }
-        public string getStatusTxt()                    { return _statusTxt; }
         public void setScanTxt(string folder)           { _scanTxt = folder; }
-        public string getScanTxt()                      { return _scanTxt; }
         public void setFileTxt(string fileName)         { _fileTxt = fileName; }
-        public string getFileTxt()                      { return _fileTxt; }
         public void setBufferFullness(int percents)     { _bufferFullnessPercents = percents; }
-        public int getBufferFullness()                  { return _bufferFullnessPercents; }
     }
 }

@@ -31,11 +31,6 @@ namespace IXVAVIO
             _messages = messages;
         }
 
-        public Kind getKind()
-        {
-            return _kind;
-        }
-
         public string getEnglishWarning()
         {
             return String.Format(CultureInfo.InvariantCulture, kEnglishTexts[(int)_kind], _limitCelsius.ToString("0", CultureInfo.InvariantCulture));

@@ -58,10 +58,5 @@ namespace IXVAVIO
             }
             return _frameDecimation;
         }
-
-        public int getFrameDecimation()
-        {
-            return _frameDecimation;
-        }
     }
 }

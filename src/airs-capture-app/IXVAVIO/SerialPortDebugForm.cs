@@ -101,12 +101,8 @@ namespace IXVAVIO
             SerialPinTriggerState.Signal signal
                 = _pinRi.updateAndGenerateTrigger(pinState);
 
-            // Only real signals are reported, like the listener thread does
-            if (signal != SerialPinTriggerState.Signal.kNoAction)
-            {
-                bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
-                _eventHandler.serialPortRingIndicatorEventTriggered(bSignalIsOn);
-            }
+            bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
+            _eventHandler.serialPortRingIndicatorEventTriggered(bSignalIsOn);
         }
 
         private void checkBoxDsrStartStop_CheckedChanged(object sender, EventArgs e)
@@ -120,12 +116,8 @@ namespace IXVAVIO
             SerialPinTriggerState.Signal signal
                 = _pinDsr.updateAndGenerateTrigger(pinState);
 
-            // Only real signals are reported, like the listener thread does
-            if (signal != SerialPinTriggerState.Signal.kNoAction)
-            {
-                bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
-                _eventHandler.serialPortDsrEventTriggered(bSignalIsOn);
-            }
+            bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
+            _eventHandler.serialPortDsrEventTriggered(bSignalIsOn);
         }
 
         private void checkBoxCstRecOnOff_CheckedChanged(object sender, EventArgs e)
@@ -139,12 +131,8 @@ namespace IXVAVIO
             SerialPinTriggerState.Signal signal
                 = _pinCts.updateAndGenerateTrigger(pinState);
 
-            // Only real signals are reported, like the listener thread does
-            if (signal != SerialPinTriggerState.Signal.kNoAction)
-            {
-                bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
-                _eventHandler.serialPortCtsEventTriggered(bSignalIsOn);
-            }
+            bool bSignalIsOn = SerialPinTriggerState.signalToBool(signal);
+            _eventHandler.serialPortCtsEventTriggered(bSignalIsOn);
         }
     } //class
 } //ns
