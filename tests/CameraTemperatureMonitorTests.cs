@@ -9,13 +9,12 @@ namespace IXVAVIO.Tests
         {
             CameraTemperatureMonitor monitor = new CameraTemperatureMonitor(new CameraTemperatureLimitSettings(true, 60.0, 70.0), null);
             Assert.Null(monitor.updateTemperature(50.0, false));
-            Assert.Equal(TemperatureWarning.Kind.kWarningLimit, monitor.updateTemperature(61.0, false).getKind());
+            Assert.Contains("warning limit of 60", monitor.updateTemperature(61.0, false).getEnglishWarning());
             Assert.Null(monitor.updateTemperature(62.0, false));
             Assert.False(monitor.shouldStopCamera());
 
             TemperatureWarning warning = monitor.updateTemperature(70.5, false);
-            Assert.Equal(TemperatureWarning.Kind.kStopLimit, warning.getKind());
-            Assert.Contains("70", warning.getEnglishWarning());
+            Assert.Contains("limit of 70 °C. The camera is stopped", warning.getEnglishWarning());
             Assert.True(monitor.shouldStopCamera());
             Assert.Null(monitor.updateTemperature(65.0, false));
             Assert.True(monitor.shouldStopCamera());
@@ -30,7 +29,7 @@ namespace IXVAVIO.Tests
         {
             CameraTemperatureMonitor monitor = new CameraTemperatureMonitor(new CameraTemperatureLimitSettings(false, 60.0, 70.0), null);
             Assert.Null(monitor.updateTemperature(80.0, false));
-            Assert.Equal(TemperatureWarning.Kind.kFactoryLimit, monitor.updateTemperature(81.0, true).getKind());
+            Assert.Contains("factory temperature limit", monitor.updateTemperature(81.0, true).getEnglishWarning());
             Assert.Null(monitor.updateTemperature(81.0, true));
             Assert.False(monitor.shouldStopCamera());
             Assert.Null(monitor.updateTemperature(AbstractCameraControll.CAMERA_TEMP_UNKNOWN, true));
