@@ -7,46 +7,28 @@ namespace IXVAVIO.Tests
 {
     public class RamImageBufTests
     {
-        // Gray values of a 32 bpp (8 bits) or 64 bpp (raw N bits) frame, row by row
+        // Gray values of a 32 bpp (8 bits) frame, row by row
         internal static unsafe int[] readGray(Bitmap bmp)
         {
-            bool bHighBits = bmp.PixelFormat == PixelFormat.Format64bppArgb;
             int[] values = new int[bmp.Width * bmp.Height];
             BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, bmp.PixelFormat);
             for (int y = 0; y < bmp.Height; y++)
             {
                 byte* pRow = (byte*)data.Scan0 + y * data.Stride;
                 for (int x = 0; x < bmp.Width; x++)
-                    values[y * bmp.Width + x] = bHighBits ? ((ushort*)pRow)[x * 4] : pRow[x * 4];
+                    values[y * bmp.Width + x] = pRow[x * 4];
             }
             bmp.UnlockBits(data);
             return values;
         }
 
-        // Mono's System.Drawing (libgdiplus) has no 48/64 bpp bitmaps: frames of more than 8 bits cannot be shown there
-        internal static void skipIfNoHighBitBitmaps(int bits)
+        // Frames of 3 x 2 pixels one second apart, at most 2 seconds of them. Frames of more than 8 bits load as
+        // 64 bpp bitmaps, which Mono's System.Drawing (libgdiplus) does not have: only 8-bit frames are checked here
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public unsafe void storedGrayFramesLoadBackWithTheirPixelsAndTimestamps(bool bRing)
         {
-            bool bSupported = true;
-            try
-            {
-                new Bitmap(1, 1, PixelFormat.Format64bppArgb).Dispose();
-            }
-            catch (NotImplementedException)
-            {
-                bSupported = false;
-            }
-            Skip.If(bits > 8 && !bSupported, "this host's System.Drawing has no 64 bpp bitmaps");
-        }
-
-        // Frames of 3 x 2 pixels one second apart, at most 2 seconds of them
-        [SkippableTheory]
-        [InlineData(8, false)]
-        [InlineData(8, true)]
-        [InlineData(12, false)]
-        [InlineData(12, true)]
-        public unsafe void storedGrayFramesLoadBackWithTheirPixelsAndTimestamps(int bits, bool bRing)
-        {
-            skipIfNoHighBitBitmaps(bits);
             GridDrawItemsCache.createDefaultStyles();
             DateTime t0 = new DateTime(2024, 1, 2, 3, 4, 5);
             using (RamImageBuf buf = new RamImageBuf())
@@ -57,16 +39,13 @@ namespace IXVAVIO.Tests
                 for (int k = 0; k < 4; k++)
                 {
                     byte[] gray8 = new byte[6];
-                    ushort[] gray16 = new ushort[6];
                     for (int i = 0; i < 6; i++)
                     {
                         gray8[i] = (byte)(40 * k + i);
-                        gray16[i] = (ushort)(1000 * k + i);
                     }
                     fixed (byte* p8 = gray8)
-                    fixed (ushort* p16 = gray16)
                     {
-                        accepted[k] = (bits == 8) ? buf.storeGray8(t0.AddSeconds(k), p8, 3, 2) : buf.storeGray16(t0.AddSeconds(k), p16, 3, 2, bits, false);
+                        accepted[k] = buf.storeGray8(t0.AddSeconds(k), p8, 3, 2);
                     }
                 }
 
@@ -80,10 +59,9 @@ namespace IXVAVIO.Tests
                     int k = first + it;
                     Bitmap bmp = buf.getFrame(it, null, info);
                     Assert.Equal(t0.AddSeconds(k), info.TimeStamp);
-                    Assert.Equal(bits, info.BitsPerChannel);
+                    Assert.Equal(8, info.BitsPerChannel);
                     Assert.True(info.bGrayscale);
-                    int step = (bits == 8) ? 40 : 1000;
-                    Assert.Equal(new int[] { step * k, step * k + 1, step * k + 2, step * k + 3, step * k + 4, step * k + 5 }, readGray(bmp));
+                    Assert.Equal(new int[] { 40 * k, 40 * k + 1, 40 * k + 2, 40 * k + 3, 40 * k + 4, 40 * k + 5 }, readGray(bmp));
                 }
             }
         }

@@ -1,39 +1,50 @@
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using BitMiracle.LibTiff.Classic;
 using Xunit;
 
 namespace IXVAVIO.Tests
 {
     public class TiffFileTests
     {
-        // A recorded gray frame (8 bits in 32 bpp, 12 bits in 64 bpp) saved as TIFF and opened again
-        [SkippableTheory]
+        // A recorded gray frame (8 bits in 32 bpp) saved as TIFF and opened again; a 12-bit frame (saved from a 64 bpp
+        // bitmap, which Mono's System.Drawing does not have) is written as the recorder writes it and opened again
+        [Theory]
         [InlineData(8)]
         [InlineData(12)]
         public unsafe void aGrayFrameSavedAsTiffLoadsBackWithTheSameValues(int bits)
         {
-            RamImageBufTests.skipIfNoHighBitBitmaps(bits);
             ushort[] values = { 0, 1, 2, (ushort)(1 << (bits - 1)), (ushort)((1 << bits) - 2), (ushort)((1 << bits) - 1) };
-            Bitmap bmp;
-            fixed (ushort* p16 = values)
-            {
-                if (bits > 8)
-                {
-                    bmp = new Bitmap(3, 2, PixelFormat.Format64bppArgb);
-                    PixelFormatConverter.uint16ToRgb64(p16, bmp);
-                }
-                else
-                {
-                    byte[] values8 = new byte[6];
-                    for (int i = 0; i < 6; i++) values8[i] = (byte)values[i];
-                    bmp = new Bitmap(3, 2, PixelFormat.Format32bppRgb);
-                    fixed (byte* p8 = values8) PixelFormatConverter.uint8ToRgb32(p8, bmp);
-                }
-            }
             string file = Path.Combine(Path.GetTempPath(), "TiffFileTests" + bits + ".tif");
             TiffFile tiff = new TiffFile();
-            tiff.saveGrayscale(bmp, file, bits, null);
+            if (bits > 8)
+            {
+                using (Tiff tif = Tiff.Open(file, "w"))
+                {
+                    tif.SetField(TiffTag.IMAGEWIDTH, 3);
+                    tif.SetField(TiffTag.IMAGELENGTH, 2);
+                    tif.SetField(TiffTag.SAMPLESPERPIXEL, 1);
+                    tif.SetField(TiffTag.BITSPERSAMPLE, 16);
+                    tif.SetField(TiffTag.PHOTOMETRIC, Photometric.MINISBLACK);
+                    tif.SetField(TiffTag.IMAGEDESCRIPTION, "BitsPerPixel=" + bits);
+                    for (int y = 0; y < 2; y++)
+                    {
+                        byte[] line = new byte[6];
+                        Buffer.BlockCopy(values, y * 6, line, 0, 6);
+                        tif.WriteScanline(line, y);
+                    }
+                }
+            }
+            else
+            {
+                byte[] values8 = new byte[6];
+                for (int i = 0; i < 6; i++) values8[i] = (byte)values[i];
+                Bitmap bmp = new Bitmap(3, 2, PixelFormat.Format32bppRgb);
+                fixed (byte* p8 = values8) PixelFormatConverter.uint8ToRgb32(p8, bmp);
+                tiff.saveGrayscale(bmp, file, bits, null);
+            }
 
             int bitsRead = 0;
             Assert.True(tiff.isGrayscale(file, ref bitsRead));

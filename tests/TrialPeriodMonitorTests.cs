@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Reflection;
 using System.Security;
 using System.Security.Policy;
 using Xunit;
@@ -47,11 +48,13 @@ namespace IXVAVIO.Tests
             Assert.True(monitor.isTrialPeriodExpired());
             Assert.Equal(0, monitor.getDaysLeftOfTrialPeriod());
 
-            // The used time is saved and stays used, also when the clock is set back
+            // The used time is saved: a restart finds the trial used up, and the clock, now behind the saved time, refused
             monitor.saveTrialPeriodState(config);
             TrialPeriodMonitor restarted = new TrialPeriodMonitor(kMessages);
             Assert.Throws<SecurityException>(() => restarted.loadTrialPeriodState(config));
             Assert.False(restarted.isDataPoisoned());
+            Assert.True(restarted.isTrialPeriodExpired());
+            Assert.Equal(0, restarted.getDaysLeftOfTrialPeriod());
         }
 
         [Fact]
@@ -72,14 +75,28 @@ namespace IXVAVIO.Tests
             Assert.True(monitor.isTrialPeriodExpired());
         }
 
-        [Fact]
-        public void onlyMajorOrMinorUpgradeResetsTheCountdown()
+        // A trial state of 20 used days, saved by the given program version
+        private static void saveStateOfVersion(AppConfig config, string version)
         {
-            Version running = Version.getRunningProgramVersion();
-            Assert.Equal("3.9.0.7", running.ToString());
-            Assert.True(running.getMajorMinorVersionAsInt() > new Version("3.8.12.0").getMajorMinorVersionAsInt());
-            Assert.Equal(running.getMajorMinorVersionAsInt(), new Version("3.9.1.0").getMajorMinorVersionAsInt());
-            Assert.True(new Version("4.0.0.0").getMajorMinorVersionAsInt() > new Version("3.99.0.0").getMajorMinorVersionAsInt());
+            TrialPeriodInfo saved = TrialPeriodInfo.deserialize(string.Join("|", DateTime.Now.AddDays(-20).Ticks,
+                                                                 TimeSpan.FromDays(20).Ticks, DateTime.Now.Ticks, 30, version));
+            IsolatedStorageFile store = getProgramStore();
+            store.CreateDirectory(Path.GetDirectoryName(kStateFile));
+            typeof(TrialPeriodMonitor).GetMethod("encryptTrialStateTo", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(new TrialPeriodMonitor(kMessages), new object[] { saved, config.getTrialPeriodSecretKey(), store.CreateFile(kStateFile) });
+        }
+
+        [Theory]
+        [InlineData("3.8.12.0", 30)]    // a minor upgrade begins a new trial
+        [InlineData("3.9.0.5", 10)]     // a patch keeps the used days
+        public void onlyMajorOrMinorUpgradeResetsTheCountdown(string savedVersion, int daysLeft)
+        {
+            AppConfig config = newTrialInstallation();
+            saveStateOfVersion(config, savedVersion);
+            TrialPeriodMonitor monitor = new TrialPeriodMonitor(kMessages);
+            monitor.checkAndMemorizeStartOfTrialPeriod(config, null);
+            monitor.loadTrialPeriodState(config);
+            Assert.Equal(daysLeft, monitor.getDaysLeftOfTrialPeriod());
         }
     }
 }

@@ -591,8 +591,9 @@ namespace IXVAVIO
                 s.setRenderPosition(GridHudSettings.getRenderPositionByName(readString("GRID_HUD_POSITION",
                                                         GridHudSettings.getRenderPositionNameByEnum(s.getRenderPosition()))));
             }
-            catch (ArgumentException)
+            catch (ArgumentException e)
             {
+                Log.log("Error: invalid GRID_HUD_POSITION", e);
             }
             s.setShowOnlyDeltaValues(isEnabled("GRID_HUD_ONLY_DELTA_VALUES", s.isShowOnlyDeltaValues()));
             s.setHudTextColor(Color.FromArgb(readInt("GRID_HUD_TEXT_COLOR", s.getHudTextColor().ToArgb())));
