@@ -1,10 +1,15 @@
 // Stands in for the Win32 serial port of the native helper library: a COM -port handle armed with
 // SetCommMask, waited on with WaitCommEvent and read with GetCommModemStatus. Linux has no such API,
 // and Mono's SerialPort can't read the modem pins of a pty, never raises PinChanged and can't read RI
-// at all, so the modem pins here are simulated: each port name has CTS, DSR and RI levels that code
-// (a test) sets with setPinLevel(). A level change wakes waitCommEvent() when the event mask selects
-// that pin. A port opens when the system lists it (SerialPort.GetPortNames()) or when it was added
-// with addSimulatedPort().
+// at all, so the modem pins here are simulated: each port name has CTS, DSR and RI levels, set with
+// setPinLevel(). A level change wakes waitCommEvent() when the event mask selects that pin. A port
+// opens when the system lists it (SerialPort.GetPortNames()) or when it was added with addSimulatedPort().
+// While a port is open, its levels come from a pin file in the system temp folder, named after the last
+// part of the port name: /dev/ttyS0 reads /tmp/Capture-H-ttyS0.pins, COM3 reads Capture-H-COM3.pins.
+// It is read when the port opens and every 50 ms while the listener waits; each CTS=, DSR= or RI= with
+// 1 (high) or 0 (low) sets that pin, pins it does not name keep their level. Raise and lower CTS with
+//     echo CTS=1 > /tmp/Capture-H-ttyS0.pins
+//     echo CTS=0 > /tmp/Capture-H-ttyS0.pins
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +52,30 @@ namespace IXVAVIO
                 _portName = portName;
                 _bOpen = true;
                 _openPorts.Add(this);
+                readPinFile();
+            }
+        }
+
+        // Sets the pins that the port's pin file names (a line like "CTS=1 DSR=0 RI=0")
+        private void readPinFile()
+        {
+            string text;
+            try
+            {
+                text = File.ReadAllText(Path.Combine(Path.GetTempPath(), "Capture-H-" + Path.GetFileName(_portName) + ".pins"));
+            }
+            catch (IOException)
+            {
+                return;
+            }
+            foreach (string item in text.ToUpperInvariant().Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] pinAndLevel = item.Split('=');
+                uint pin = pinAndLevel[0] == "CTS" ? EV_CTS : pinAndLevel[0] == "DSR" ? EV_DSR : pinAndLevel[0] == "RI" ? EV_RING : 0;
+                if (pin != 0 && pinAndLevel.Length == 2)
+                {
+                    setPinLevel(_portName, pin, pinAndLevel[1] == "1");
+                }
             }
         }
 
@@ -103,9 +132,11 @@ namespace IXVAVIO
             {
                 int start = Environment.TickCount;
                 int remaining = timeoutMs;
+                readPinFile();
                 while (_bOpen && _pendingEvents == 0 && !_bCancelWait && remaining > 0)
                 {
-                    Monitor.Wait(_lock, remaining);
+                    Monitor.Wait(_lock, Math.Min(remaining, 50));
+                    readPinFile();
                     remaining = timeoutMs - (Environment.TickCount - start);
                 }
                 uint events = _pendingEvents;

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
+using System.IO;
 using System.Resources;
+using System.Threading;
 using Xunit;
 using Policy = IXVAVIO.SerialEventTriggerPolicy;
 
@@ -34,9 +36,20 @@ namespace IXVAVIO.Tests
 
         private static string newSimulatedPort()
         {
-            string port = "SIM" + Guid.NewGuid().ToString("N");
+            string port = "/dev/SIM" + Guid.NewGuid().ToString("N");
             WinSerialPort.addSimulatedPort(port);
             return port;
+        }
+
+        // The pin file of a port /dev/X: the user writes the pin levels there
+        private static string pinFile(string port)
+        {
+            return Path.Combine(Path.GetTempPath(), "Capture-H-" + port.Substring("/dev/".Length) + ".pins");
+        }
+
+        private static void writePins(string port, string pins)
+        {
+            File.WriteAllText(pinFile(port), pins + "\n");
         }
 
         private static SerialPortSettings settings(string port, Policy ri, Policy dsr, Policy cts)
@@ -45,37 +58,38 @@ namespace IXVAVIO.Tests
         }
 
         [Fact]
-        public void pinChangesReachTheEventHandlerByTheirPolicies()
+        public void pinsWrittenToThePinFileReachTheEventHandlerByTheirPolicies()
         {
             string port = newSimulatedPort();
             EventsRecorder handler = new EventsRecorder();
             using (SerialPortListener listener = new SerialPortListener(50))
             {
+                // A pin that is already high when the monitoring starts gives its state, not an event
+                writePins(port, "DSR=1");
                 Assert.Null(listener.openPort(handler,
                     settings(port, Policy.kRisingEdge, Policy.kSignalHighIsOn, Policy.kRisingEdgeToggles), _messages));
-                // A pin that is already high when the monitoring starts gives its state, not an event
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_DSR, true);
                 listener.beginMonitoringEvents(_messages, null);
                 Assert.True(listener.isDsrPinInActiveState());
 
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_CTS, true);
+                writePins(port, "CTS=1");
                 Assert.Equal("CTS True", handler.next());
                 // The falling CTS edge is "no action" under a toggle policy: only DSR is reported
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_CTS, false);
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_DSR, false);
+                writePins(port, "CTS=0 DSR=0");
                 Assert.Equal("DSR False", handler.next());
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_CTS, true);
+                writePins(port, "CTS=1");
                 Assert.Equal("CTS False", handler.next());
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_RING, true);
+                writePins(port, "RI=1");
                 Assert.Equal("RI True", handler.next());
 
                 listener.closePort();
                 Assert.False(listener.isEventMonitoringStarted());
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_RING, false);
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_RING, true);
+                writePins(port, "RI=0");
+                Thread.Sleep(100);
+                writePins(port, "RI=1");
                 string late;
                 Assert.False(handler.events.TryTake(out late, 300));
             }
+            File.Delete(pinFile(port));
         }
 
         [Fact]
@@ -91,11 +105,11 @@ namespace IXVAVIO.Tests
                     settings(port, Policy.kDisabled, Policy.kDisabled, Policy.kSignalLowIsOn), _messages));
                 listener.beginMonitoringEvents(_messages, null);
 
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_DSR, true);
-                WinSerialPort.setPinLevel(port, WinSerialPort.EV_CTS, true);
+                writePins(port, "DSR=1 CTS=1");
                 Assert.Equal("CTS False", handler.next());
                 Assert.False(listener.isDsrPinEnabled());
             }
+            File.Delete(pinFile(port));
         }
 
         [Fact]
