@@ -13,12 +13,10 @@ namespace IXVAVIO
         private AvgComputer _intervals;
         private long _lastInputTicks;
         private double _credit;
-        private LogWindow _logWindow;
 
         public FrameDecimator(double targetFps, LogWindow logWindow)
         {
             _targetFps = targetFps;
-            _logWindow = logWindow;
             _intervals = new AvgComputer(kNumOfIntervals);
             resetInputFpsTracking();
         }
@@ -83,7 +81,6 @@ namespace IXVAVIO
 
         public void Dispose()
         {
-            _logWindow = null;
         }
     }
 }

@@ -39,13 +39,13 @@ namespace NPlot
 
     public class PlotSurface2D
     {
-        public enum XAxisPosition { Top, Bottom }
-        public enum YAxisPosition { Left, Right }
+        public enum XAxisPosition { Top }
+        public enum YAxisPosition { Left }
     }
 
     public class Legend
     {
-        public enum Placement { Inside, Outside }
+        public enum Placement { Inside }
 
         public Placement VerticalEdgePlacement { get; set; }
         public Placement HorizontalEdgePlacement { get; set; }
@@ -147,11 +147,6 @@ namespace NPlot.Windows
         public Legend Legend { get; set; }
         public int LegendZOrder { get; set; }
         public SmoothingMode SmoothingMode { get; set; }
-
-        public PlotSurface2D()
-        {
-            DoubleBuffered = true;
-        }
 
         public void Clear()
         {

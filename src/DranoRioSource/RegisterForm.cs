@@ -8,7 +8,6 @@ namespace IXVAVIO
     // machine's system id, and stores them in the settings. The caller checks the registration afterwards.
     public class RegisterForm : Form
     {
-        private MessageBundle _messages;
         private TextBox[] _fields;
         private TextBox _textBoxCode;
 
@@ -19,7 +18,6 @@ namespace IXVAVIO
 
         public RegisterForm(MessageBundle messages)
         {
-            _messages = messages;
             AppConfig config = Configuration.getMainConfiguration();
             Text = Module1.ReplaceCaptureBrandName("Capture-H registration");
             FormBorderStyle = FormBorderStyle.FixedDialog;

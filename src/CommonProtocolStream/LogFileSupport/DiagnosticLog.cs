@@ -21,8 +21,6 @@ namespace IXVAVIO
         private static readonly byte[] kSalt = System.Text.Encoding.ASCII.GetBytes("DranoRio");
 
         private string _logFile;
-        private Encoding _encoding;
-        private MessageBundle _messages;
         private object _lock;
         private List<VersionLogFileItem> _versions;
         private List<CameraUpTimeLogFileItem> _cameras;
@@ -31,8 +29,6 @@ namespace IXVAVIO
         public DiagnosticLog(string logFile, Encoding encoding, MessageBundle messages)
         {
             _logFile = logFile;
-            _encoding = encoding;
-            _messages = messages;
             _lock = new object();
             _versions = new List<VersionLogFileItem>();
             _cameras = new List<CameraUpTimeLogFileItem>();

@@ -31,18 +31,16 @@ namespace IXVAVIO
 
         private static Dictionary<string, CaptureRateLimits> _limitsByModel;
 
-        private string _cameraModel;
         private FpsLimits _maxCaptureFpsLimits;
 
         static CaptureRateLimits()
         {
             _limitsByModel = new Dictionary<string, CaptureRateLimits>();
-            _limitsByModel.Add("VCXU-15M", new CaptureRateLimits("VCXU-15M", new FpsLimits(220.0, 440.0)));
+            _limitsByModel.Add("VCXU-15M", new CaptureRateLimits(new FpsLimits(220.0, 440.0)));
         }
 
-        public CaptureRateLimits(string cameraModel, FpsLimits maxCaptureFpsLimits)
+        public CaptureRateLimits(FpsLimits maxCaptureFpsLimits)
         {
-            _cameraModel = cameraModel;
             _maxCaptureFpsLimits = maxCaptureFpsLimits;
         }
 
@@ -53,12 +51,7 @@ namespace IXVAVIO
             {
                 return limits;
             }
-            return new CaptureRateLimits(cameraModel, new FpsLimits(AbstractCameraControll.CAMERA_INVALID_FPS, AbstractCameraControll.CAMERA_INVALID_FPS));
-        }
-
-        public string getCameraModel()
-        {
-            return _cameraModel;
+            return new CaptureRateLimits(new FpsLimits(AbstractCameraControll.CAMERA_INVALID_FPS, AbstractCameraControll.CAMERA_INVALID_FPS));
         }
 
         public FpsLimits getMaxCaptureFpsLimits()

@@ -35,16 +35,6 @@ namespace IXVAVIO
             updateSettings(_fpsLimit, false);
         }
 
-        public bool isEnabled()
-        {
-            return _bEnabled;
-        }
-
-        public double getFpsLimit()
-        {
-            return _fpsLimit;
-        }
-
         // Captured frames per signal pulse at the capture frame rate; 0 turns the signal off (disabled, no limit or unknown rate).
         public int updateFrameDecimation(double captureFps)
         {
