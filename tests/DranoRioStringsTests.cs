@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Resources;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -39,6 +42,16 @@ namespace IXVAVIO.Tests
             ResourceManager strings = new ActiveLocale().getLocalizedResources();
             Assert.True(keys.Count > 250);
             Assert.Empty(keys.FindAll(key => string.IsNullOrWhiteSpace(strings.GetString(key))));
+
+            // Each language that the program offers has a translation of every English text, under the same keys
+            Func<CultureInfo, string[]> keysOf = culture => strings.GetResourceSet(culture, true, false).Cast<DictionaryEntry>().Select(entry => (string)entry.Key).OrderBy(key => key).ToArray();
+            foreach (LocaleName locale in ActiveLocale.getSupportedLocales())
+            {
+                if (!new ActiveLocale(locale.getCultureCode()).isEnglishLocale())
+                {
+                    Assert.Equal(keysOf(CultureInfo.InvariantCulture), keysOf(new CultureInfo(locale.getCultureCode())));
+                }
+            }
         }
     }
 }

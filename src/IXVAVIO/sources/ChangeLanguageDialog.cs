@@ -26,8 +26,8 @@ namespace IXVAVIO
                     _comboBoxLanguage.SelectedItem = locale;
                 }
             }
-            Button ok = new Button { Text = "OK", Location = new Point(120, 52), Size = new Size(80, 26) };
-            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(208, 52), Size = new Size(80, 26) };
+            Button ok = new Button { Text = messages.getLocalizedString("ButtonOk"), Location = new Point(120, 52), Size = new Size(80, 26) };
+            Button cancel = new Button { Text = messages.getLocalizedString("ButtonCancel"), DialogResult = DialogResult.Cancel, Location = new Point(208, 52), Size = new Size(80, 26) };
             ok.Click += new EventHandler(buttonOk_Click);
             Controls.Add(_comboBoxLanguage);
             Controls.Add(ok);
