@@ -321,6 +321,7 @@ namespace IXVAVIO
                     bool_t bReconnecting = _camReconnectorState == CameraReConnectorState.ReConnecting;
 
                     stopCameraTempPollTimer();
+                    _tempMonitor = new CameraTemperatureMonitor(_appConfig.loadCameraTemperatureLimitSettings(), (UiMessages)_messages); // a temperature stop ends with its camera
                     /** avoid sudden auto re-connection while closing camera */
                     stopCameraReConnectWatchDog();
 
