@@ -610,6 +610,7 @@ namespace IXVAVIO
                 {
                     return;
                 }
+                _diagnosticsLog.getCameraUpTimeEntry(cam.getOpenCameraFullName()).updateMaxMeasuredTemperature(temp);
                 if (_bShowCameraTemp)
                 {
                     updateStatusBarCameraTempLabel(temp, bLimitExceeded);
