@@ -53,6 +53,8 @@ namespace IXVAVIO
         {
             dst = getOrReAllocateBmp(dst, src.PixelFormat, src.Width, src.Height);
             copy(src, dst);
+            if ((src.PixelFormat & PixelFormat.Indexed) != 0)
+                dst.Palette = src.Palette;
             return dst;
         }
 

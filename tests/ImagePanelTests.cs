@@ -81,6 +81,22 @@ namespace IXVAVIO.Tests
             }
         }
 
+        // Snapshot and Save as of an opened 8-bit palette image keep its colours
+        [Fact]
+        public void theShownCopyOfAPaletteImageHasItsColours()
+        {
+            Bitmap bmp = new Bitmap(4, 4, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+            System.Drawing.Imaging.ColorPalette palette = bmp.Palette;
+            palette.Entries[0] = Color.Red;
+            bmp.Palette = palette;
+            using (TestPanel panel = new TestPanel(100, 50, new GridHudSettings()))
+            {
+                panel.SetSingleBitmap(bmp, 8); // as File > Open image
+                int bits = 0;
+                Assert.Equal(Color.Red.ToArgb(), panel.getShownImageCopy(ref bits).GetPixel(1, 1).ToArgb());
+            }
+        }
+
         [Fact]
         public void zoomAndFitMapThePanelToTheImage()
         {
