@@ -10,6 +10,7 @@ namespace IXVAVIO
         private static readonly string[] kImageFormats = { "jpg", "png", "bmp", "tif" };
 
         private SnapshotSettings _settings;
+        private MessageBundle _bundle;
         private TextBox textBoxPath;
         private ComboBox comboBoxFormat;
         private CheckBox checkBoxPreview;
@@ -18,6 +19,7 @@ namespace IXVAVIO
         public SnapshotSettingsDialog(MessageBundle pBundle, SnapshotSettings settings)
         {
             _settings = settings;
+            _bundle = pBundle;
 
             TableLayoutPanel table = new TableLayoutPanel();
             table.ColumnCount = 3;
@@ -53,7 +55,6 @@ namespace IXVAVIO
 
             Button buttonOk = new Button();
             buttonOk.Text = pBundle.getLocalizedString("ButtonOk");
-            buttonOk.DialogResult = DialogResult.OK;
             buttonOk.Click += new EventHandler(buttonOk_Click);
             Button buttonCancel = new Button();
             buttonCancel.Text = pBundle.getLocalizedString("ButtonCancel");
@@ -102,10 +103,16 @@ namespace IXVAVIO
 
         private void buttonOk_Click(object sender, EventArgs e)
         {
+            if (textBoxPath.Text.Trim().Length == 0)
+            {
+                new SnapshotMessages(_bundle).showError(this, new CaptionKey("SnapshotErrorTitleFileSaveFails"), new MessageKey("ExportErrorPathZero"));
+                return;
+            }
             _settings._snapshotsPath = textBoxPath.Text.Trim();
             _settings._imageFormat = (string)comboBoxFormat.SelectedItem;
             _settings._showSnapshotPreview = checkBoxPreview.Checked;
             _settings._bConvertHighDynamicRangeTo8Bit = checkBoxConvertTo8Bit.Checked;
+            DialogResult = DialogResult.OK;
         }
     }
 }
