@@ -449,7 +449,7 @@ namespace IXVAVIO
                                         image = _timeStampsRenderer.renderTo(timeStamp, image);
 
                                     GridDrawItemsCache gridCache = _gridDrawItemsCache;
-                                    if( gridCache != null )
+                                    if( gridCache != null && _settings.isSaveGuideLinesWithImages() )
                                         image = gridCache.renderCurrentGridDrawItemsTo(image);
 
                                     return storeFrameToVideo(image, timeStamp, detailBitsPerPixel);
@@ -525,7 +525,7 @@ namespace IXVAVIO
                             image = _timeStampsRenderer.renderTo(timeStamp, image);
 
                         GridDrawItemsCache gridCache = _gridDrawItemsCache;
-                        if( gridCache != null )
+                        if( gridCache != null && _settings.isSaveGuideLinesWithImages() )
                             image = gridCache.renderCurrentGridDrawItemsTo(image);
 
                         ImageFormat imgFormatLocalRef = _imgFormat;
