@@ -548,6 +548,13 @@ public partial class RamImageBuf : IVideoBuffer
                 return (byte)((_mode == BufferingMode.RingBuffer) ? 1 : 0) != 0;
             }
         }
+
+        // The statistics shown by the RAM buffer statistics box: frames held, memory used of its limit, time span held
+        public override string ToString()
+        {
+            return "Frames: " + NumOfFrames + " (" + BufferFullness.ToString("F1") + "% full), memory: " + (MemUsage >> 20) + " of " + (MemLimit >> 20) + " MB"
+                 + Environment.NewLine + "First: " + StartTime.ToString("HH:mm:ss.fff") + ", last: " + EndTime.ToString("HH:mm:ss.fff") + Environment.NewLine;
+        }
         public enum BufferingMode
         {
             SingleBuffer,
