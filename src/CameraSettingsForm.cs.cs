@@ -2844,7 +2844,7 @@ namespace IXVAVIO
           if (auxSyncOut.Equals("Off") == false)
           {
             String configIniValue = this.comboBoxSyncOut.Tag as string;
-            if (!String.IsNullOrWhiteSpace(configIniValue))
+            if (!String.IsNullOrWhiteSpace(configIniValue) && !configIniValue.Equals("Off"))
             {
               auxSyncOut = configIniValue;
             }
