@@ -433,6 +433,10 @@ internal partial class Module1
 				activeLocale.changeThreadCultureToActiveCulture(Thread.CurrentThread);
 			}
 			UpdateCaptureSoftwareVersion(appConfig);
+			if (HasCommandLineArgument(lpCmdLine))
+			{
+				return RunInitialSetup(appConfig, messageBundle);
+			}
 			if (ww)
 			{
 				string mainFormTitle = Form1.getProgramMainFormTitle(num1, messageBundle);
