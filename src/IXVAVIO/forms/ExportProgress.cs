@@ -356,7 +356,7 @@ namespace IXVAVIO
 					this.Text = "Please wait: Uploading video to the cloud...";
 					_parent.bExportPaused = false;
 					this.progressBar.Value = 0;
-					this.labelProgress.Text = "0.0%";
+					this.labelProgress.Text = "0.0";
 					_intCloudProgress = 0;
 					_bUploadStarted = false;
 
@@ -409,7 +409,7 @@ namespace IXVAVIO
 				{
 					this.progressBar.Value = progVal;
 					int progValTmp = progVal;
-					this.labelProgress.Text = progValTmp.ToString("F1") + "%";
+					this.labelProgress.Text = progValTmp.ToString("F1");
 					_intCloudProgress = progVal;
 				}
 			}
