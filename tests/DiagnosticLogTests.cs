@@ -25,5 +25,13 @@ namespace IXVAVIO.Tests
             Assert.Contains("47.50", reread.getLineValue());
             File.Delete(file);
         }
+
+        // The version line keeps the day it was first written (day.month.year), whatever the culture's date order
+        [Fact]
+        public void versionLineReadsBackItsDate()
+        {
+            string line = new VersionLogFileItem(new DateTime(2026, 12, 10), "3.9.0.7").ToString();
+            Assert.Equal(line, VersionLogFileItem.parseFromLine(line).ToString());
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace IXVAVIO
             if (!string.IsNullOrWhiteSpace(swVersion) && !string.IsNullOrWhiteSpace(timeFirstWrote))
             {
                 DateTime result = new DateTime();
-                if(DateTime.TryParse(timeFirstWrote, out result)) { return (new VersionLogFileItem(result, swVersion)); }
+                if(DateTime.TryParseExact(timeFirstWrote, kDatePattern, null, System.Globalization.DateTimeStyles.None, out result)) { return (new VersionLogFileItem(result, swVersion)); }
             }
 
             return (null);
