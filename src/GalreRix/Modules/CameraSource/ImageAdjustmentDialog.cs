@@ -1895,7 +1895,7 @@ namespace IXVAVIO {
         private void ImageAdjustmentDialog_FormClosing(object sender, FormClosingEventArgs e) {
             lock(this._cameraMutex) { //acquire the lock in scope
                 this._bFormClosing = true;
-                this._closeReason = e.CloseReason;
+                this._closeReason = (this.DialogResult == DialogResult.OK) ? CloseReason.None : e.CloseReason; //Mono reports UserClosing for a button with a DialogResult: Set is no user close
                 AbstractAdjustableSource pImgSrc = this._pSource;
                 if(pImgSrc != null) {
                     pImgSrc.stopImageAcquisition();

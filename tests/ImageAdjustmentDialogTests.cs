@@ -1,0 +1,45 @@
+using System.Windows.Forms;
+using Xunit;
+
+namespace IXVAVIO.Tests
+{
+    [Collection("Camera")]
+    public class ImageAdjustmentDialogTests
+    {
+        private static readonly MessageBundle kMessages = new MessageBundle(new ActiveLocale(), new ActiveLocale().getLocalizedResources());
+
+        [Fact]
+        public void setIsNoUserCloseForTheMainWindow()
+        {
+            Configuration.getMainConfiguration(9712);
+            AbstractCameraControll camera = AbstractCameraControllTests.openAndStartCamera(AbstractCameraControll.SYSTEM_BAUMER, new AbstractCameraControllTests.FrameSink());
+            camera.StopCamera(); // as the main window does before it opens the dialog
+            try
+            {
+                using (ImageAdjustmentDialog dialog = new ImageAdjustmentDialog(kMessages))
+                using (Timer setWhenReady = new Timer())
+                {
+                    Button buttonSet = (Button)dialog.Controls.Find("buttonSet", true)[0];
+                    setWhenReady.Interval = 100;
+                    setWhenReady.Tick += (s, e) =>
+                    {
+                        if (buttonSet.Enabled)
+                        {
+                            setWhenReady.Stop();
+                            buttonSet.PerformClick();
+                        }
+                    };
+                    setWhenReady.Start();
+
+                    // hardware gain/gamma mode (no look-up table), as the main window opens it for a camera
+                    Assert.Equal(DialogResult.OK, dialog.showDialogUi(false, new AdjustableCameraSource(camera), null));
+                    Assert.NotEqual(CloseReason.UserClosing, dialog.getCloseReason());
+                }
+            }
+            finally
+            {
+                AbstractCameraControll.RelaseCameraControls();
+            }
+        }
+    }
+}
