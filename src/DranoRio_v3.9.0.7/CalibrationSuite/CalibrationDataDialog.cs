@@ -382,7 +382,6 @@ namespace IXVAVIO
 			// buttonCalibrate
 			// 
 			resources.ApplyResources(this.buttonCalibrate, "buttonCalibrate");
-			this.buttonCalibrate.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.buttonCalibrate.Name = "buttonCalibrate";
 			this.buttonCalibrate.UseVisualStyleBackColor = true;
 			this.buttonCalibrate.Click += new System.EventHandler(this.buttonCalibrate_Click);
@@ -554,6 +553,7 @@ namespace IXVAVIO
 			string rawLogFilesPath = this.getActualLabelCurrentLogFilePath();
 				
 			this._settings.setLogFilesPath(rawLogFilesPath);
+			this.DialogResult = DialogResult.OK;
 		}
 
 		public void setCameraId(string cameraId)

@@ -255,7 +255,6 @@ namespace IXVAVIO
             // buttonCalibrate
             // 
             resources.ApplyResources(this.buttonCalibrate, "buttonCalibrate");
-            this.buttonCalibrate.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.buttonCalibrate.Name = "buttonCalibrate";
             this.buttonCalibrate.UseVisualStyleBackColor = true;
             this.buttonCalibrate.Click += new System.EventHandler(this.buttonCalibrate_Click);
@@ -638,6 +637,7 @@ namespace IXVAVIO
             AppConfig config = Configuration.getMainConfiguration();
             config.saveCalibrationSettings(settings);
             config.WriteSetting(AppConfig.CALIBRATION_DONE_AT_LEAST_ONCE, "true", null, true);
+            this.DialogResult = DialogResult.OK;
         }
 
         private void textBoxUnit_KeyUp(object sender, KeyEventArgs e)
