@@ -4,7 +4,6 @@ using Xunit;
 
 namespace IXVAVIO.Tests
 {
-    [Collection("Camera")] // not beside the image adjustment dialog test: two modal loops on two threads break Mono's X11 driver
     public class CalibrationDataDialogTests
     {
         private static readonly MessageBundle kMessages = new MessageBundle(new ActiveLocale(), new ActiveLocale().getLocalizedResources());

@@ -3,21 +3,12 @@ using System.Windows.Forms;
 
 namespace IXVAVIO
 {
-    // Message boxes of the export dialog
-    public class ExportMessages : UiMessages
+    // Message boxes of the export dialog; it asks to create a missing folder as the snapshot does
+    public class ExportMessages : SnapshotMessages
     {
         public ExportMessages(MessageBundle pBundle)
             : base(pBundle)
         {
-        }
-
-        public DialogResult showCreateMissingFolderQuestion(IWin32Window pParent, string folderPath)
-        {
-            return showQuestion(pParent,
-                new CaptionKey("SnapshotQuestionTitleCreateFolder"),
-                new MessageKey("SnapshotQuestionCreateFolder"),
-                MessageBoxButtons.YesNo,
-                folderPath);
         }
 
         public void showInvalidVideoNameError(IWin32Window pParent, MessageKey msg)
