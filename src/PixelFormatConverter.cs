@@ -36,7 +36,7 @@ namespace IXVAVIO
         // Pixels of src into dst of the same size and format
         public static void copy(Bitmap src, Bitmap dst)
         {
-            long rowBytes = (long)src.Width * Image.GetPixelFormatSize(src.PixelFormat) / 8;
+            long rowBytes = ((long)src.Width * Image.GetPixelFormatSize(src.PixelFormat) + 7) / 8; // a part byte at the row's end too
             using (BitmapReadLock srcLock = new BitmapReadLock(src))
             using (BitmapWriteLock dstLock = new BitmapWriteLock(dst))
             {

@@ -73,7 +73,7 @@ namespace IXVAVIO.Tests
         }
 
         [Fact]
-        public void setCameraSettingsAppliesRoiGainAndFrameRate()
+        public void setCameraSettingsAppliesRoiGainFrameRateAndSyncOutput()
         {
             FrameSink sink = new FrameSink();
             AbstractCameraControll camera = openAndStartCamera(AbstractCameraControll.SYSTEM_BAUMER, sink);
@@ -84,6 +84,7 @@ namespace IXVAVIO.Tests
             settings._roiY1 = 530;
             settings._gain = 6;
             settings._targetFps = 1000.0; // above the limit of 480 rows
+            settings._auxSyncOutLineSource = "ExposureActive"; // on the line that the IO lines' defaults reset
 
             CameraSettings applied = camera.SetCameraSettings(settings, IoLinesView.Laser, null, null);
 
@@ -93,6 +94,7 @@ namespace IXVAVIO.Tests
             Assert.Equal(6, camera.getGain());
             Assert.Equal(8, applied._bitDepth);
             Assert.Equal(495.0, applied._targetFps, 6);
+            Assert.Equal("ExposureActive", camera.getIoAuxSelectedSyncSource());
 
             int nBefore = sink.count();
             sink.waitForFrames(nBefore + 3);

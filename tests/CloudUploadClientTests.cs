@@ -70,6 +70,13 @@ namespace IXVAVIO.Tests
             Assert.Equal(CloudUploadClient.State.kCompletedOk, upload("pass", video, out reason));
             Assert.StartsWith("OK", reason);
             Assert.Equal(video, File.ReadAllBytes(Path.Combine(_dir, "stored", "clip.webm")));
+
+            // the request as the server received it: the sensor, the weld id tagged with the upload time, the time taken
+            string served;
+            while (!(served = _server.StandardOutput.ReadLine()).StartsWith("200 POST")) { }
+            Assert.Contains("sensorId=SENSOR7&", served);
+            Assert.Matches("weldId=WELD9-[0-9]{6}-[0-9]{6}&", served);
+            Assert.Contains("dateTaken=20240506-070809123&", served);
         }
 
         [Fact]

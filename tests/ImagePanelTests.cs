@@ -81,19 +81,30 @@ namespace IXVAVIO.Tests
             }
         }
 
-        // Snapshot and Save as of an opened 8-bit palette image keep its colours
+        // Snapshot and Save as of an opened palette image keep its colours, and the last pixel of a row ending in a part byte
         [Fact]
-        public void theShownCopyOfAPaletteImageHasItsColours()
+        public unsafe void theShownCopyOfAPaletteImageHasItsColoursAndWholeRows()
         {
-            Bitmap bmp = new Bitmap(4, 4, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+            Bitmap bmp = new Bitmap(5, 4, System.Drawing.Imaging.PixelFormat.Format4bppIndexed);
             System.Drawing.Imaging.ColorPalette palette = bmp.Palette;
             palette.Entries[0] = Color.Red;
+            palette.Entries[1] = Color.Blue;
             bmp.Palette = palette;
+            System.Drawing.Imaging.BitmapData data = bmp.LockBits(new Rectangle(0, 0, 5, 4), System.Drawing.Imaging.ImageLockMode.ReadWrite, bmp.PixelFormat);
+            for (int y = 0; y < 4; y++)
+            {
+                byte* pRow = (byte*)data.Scan0 + y * data.Stride;
+                pRow[0] = pRow[1] = 0;
+                pRow[2] = 0x10;                                 // the fifth pixel, in the third byte's high half
+            }
+            bmp.UnlockBits(data);
             using (TestPanel panel = new TestPanel(100, 50, new GridHudSettings()))
             {
-                panel.SetSingleBitmap(bmp, 8); // as File > Open image
+                panel.SetSingleBitmap(bmp, PixelFormatConverter.getBitsPerChannel(bmp)); // as File > Open image
                 int bits = 0;
-                Assert.Equal(Color.Red.ToArgb(), panel.getShownImageCopy(ref bits).GetPixel(1, 1).ToArgb());
+                Bitmap copy = panel.getShownImageCopy(ref bits);
+                Assert.Equal(Color.Red.ToArgb(), copy.GetPixel(1, 1).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), copy.GetPixel(4, 3).ToArgb());
             }
         }
 

@@ -66,6 +66,25 @@ namespace IXVAVIO.Tests
             }
         }
 
+        // Without a time limit the fullness is the share of the memory limit in use; a full buffer refuses frames
+        [Fact]
+        public unsafe void fullnessOfABufferLimitedByMemoryFollowsItsMemoryUse()
+        {
+            using (RamImageBuf buf = new RamImageBuf())
+            {
+                byte[] gray8 = new byte[6];
+                fixed (byte* p8 = gray8)
+                {
+                    Assert.Equal(1, buf.storeGray8(DateTime.Now, p8, 3, 2));
+                    buf.MemLimit = 2 * buf.MemUsage;
+                    Assert.Equal(50.0, buf.BufferFullness, 3);
+                    Assert.Equal(1, buf.storeGray8(DateTime.Now, p8, 3, 2));
+                    Assert.Equal(100.0, buf.BufferFullness);
+                    Assert.Equal(0, buf.storeGray8(DateTime.Now, p8, 3, 2));
+                }
+            }
+        }
+
         // The export asks for guide lines and HUD texts: they are drawn into the stored gray frames
         [Fact]
         public unsafe void gridLinesAndTextsAreBurntIntoTheFramesForExport()

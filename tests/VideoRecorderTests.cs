@@ -126,6 +126,44 @@ namespace IXVAVIO.Tests
             }
         }
 
+        // Disc recording writes the guide lines into the images only when the recording settings ask for it
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void discRecordingWritesTheGuideLinesIntoTheImagesOnlyWhenAsked(bool bGuideLines)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "png" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(dir);
+            try
+            {
+                VideoRecSettings settings = new VideoRecSettings();
+                settings.setBasePath(dir);
+                settings.setMediaFormat("png");
+                settings.setCreateSubDirs(false);
+                settings.setSaveGuideLinesWithImages(bGuideLines);
+                DisplayList items = new DisplayList(new Size(63, 47));      // the largest pixel coordinates of a 64 x 48 frame
+                items.addLine(new Line2D(new PointF(0, 24), new PointF(63, 24)));
+                GridDrawItemsCache cache = new GridDrawItemsCache();
+                cache.update(items);
+                VideoRecorder recorder = new VideoRecorder(null, kMessages);
+                recorder.connectToGridDrawItemsCache(cache);                // as the main window does
+                Assert.True(recorder.start(settings, null));
+                Assert.True(recorder.storeFrameToDisc(new Bitmap(64, 48, PixelFormat.Format32bppRgb), DateTime.Now, true, null, 8));
+                recorder.stop();
+
+                string[] files = Directory.GetFiles(dir, "*.png", SearchOption.AllDirectories);
+                Assert.Single(files);
+                using (Bitmap saved = new Bitmap(files[0]))
+                {
+                    Assert.Equal(bGuideLines ? 255 : 0, (int)saved.GetPixel(40, 24).B);
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         // Requirement 583: a pre/post trigger RAM recording with T1 or T2 set to 0 (undefined) records one buffer of the other time:
         // a ring of T1 that the trigger stops, or a single pass of T2 that the trigger starts
         [Fact]

@@ -1512,12 +1512,11 @@ namespace IXVAVIO
                     this.setOutputLineInvertStatus(settings._outTriggerLineInverted);
                 }
             }
+            setBaumerIoLineSettingsOrDefaults(this, settings, ioLinesViewMode, messages);
             if (this.isIoAuxSyncOutSupported() && !String.IsNullOrWhiteSpace(settings._auxSyncOutLineSource))
             {
-                this.setIoAuxSelectedSyncSource(settings._auxSyncOutLineSource);
+                this.setIoAuxSelectedSyncSource(settings._auxSyncOutLineSource); // after the IO lines' defaults: the saved sync output stays in force
             }
-
-            setBaumerIoLineSettingsOrDefaults(this, settings, ioLinesViewMode, messages);
             return settings;
         }
 

@@ -824,6 +824,7 @@ namespace IXVAVIO {
             this._pSource = pSource;
             this._bSettingsChanged = false;
             this._closeReason = CloseReason.None;
+            this.DialogResult = DialogResult.None; //Mono keeps the last showing's result
             this.labelGainRounded.Visible = false;
             this.disableUiControls(); //disable the controls until we recover current settings from the camera
             Module1.CenterOnOwner(this);

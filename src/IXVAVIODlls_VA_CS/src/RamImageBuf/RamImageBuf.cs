@@ -729,11 +729,11 @@ public partial class RamImageBuf : IVideoBuffer
         {
             if (_bufferingTimeLimit != null)
             {
-                Interlocked.Exchange(ref _bufferingTimeUsagePercents, -1.0);
+                Interlocked.Exchange(ref _bufferingTimeUsagePercents, 0.0);
             }
             else
             {
-                Interlocked.Exchange(ref _bufferingTimeUsagePercents, 0.0);
+                Interlocked.Exchange(ref _bufferingTimeUsagePercents, -1.0);
             }
         }
 
