@@ -338,6 +338,7 @@ namespace IXVAVIO
             _calibratedBy =        other._calibratedBy        != null ? string.Copy(other._calibratedBy)       : string.Empty;
             _project =             other._project             != null ? string.Copy(other._project)            : string.Empty;
             _logFilename =         other._logFilename         != null ? string.Copy(other._logFilename)        : string.Empty;
+            _logFilesPath =        other._logFilesPath        != null ? string.Copy(other._logFilesPath)       : string.Empty;
             _mode = other._mode;
             _labelsDecimalPrecision = other._labelsDecimalPrecision;
             _linesLabelDecimalPrecision = other._linesLabelDecimalPrecision;
