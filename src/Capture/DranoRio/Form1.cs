@@ -376,6 +376,10 @@ namespace IXVAVIO
                         {
                             _messages.showCameraCloseError(getTopMostWindow());
                         }
+                        else
+                        {
+                            _camControll = null;
+                        }
                     }
 
                     setSrcCamButtonState(false);
