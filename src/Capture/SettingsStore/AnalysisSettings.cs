@@ -80,8 +80,8 @@ namespace IXVAVIO
         // Use explicit update. Handles dealing with chars/strings:
         public AnalysisSettings updateFrom(AnalysisSettings other)
         {
-            _moduleName = (string) other._moduleName.Clone();
-            _logFilename = (string) other._logFilename.Clone();
+            _moduleName = (string) other._moduleName?.Clone();
+            _logFilename = (string) other._logFilename?.Clone();
             _maxAlarmLimit = other._maxAlarmLimit;
             _minAlarmLimit = other._minAlarmLimit;
             _alarmsEnabled = other._alarmsEnabled;
