@@ -20,7 +20,8 @@ namespace IXVAVIO
 			{
 				return true;
 			}
-			return this.hpos % this.unit_x == 0
+			return this.unit_x != 0 && this.unit_y != 0
+				&& this.hpos % this.unit_x == 0
 				&& this.vpos % this.unit_y == 0
 				&& this.hsize % this.unit_x == 0
 				&& this.vsize % this.unit_y == 0;
