@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
@@ -63,6 +64,15 @@ namespace IXVAVIO
 
         public static LogFileItem parseFromLine(string logLine) { return (LogFileItem.parseFromLine(logLine, new LogFileItem())); }
 
-        protected static int compareLogItems(LogFileItem itemA, LogFileItem itemB) { return (itemA._lineId.CompareTo(itemB._lineId)); }
+        protected static int compareLogItems(LogFileItem itemA, LogFileItem itemB)
+        {
+            DateTime timeA, timeB;
+            if (DateTime.TryParseExact(itemA._lineId, kTimeFormat, CultureInfo.CurrentCulture, DateTimeStyles.None, out timeA)
+                && DateTime.TryParseExact(itemB._lineId, kTimeFormat, CultureInfo.CurrentCulture, DateTimeStyles.None, out timeB))
+            {
+                return (timeA.CompareTo(timeB));
+            }
+            return (itemA._lineId.CompareTo(itemB._lineId));
+        }
     }
 }
