@@ -82,6 +82,9 @@ namespace IXVAVIO
             other._gridDrawItems = this._gridDrawItems;
             other._bGrayscale = this._bGrayscale;
             other._bitsPerChannel = this._bitsPerChannel;
+            other._timeStamp = this._timeStamp;
+            other._markers.copy(this._markers);
+            other._bMarkersValid = this._bMarkersValid;
             return other;
         }
     }
