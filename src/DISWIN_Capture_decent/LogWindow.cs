@@ -141,7 +141,7 @@ namespace IXVAVIO
 
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
-                StreamWriter file = File.AppendText(saveFileDialog1.FileName);
+                StreamWriter file = File.CreateText(saveFileDialog1.FileName);
                 int numLines = (int)listBox.Items.Count;
                 for (int i = 0; i < numLines; i++)
                 {
