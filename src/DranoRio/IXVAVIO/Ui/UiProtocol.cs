@@ -20,7 +20,7 @@ namespace IXVAVIO
     /// 
     /// To address this, a shared state object tells ANY piece of code not to perform
     /// UI updates while this flag is cleared. A guard sets the flag for its lifetime and
-    /// toggles it back once disposed.
+    /// restores its prior value once disposed.
     /// 
     /// USAGE:
     ///     using (new UiUpdateGuard(UiUpdateGuard.kUpdatesDisabled, state)) { ... }
@@ -51,11 +51,13 @@ namespace IXVAVIO
    
         private UiUpdateState _state;
         private bool          _bStateToggled;
+        private bool          _bPriorState;
 
         public UiUpdateGuard([MarshalAs(UnmanagedType.U1)] bool bUpdatesAllowed, UiUpdateState state)
         {
             _state = state;
             _bStateToggled = false;
+            _bPriorState = state.isUiComponentUpdateAllowed();
             state.setUiComponentUpdateAllowedState(bUpdatesAllowed);
         }
 
@@ -68,7 +70,7 @@ namespace IXVAVIO
             if (_bStateToggled==false)
             {
                 _bStateToggled = true;
-                _state.toggleUiComponentUpdateAllowedState();
+                _state.setUiComponentUpdateAllowedState(_bPriorState);
             }
         }
 
