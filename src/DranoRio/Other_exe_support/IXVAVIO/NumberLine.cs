@@ -131,7 +131,8 @@ namespace IXVAVIO
         [return: MarshalAs(UnmanagedType.U1)]
         public bool setValueButKeepValueOrder(int idx, int value)
         {
-            if (value > getLimitBefore(idx) && value < getLimitAfter(idx))
+            if ((idx <= 0 ? value >= _minValue : value > getLimitBefore(idx)) &&
+                (idx >= _numValuesInUse - 1 ? value <= _maxValue : value < getLimitAfter(idx)))
             {
                 _values[idx] = value;
                 return true;
@@ -200,7 +201,7 @@ namespace IXVAVIO
                 int[] valueArray = _values;
                 minVal = valueArray[0];
                 maxVal = valueArray[currentNumOfValues - 1];
-                if ((maxVal - minVal) / (numOfValues - 1) <= 2)
+                if (numOfValues > 1 && (maxVal - minVal) / (numOfValues - 1) <= 2)
                 {
                     minVal = _minValue;
                     maxVal = _maxValue;
@@ -216,7 +217,7 @@ namespace IXVAVIO
             invalidateValues();
             if (numOfValues == 1)
             {
-                _values[0] = (maxVal - minVal) / 2;
+                _values[0] = (int)(((long)minVal + maxVal) / 2);
             }
             else
             {
@@ -228,7 +229,7 @@ namespace IXVAVIO
                 if (numOfValues > 2) // if three or more
                 {
                     newMaxVal = numOfValues - 1;
-                    diff = (maxVal - minVal) / newMaxVal;
+                    diff = (int)(((long)maxVal - minVal) / newMaxVal);
                     off = diff + minVal;
                     i = 1;
                     while (i < newMaxVal)
@@ -522,7 +523,7 @@ namespace IXVAVIO
                 // Then split by comma
                 char[] separators = { ',' };
                 string[] numberLineTokens = numberLinePart.Split(separators);
-                string[] valuesTokens = valuesPart.Split(separators);
+                string[] valuesTokens = valuesPart.Length > 0 ? valuesPart.Split(separators) : new string[0];
                 if (numberLineTokens.Length != 5)
                     return null;
 
