@@ -988,7 +988,7 @@ namespace IXVAVIO
                     if ( ! bgeneric )
                     {   // Overwrite core video path and name initial default only if relative path was not detected
                         this._tgtVideoFileInitialPath = filenameCurr;
-                        this._tgtVideoFileAndPath = filenameCurr;
+                        this._tgtVideoFileAndPath = filenameCurr + System.IO.Path.GetFileName(movieNameCurr);
                     }
                 }
             }
@@ -1019,7 +1019,15 @@ namespace IXVAVIO
                     if ( _messages.showCreateMissingFolderQuestion(this, potentialFolder) == DialogResult.Yes)
                     {
                         // Folder required for video exported videos when it does not exist, if user agrees:
-                        System.IO.Directory.CreateDirectory(potentialFolder);
+                        try
+                        {
+                            System.IO.Directory.CreateDirectory(potentialFolder);
+                        }
+                        catch (Exception eDir)
+                        {
+                            _messages.showInvalidVideoNameError(this, eDir);
+                            return false;
+                        }
                         return true;
                     }
                     else
