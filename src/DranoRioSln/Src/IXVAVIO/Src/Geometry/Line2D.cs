@@ -354,6 +354,8 @@ namespace IXVAVIO
                 double delta = Math.Abs(x - _p1.X);
                 if (delta < kLineEpsilon)
                     return _p1.Y;
+
+                return kInvalid;
             }
 
             float y = _slope * x + _intercept;
