@@ -306,7 +306,7 @@ namespace IXVAVIO
                     _buffers[0].clear();
                     _buffers[1].clear();
                 }
-                if (_recordingMode == RamRecordingMode.SinglePassRecord)
+                if (_recordingMode == RamRecordingMode.SinglePassRecord || _recordingMode == RamRecordingMode.ContinuosRingBuffer)
                 {
                     _activeBufferIdx = 0;
 
@@ -600,10 +600,10 @@ namespace IXVAVIO
                     lastFrameIdx = -1;
                     if (buf.findFirstFramesWithDuplicateTimestamp(ref firstFrameIdx, ref lastFrameIdx))
                     {
-                        return true;
+                        return false;
                     }
                 }
-                return false;
+                return true;
             }
         }
 
