@@ -122,6 +122,8 @@ namespace IXVAVIO
 
                 updateStatusBar(true);
             }
+            else
+                startOldFileAutoDelete();
         }
         #endregion /*** Recently Opened File MRU List Methods */
 
