@@ -1767,7 +1767,7 @@ namespace IXVAVIO {
 
                     conf.SaveCameraSettings(pUpdatedCamSettings, true, null);
 
-                } else if(pUid == null) {
+                } else if((pUid == null) && (bCameraSource == true)) {
                     this.goToErrorStateAndShowError();
                 }
             }
