@@ -13,7 +13,7 @@ public class RepeatButton : Button
         private int m_initdelay;
         private int m_repdelay;
         private Container components;
-        public RepeatButton(IContainer container)
+        public RepeatButton(IContainer container) : this()
         {
             bool flag = false;
 
@@ -70,6 +70,10 @@ public class RepeatButton : Button
             if (!once || down)
             {
                 base.OnClick(e);
+            }
+            else
+            {
+                once = false;
             }
         }
 
