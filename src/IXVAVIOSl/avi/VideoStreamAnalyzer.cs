@@ -202,6 +202,10 @@ namespace IXVAVIO
 		public bool analyze(IVideoBuffer buffer)
 		{
 			int maxFrameIdx = (buffer.getNumOfFrames() - 1);
+			if (maxFrameIdx < 0)
+			{
+				return false;
+			}
 			return analyze(buffer, 0, maxFrameIdx);
 		}
 
