@@ -156,6 +156,12 @@ namespace IXVAVIO
             }
 
             Bitmap b = new Bitmap(file);
+            if (PixelFormatConverter.getBitsPerChannel(b) == 8 && b.PixelFormat != PixelFormat.Format32bppArgb)
+            {
+                Bitmap b32 = new Bitmap(b);
+                b.Dispose();
+                b = b32;
+            }
 
             if (b.PixelFormat == PixelFormat.Format32bppArgb)
             {
