@@ -359,15 +359,24 @@ namespace IXVAVIO
             Exception excResult = null;
             string testWriteFullPathName = withDirSeparator(folderPath) + kPermissionTestFile;
             StreamWriter sw = null;
+            bool bTestFileExisted = File.Exists(testWriteFullPathName);
 
             try
             {
-                // Test whether can create files in folder, in the first place.
-                // Already supplies an error message in case that this doesn't work.
-                using (sw = File.CreateText(testWriteFullPathName))
+                if (bTestFileExisted)
                 {
-                    sw.WriteLine("This is Capture's recording root folder for images and videos.");
-                    sw.Flush(); sw.Close();
+                    // Keep the existing file untouched; only check that it can be opened for writing.
+                    using (new FileStream(testWriteFullPathName, FileMode.Open, FileAccess.Write)) { }
+                }
+                else
+                {
+                    // Test whether can create files in folder, in the first place.
+                    // Already supplies an error message in case that this doesn't work.
+                    using (sw = new StreamWriter(new FileStream(testWriteFullPathName, FileMode.CreateNew, FileAccess.Write)))
+                    {
+                        sw.WriteLine("This is Capture's recording root folder for images and videos.");
+                        sw.Flush(); sw.Close();
+                    }
                 }
             }
             catch (Exception exc)
