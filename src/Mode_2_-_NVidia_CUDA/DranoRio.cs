@@ -157,13 +157,14 @@ namespace IXVAVIO
                     //update current local settings (to keep params updateFromSettings() correct) if needs be
                     if (Interlocked.Read(ref _settingsVer) != Interlocked.Read(ref _activeSettingsVer))
                     {
+                        long newSettingsVer = Interlocked.Read(ref _settingsVer); //read before cloning the settings
                         lock (_settingsMutex)
                         {
                             settingsSnapshot = _settings.clone();
                         }
                         Thread.MemoryBarrier(); //always release the lock before doing anything else
                         scanParams = scanParams.updateFromSettings(settingsSnapshot);
-                        Interlocked.Exchange(ref _activeSettingsVer, _settingsVer); //should be after reading the new config
+                        Interlocked.Exchange(ref _activeSettingsVer, newSettingsVer); //should be after reading the new config
                     }
 
                     if (settingsSnapshot.isScanForDeletableFilesAllowed() && !deleter.hasErrors())
@@ -220,64 +221,74 @@ namespace IXVAVIO
             ulong numOfFiles = 0, numOfFolders = 0;
             FoldersFiles foundFiles = null;
 
-            foreach (string file in Directory.EnumerateFiles(path, "*.*"))
+            try
             {
-                numOfFiles++;
-                if (abortScanning(deleter)) break;
-
-                if (!isCaptureDeletableFile(file))
+                foreach (string file in Directory.EnumerateFiles(path, "*.*"))
                 {
+                    numOfFiles++;
+                    if (abortScanning(deleter)) break;
+
+                    if (!isCaptureDeletableFile(file))
+                    {
+                        waitForPendingDeleteOps(deleter);
+                        continue;
+                    }
+
+                    DateTime oldestTime = DateTime.Now - scanParams.FileAge;
+
+                    DateTime createTime;
+                    bool isQueued = false;
+                    if ((createTime = File.GetCreationTime(file)) <= oldestTime
+                        && deleter.getPendingCommandsBufferFullnessPercents() <= 0.75)
+                    {
+                        deleter.autoStartDeleter(scanParams.DeleteRateFilesSec);
+                        isQueued = deleter.submitNewDeleteCommand(path, Path.GetFileName(file));
+                    }
+
+                    if (!isQueued && createTime <= oldestTime)
+                    {
+                        //Add pending file into our collection of pending files per folders,
+                        //to submit them later.
+                        //Note: we have enough space in pending queue but if we still couldn't submit 
+                        //      for the delete, then we'll go pending...
+                        string fileName = Path.GetFileName(file);
+                        var fileTimeInfo = new FileTimeInfo(fileName, createTime);
+
+                        if (foundFiles == null)
+                        {
+                            foundFiles = new FoldersFiles(path);
+                            foundFiles.addFileTimeInfo(fileTimeInfo);
+                            folders.Add(foundFiles);
+                        }
+                        else
+                        {
+                            foundFiles.addFileTimeInfo(fileTimeInfo);
+                        }
+                    }
+
                     waitForPendingDeleteOps(deleter);
-                    continue;
                 }
-
-                DateTime oldestTime = DateTime.Now - scanParams.FileAge;
-
-                DateTime createTime;
-                bool isQueued = false;
-                if ((createTime = File.GetCreationTime(file)) <= oldestTime
-                    && deleter.getPendingCommandsBufferFullnessPercents() <= 0.75)
-                {
-                    deleter.autoStartDeleter(scanParams.DeleteRateFilesSec);
-                    isQueued = deleter.submitNewDeleteCommand(path, Path.GetFileName(file));
-                }
-
-                if (!isQueued && createTime <= oldestTime)
-                {
-                    //Add pending file into our collection of pending files per folders,
-                    //to submit them later.
-                    //Note: we have enough space in pending queue but if we still couldn't submit 
-                    //      for the delete, then we'll go pending...
-                    string fileName = Path.GetFileName(file);
-                    var fileTimeInfo = new FileTimeInfo(fileName, createTime);
-
-                    if (foundFiles == null)
-                    {
-                        foundFiles = new FoldersFiles(path);
-                        foundFiles.addFileTimeInfo(fileTimeInfo);
-                        folders.Add(foundFiles);
-                    }
-                    else
-                    {
-                        foundFiles.addFileTimeInfo(fileTimeInfo);
-                    }
-                }
-
-                waitForPendingDeleteOps(deleter);
             }
+            catch (IOException) { return; }
+            catch (UnauthorizedAccessException) { return; }
 
             if (abortScanning(deleter)) return;
 
-            foreach (string folder in Directory.EnumerateDirectories(path))
+            try
             {
-                ++numOfFolders;
-
-                if (scanParams.IsRecursive)
+                foreach (string folder in Directory.EnumerateDirectories(path))
                 {
-                    findFiles(folder, scanParams, folders, deleter);
+                    ++numOfFolders;
+
+                    if (scanParams.IsRecursive)
+                    {
+                        findFiles(folder, scanParams, folders, deleter);
+                    }
+                    if (abortScanning(deleter)) break;
                 }
-                if (abortScanning(deleter)) break;
             }
+            catch (IOException) { return; }
+            catch (UnauthorizedAccessException) { return; }
 
             if (abortScanning(deleter)) return;
 
