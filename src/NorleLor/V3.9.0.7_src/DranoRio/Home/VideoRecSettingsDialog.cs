@@ -961,7 +961,11 @@ namespace IXVAVIO
 
         private void buttonOk_Click( System.Object sender, System.EventArgs e)
         {
-            if(_settingsChanged)
+            bool zeroPrePostBufferTime = (checkBoxCaptureRAM.Checked == true &&
+                                          radioButtonRamPrePostTriggerBuffers.Checked == true &&
+                                          (System.Decimal.ToUInt64(numericUpDownBufferingTime.Value) +
+                                           System.Decimal.ToUInt64(numericUpDownBufferingTimeT2.Value)) == System.UInt64.MinValue);
+            if(_settingsChanged && !zeroPrePostBufferTime)
             {
                 AppConfig config = Configuration.getMainConfiguration();
                 _settings.setCreateSubDirs(checkBoxSubFolders.Checked);
