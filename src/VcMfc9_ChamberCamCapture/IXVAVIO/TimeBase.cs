@@ -66,7 +66,7 @@ namespace IXVAVIO
             long timerElapsedTicksSinceStart_safe = System.Threading.Interlocked.Read(ref _timerElapsedTicksSinceStart);
             long hostTimeCountingBaseTicks_safe = System.Threading.Interlocked.Read(ref _hostTimeCountingBaseTicks);
 
-            DateTime hostCurrentTime = new DateTime(hostTimeCountingBaseTicks_safe - timerElapsedTicksSinceStart_safe + timerElapsedTicksSinceStart);
+            DateTime hostCurrentTime = new DateTime(hostTimeCountingBaseTicks_safe + timerElapsedTicksSinceStart);
 
             return hostCurrentTime;
         }
