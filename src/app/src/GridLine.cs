@@ -297,8 +297,8 @@ namespace IXVAVIO
                     PointF ptCenterThis = _state.getRotatedGridLine(this).getCenterPoint();
                     PointF ptProjectOther = other._state.getRotatedGridLine(other).projectPointOnLine(ptCenterThis);
 
-                    vec.X = (int)(ptProjectOther.X - ptCenterThis.X);
-                    vec.Y = (int)(ptProjectOther.Y - ptCenterThis.Y);
+                    vec.X = System.Math.Abs((int)(ptProjectOther.X - ptCenterThis.X));
+                    vec.Y = System.Math.Abs((int)(ptProjectOther.Y - ptCenterThis.Y));
                 }
             }
 
