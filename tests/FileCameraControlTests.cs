@@ -12,14 +12,14 @@ namespace IXVAVIO.Tests
     {
         private string _folder;
 
-        // A folder of colour TIFF images, and a PNG of another size that the TIFF player leaves out
+        // A folder of colour TIFF images of 32 and 24 bits, and a PNG of another size that the TIFF player leaves out
         public FileCameraControlTests()
         {
             _folder = Path.Combine(Path.GetTempPath(), "FileCameraControlTests" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(_folder);
             for (int i = 0; i < 3; i++)
             {
-                using (Bitmap bmp = new Bitmap(64, 48, PixelFormat.Format32bppArgb))
+                using (Bitmap bmp = new Bitmap(64, 48, (i == 1) ? PixelFormat.Format24bppRgb : PixelFormat.Format32bppArgb))
                 using (Graphics g = Graphics.FromImage(bmp))
                 {
                     g.Clear(Color.FromArgb(255, 40 * i, 100, 200));
@@ -56,6 +56,7 @@ namespace IXVAVIO.Tests
                 Assert.Equal(new Size(64, 48), frame.Bmp.Size);
                 Assert.Equal(8, frame.BitsPerChannel);
             }
+            Assert.Contains(sink.Frames, frame => RamImageBufTests.readGray(frame.Bmp)[0] == (200 + 100 + 40) / 3);     // the 24-bit one, averaged
         }
     }
 }

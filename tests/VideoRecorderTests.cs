@@ -165,9 +165,10 @@ namespace IXVAVIO.Tests
         }
 
         // Requirement 583: a pre/post trigger RAM recording with T1 or T2 set to 0 (undefined) records one buffer of the other time:
-        // a ring of T1 that the trigger stops, or a single pass of T2 that the trigger starts
+        // a ring of T1 that the trigger stops (and that records anew, emptied, when restarted after its export), or a single
+        // pass of T2 that the trigger starts
         [Fact]
-        public void prePostTriggerRamRecordingWithOneTimeUndefinedUsesTheOther()
+        public unsafe void prePostTriggerRamRecordingWithOneTimeUndefinedUsesTheOther()
         {
             VideoRecSettings settings = new VideoRecSettings();
             settings.setCaptureToRAM(true);
@@ -178,6 +179,16 @@ namespace IXVAVIO.Tests
             Assert.True(recorder.start(settings, null));
             Assert.Equal(RamRecordingMode.ContinuosRingBuffer, recorder.getRamRecorder().RecordingMode);
             Assert.Equal<object>(5u, recorder.getRamRecorder().BufferingTimeLimit);
+            byte[] gray8 = new byte[6];
+            fixed (byte* p8 = gray8)
+            {
+                recorder.storeRamGray8(DateTime.Now, p8, 3, 2);
+                Assert.True(recorder.getRamRecorder().changeRecordingBufferTriggerSignal());
+                recorder.clearAndReStartRamRecord();
+                recorder.storeRamGray8(DateTime.Now, p8, 3, 2);
+                recorder.storeRamGray8(DateTime.Now.AddMilliseconds(40), p8, 3, 2);
+            }
+            Assert.Equal(2, recorder.getRamRecorder().getNumOfFrames());
             recorder.stop();
 
             settings.setRamBufferTimeLimitSeconds(0);
@@ -186,6 +197,27 @@ namespace IXVAVIO.Tests
             Assert.Equal(RamRecordingMode.SinglePassRecord, recorder.getRamRecorder().RecordingMode);
             Assert.Equal<object>(7u, recorder.getRamRecorder().BufferingTimeLimit);
             recorder.stop();
+        }
+
+        // Choosing a recording folder checks that files can be written there, with a file readme.txt that it removes again;
+        // a readme.txt of the user's own stays as it is
+        [Fact]
+        public void theRecordingFolderWriteCheckKeepsTheUsersOwnReadme()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "rec" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                Assert.Null(FileAndFolderNameService.isUserAllowedToWriteFileToFolder(dir));
+                Assert.Empty(Directory.GetFiles(dir));
+                File.WriteAllText(Path.Combine(dir, "readme.txt"), "mine");
+                Assert.Null(FileAndFolderNameService.isUserAllowedToWriteFileToFolder(dir));
+                Assert.Equal("mine", File.ReadAllText(Path.Combine(dir, "readme.txt")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         // The VP8 frame times must run forward: a frame from the past stops the recording with an error
