@@ -880,7 +880,15 @@ namespace IXVAVIO
             {
                 if (messages.showCreateMissingFolderQuestion(getTopMostWindow(), folder) != DialogResult.Yes)
                     return;
-                Directory.CreateDirectory(folder);
+                try
+                {
+                    Directory.CreateDirectory(folder);
+                }
+                catch (Exception)
+                {
+                    messages.showSnapshotSaveFailsError(getTopMostWindow(), folder);
+                    return;
+                }
             }
             string fileName = folder + DateTime.Now.ToString(Module1.GetTimestampFormat(Module1.GetDefaultTimestampResolution()))
                                      + "." + settings._imageFormat;
