@@ -225,7 +225,7 @@ namespace IXVAVIO
 
       public unsafe BinningExposureStartDelayControl* getExposureStartDelayControlValues(BinningExposureStartDelayControl* getControl)
       {
-         Module1.azn(getControl, _exposureStartDelayDefault, _exposureStartDelayBinning);
+         Module1.FillBinningExposureStartDelays(getControl, _exposureStartDelayDefault, _exposureStartDelayBinning);
          return getControl;
       }
 

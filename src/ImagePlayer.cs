@@ -101,7 +101,7 @@ namespace IXVAVIO
                 Monitor.Exit(_lock);
             }
             setCommand(ImagePlayerCmd.CONNECT_TO_BUFFER);
-            waitForCommandExec(Module1.yi);
+            waitForCommandExec(Module1.kImagePlayerCommandTimeoutSec);
         }
 
         public void setPlaybackFrameRate(double fps)
@@ -140,7 +140,7 @@ namespace IXVAVIO
         {
             if (requestPause())
             {
-                waitForCommandExec(Module1.yi);
+                waitForCommandExec(Module1.kImagePlayerCommandTimeoutSec);
             }
         }
 
@@ -148,7 +148,7 @@ namespace IXVAVIO
         {
             _seekToPos = position;
             setCommand(ImagePlayerCmd.SEEK_TO);
-            waitForCommandExec(Module1.yi);
+            waitForCommandExec(Module1.kImagePlayerCommandTimeoutSec);
         }
 
         public void refresh()
@@ -157,7 +157,7 @@ namespace IXVAVIO
             if ((currentCommand != ImagePlayerCmd.PLAY_FORWARD) && (currentCommand != ImagePlayerCmd.PLAY_BACKWARD))
             {
                 setCommand(ImagePlayerCmd.REFRESH);
-                waitForCommandExec(Module1.yi);
+                waitForCommandExec(Module1.kImagePlayerCommandTimeoutSec);
             }
         }
 

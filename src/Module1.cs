@@ -11,46 +11,46 @@ using IXVAVIO;
 internal partial class Module1
 {
 	// Counters that make the names of the settings log and software LUT locks unique
-	internal static int anb;
-	internal static int anc;
+	internal static int settingsLogLockCounter;
+	internal static int softwareLutLockCounter;
 
 	// Seconds the user interface waits for the image player to take a command
-	internal static readonly double yi = 5.0;
+	internal static readonly double kImagePlayerCommandTimeoutSec = 5.0;
 
 	// Only one process of a program instance runs at a time
-	internal static readonly bool ww = true;
+	internal static readonly bool kSingleProcessPerInstance = true;
 
 	// Command line of the installer's initial setup run
-	internal static unsafe readonly sbyte* wv = (sbyte*)Marshal.StringToHGlobalAnsi("-InitialSetup");
+	internal static unsafe readonly sbyte* kInitialSetupArgument = (sbyte*)Marshal.StringToHGlobalAnsi("-InitialSetup");
 
 	// Start-up failure before the log could be opened
-	internal static void asm(Exception e)
+	internal static void ShowLogFileOpenError(Exception e)
 	{
 		MessageBox.Show("The program could not open its log file: " + e.Message, ReplaceCaptureBrandName("Capture-H"), MessageBoxButtons.OK, MessageBoxIcon.Hand);
 	}
 
-	internal static unsafe string[] ReadStringArray(NativeStd.cy* modes)
+	internal static unsafe string[] ReadStringArray(NativeStd.NamedValueVector* modes)
 	{
-		if (bcb(modes) > 0ul)
+		if (GetVectorSize(modes) > 0ul)
 		{
-			string[] strArrays = new string[(int)bcb(modes)];
-			for (int index = 0; (ulong)index < bcb(modes); index++)
+			string[] strArrays = new string[(int)GetVectorSize(modes)];
+			for (int index = 0; (ulong)index < GetVectorSize(modes); index++)
 			{
-				strArrays[index] = new string(avw(baw(bca(modes, (ulong)index))));
+				strArrays[index] = new string(CStr(GetItemName(GetVectorItem(modes, (ulong)index))));
 			}
 			return strArrays;
 		}
 		return null;
 	}
 
-	internal static unsafe int[] ReadIntArray(NativeStd.cy* modes)
+	internal static unsafe int[] ReadIntArray(NativeStd.NamedValueVector* modes)
 	{
-		if (bcb(modes) > 0ul)
+		if (GetVectorSize(modes) > 0ul)
 		{
-			int[] intArray = new int[(int)bcb(modes)];
-			for (int index = 0; (ulong)index < bcb(modes); index++)
+			int[] intArray = new int[(int)GetVectorSize(modes)];
+			for (int index = 0; (ulong)index < GetVectorSize(modes); index++)
 			{
-				intArray[index] = bax(bca(modes, (ulong)index));
+				intArray[index] = GetItemValue(GetVectorItem(modes, (ulong)index));
 			}
 			return intArray;
 		}
@@ -60,28 +60,28 @@ internal partial class Module1
 	internal static unsafe IoLineSettings ToIoLineSettings(BaumerIoLine* nativeLine)
 	{
 		IoLineSettings ioLineSetting = new IoLineSettings();
-		ioLineSetting.setLineName(new string(avw(bhs(nativeLine))));
-		ioLineSetting.setLineMode(new string(avw(bhr(nativeLine))));
-		ioLineSetting.setLineSource(new string(avw(bhq(nativeLine))));
-		ioLineSetting.setLineDelayUs(bhp(nativeLine));
-		ioLineSetting.setLineDelayingAllowed(bhp(nativeLine) > 0d);
-		ioLineSetting.setLineInverted(bho(nativeLine));
+		ioLineSetting.setLineName(new string(CStr(GetIoLineName(nativeLine))));
+		ioLineSetting.setLineMode(new string(CStr(GetIoLineMode(nativeLine))));
+		ioLineSetting.setLineSource(new string(CStr(GetIoLineSource(nativeLine))));
+		ioLineSetting.setLineDelayUs(GetIoLineDelayUs(nativeLine));
+		ioLineSetting.setLineDelayingAllowed(GetIoLineDelayUs(nativeLine) > 0d);
+		ioLineSetting.setLineInverted(IsIoLineInverted(nativeLine));
 		return ioLineSetting;
 	}
 
 	internal static unsafe CameraTimerSettings ToCameraTimerSettings(BaumerTimerSettings* baumerSettings)
 	{
 		CameraTimerSettings cameraTimerSetting = new CameraTimerSettings();
-		cameraTimerSetting.setTimerName(new string(avw(bhn(baumerSettings))));
-		cameraTimerSetting.setTimerTriggerActivation(new string(avw(bhm(baumerSettings))));
-		cameraTimerSetting.setTimerTriggerSource(new string(avw(bhl(baumerSettings))));
-		cameraTimerSetting.setTimerDelay(bhk(baumerSettings));
-		cameraTimerSetting.setTimerDuration(bhj(baumerSettings));
+		cameraTimerSetting.setTimerName(new string(CStr(GetTimerName(baumerSettings))));
+		cameraTimerSetting.setTimerTriggerActivation(new string(CStr(GetTimerTriggerActivation(baumerSettings))));
+		cameraTimerSetting.setTimerTriggerSource(new string(CStr(GetTimerTriggerSource(baumerSettings))));
+		cameraTimerSetting.setTimerDelay(GetTimerDelayUs(baumerSettings));
+		cameraTimerSetting.setTimerDuration(GetTimerDurationUs(baumerSettings));
 		return cameraTimerSetting;
 	}
 
 	// Fills the binning exposure start delays; nothing has been read back from the camera yet
-	internal static unsafe void azn(BinningExposureStartDelayControl* control, uint exposureStartDelayDefault, uint exposureStartDelayBinning)
+	internal static unsafe void FillBinningExposureStartDelays(BinningExposureStartDelayControl* control, uint exposureStartDelayDefault, uint exposureStartDelayBinning)
 	{
 		control->_exposureStartDelayDefault = exposureStartDelayDefault;
 		control->_exposureStartDelayBinning = exposureStartDelayBinning;
@@ -94,18 +94,18 @@ internal partial class Module1
 		using (CLangString triggerActivation = new CLangString(camSettings.getTimerTriggerActivation()))
 		using (CLangString triggerSource = new CLangString(camSettings.getTimerTriggerSource()))
 		{
-			bhi(baumerSettings, timerName.c_str);
-			bhh(baumerSettings, triggerActivation.c_str);
-			bhg(baumerSettings, triggerSource.c_str);
-			bhf(baumerSettings, camSettings.getTimerDelay());
-			bhe(baumerSettings, camSettings.getTimerDuration());
+			SetTimerName(baumerSettings, timerName.c_str);
+			SetTimerTriggerActivation(baumerSettings, triggerActivation.c_str);
+			SetTimerTriggerSource(baumerSettings, triggerSource.c_str);
+			SetTimerDelayUs(baumerSettings, camSettings.getTimerDelay());
+			SetTimerDurationUs(baumerSettings, camSettings.getTimerDuration());
 		}
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool IsPointInsideBitmap(Point point, BitmapDesc* bmpDesc)
 	{
-		Size size = BmpHelpers.getBmpSize(bmpDesc);
+		Size size = BmpHelpers.getBmpMaxCoords(bmpDesc);
 		return point.X >= 0 && point.Y >= 0 && point.X <= size.Width && point.Y <= size.Height;
 	}
 
@@ -194,7 +194,7 @@ internal partial class Module1
 		}
 		char[] chrArray = new char[] { ' ' };
 		string str2 = new string(lpCmdLine).Trim();
-		if (str2.Length <= 0 || str2.Equals(new string(wv)))
+		if (str2.Length <= 0 || str2.Equals(new string(kInitialSetupArgument)))
 		{
 			return 0;
 		}
@@ -245,7 +245,7 @@ internal partial class Module1
 		{
 			str = "";
 		}
-		return str.Contains(new string(wv));
+		return str.Contains(new string(kInitialSetupArgument));
 	}
 
 	internal static int RunInitialSetup(AppConfig config, MessageBundle messages)
@@ -348,14 +348,14 @@ internal partial class Module1
 		cfg.loadCaptureSoftwareVersionOld();
 		string loadedSwVersion = cfg.loadCaptureSoftwareVersion();
 		string appConfigSwVersionString = IXVAVIO.Version.getAppConfigSwVersionString();
-		string cAPTURESOFTWAREVERSIONOLD;
+		string settingKey;
 		if (!string.IsNullOrWhiteSpace(loadedSwVersion) && !appConfigSwVersionString.Equals(loadedSwVersion))
 		{
-			cAPTURESOFTWAREVERSIONOLD = AppConfig.CAPTURE_SOFTWARE_VERSION_OLD;
-			cfg.WriteSetting(cAPTURESOFTWAREVERSIONOLD, loadedSwVersion, null, true);
+			settingKey = AppConfig.CAPTURE_SOFTWARE_VERSION_OLD;
+			cfg.WriteSetting(settingKey, loadedSwVersion, null, true);
 		}
-		cAPTURESOFTWAREVERSIONOLD = AppConfig.CAPTURE_SOFTWARE_VERSION;
-		cfg.WriteSetting(cAPTURESOFTWAREVERSIONOLD, appConfigSwVersionString, null, true);
+		settingKey = AppConfig.CAPTURE_SOFTWARE_VERSION;
+		cfg.WriteSetting(settingKey, appConfigSwVersionString, null, true);
 	}
 
 	// The program's entry: hands the command line to WinMain as the C runtime did
@@ -391,7 +391,7 @@ internal partial class Module1
 			}
 			catch (Exception exception)
 			{
-				asm(exception);
+				ShowLogFileOpenError(exception);
 				return 8;
 			}
 			initLoggerSuccess = true;
@@ -437,7 +437,7 @@ internal partial class Module1
 			{
 				return RunInitialSetup(appConfig, messageBundle);
 			}
-			if (ww)
+			if (kSingleProcessPerInstance)
 			{
 				string mainFormTitle = Form1.getProgramMainFormTitle(num1, messageBundle);
 				mutex = new Mutex(true, mainFormTitle, out createdNew);
@@ -619,7 +619,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static unsafe bool AreMediaTypesDifferent(MediaType* e, MediaType* o)
 	{
-		return !auu(e, o);
+		return !AreMediaTypesEqual(e, o);
 	}
 
 	internal static string ReplaceCaptureBrandName(string v)
@@ -637,12 +637,12 @@ internal partial class Module1
 	}
 
 	// Bytes per pixel of the image's format
-	internal static unsafe int GetBitsPerPixel(RawImage* e)
+	internal static unsafe int GetBytesPerPixel(RawImage* e)
 	{
-		return GetBitsPerPixel(e, e->getFormat());
+		return GetBytesPerPixel(e, e->getFormat());
 	}
 
-	internal static unsafe int GetBitsPerPixel(RawImage* e, RawImage.RawImageFormat format)
+	internal static unsafe int GetBytesPerPixel(RawImage* e, RawImage.RawImageFormat format)
 	{
 		switch (format)
 		{
@@ -716,7 +716,7 @@ internal partial class Module1
 	}
 
 	// Bitwise or of two serial port event masks
-	internal static uint blu(uint a, uint b)
+	internal static uint CombineEventMasks(uint a, uint b)
 	{
 		return a | b;
 	}
@@ -725,15 +725,15 @@ internal partial class Module1
 	{
 		if (settings.isRingIndicatorEnabled())
 		{
-			eventMask = blu(eventMask, 256u);
+			eventMask = CombineEventMasks(eventMask, 256u);
 		}
 		if (settings.isDsrPinEnabled())
 		{
-			eventMask = blu(eventMask, 16u);
+			eventMask = CombineEventMasks(eventMask, 16u);
 		}
 		if (settings.isCtsPinEnabled())
 		{
-			eventMask = blu(eventMask, 8u);
+			eventMask = CombineEventMasks(eventMask, 8u);
 		}
 		return eventMask;
 	}

@@ -109,7 +109,7 @@ namespace IXVAVIO
             if (_pImage != null)
             {
                 var pLocal = _pImage;
-                if (Module1.GetBitsPerPixel(pLocal) != 0 && _gridDrawItems != null)
+                if (Module1.GetBytesPerPixel(pLocal) != 0 && _gridDrawItems != null)
                 {
                     var drawCommandList = _gridDrawItems.getDrawCommands();
 

@@ -57,7 +57,7 @@ namespace IXVAVIO
             _format = fmt;
             _width = width;
             _height = height;
-            _stride = width * Module1.GetBitsPerPixel(null, fmt);
+            _stride = width * Module1.GetBytesPerPixel(null, fmt);
             _dataSize = (long)_stride * height;
             _pData = (byte*)NativeHeap.alloc((ulong)_dataSize);
             _bitsPerChannel = Module1.GetPixelBitDepth(null, fmt);

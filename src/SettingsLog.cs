@@ -9,7 +9,7 @@ namespace IXVAVIO
 	{
 		public SettingsLog()
 		{
-			_settingsMutex = "-- SettingsLog Mutex: uuid=" + Interlocked.Increment(ref Module1.anb);
+			_settingsMutex = "-- SettingsLog Mutex: uuid=" + Interlocked.Increment(ref Module1.settingsLogLockCounter);
 			_currentRecordingFolder = string.Empty;
 			_contents = new StringBuilder( 2048 );
 			_timeStamp = DateTime.Now;

@@ -18,7 +18,7 @@ namespace IXVAVIO
 
         public SoftwareLUT(LUTSettings lutSettings)
         {
-			_cacheMutex = "-- Software LUT mutex id=" + System.Threading.Interlocked.Increment(ref Module1.anc);
+			_cacheMutex = "-- Software LUT mutex id=" + System.Threading.Interlocked.Increment(ref Module1.softwareLutLockCounter);
 			_tables = new Dictionary<int, ushort[]>();
 			_lutSettings = (lutSettings != null) ? lutSettings.clone() : null;//important: makes a deep copy 
 			_lookupEnabled = 0;//false
@@ -30,7 +30,7 @@ namespace IXVAVIO
 
         public SoftwareLUT()
         {
-			_cacheMutex = "-- Software LUT mutex id=" + System.Threading.Interlocked.Increment(ref Module1.anc);
+			_cacheMutex = "-- Software LUT mutex id=" + System.Threading.Interlocked.Increment(ref Module1.softwareLutLockCounter);
 			_tables = new Dictionary<int, ushort[]>();
 			_lutSettings = null;
 			_lookupEnabled = 0;//false

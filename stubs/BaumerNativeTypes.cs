@@ -1,6 +1,6 @@
 // Stand-in for the native types of the program's Baumer camera wrapper (a C++ library on the Baumer camera SDK, not
 // available here): the trigger enums, the grabber object, an IO line, the timer settings, the name/id vector
-// (std::vector of NativeStd) and the accessors that Module1 uses on them. Strings are zero-terminated ANSI strings.
+// (NativeStd.NamedValueVector, a std::vector) and the accessors that Module1 uses on them. Strings are zero-terminated ANSI strings.
 using System;
 using System.Runtime.InteropServices;
 using IXVAVIO;
@@ -42,13 +42,13 @@ namespace IXVAVIO
     public static class NativeStd
     {
         // Vector of named values (e.g. format names with their ids)
-        public unsafe struct cy
+        public unsafe struct NamedValueVector
         {
-            public cyItem* _items;
+            public NamedValue* _items;
             public ulong _count;
         }
 
-        public unsafe struct cyItem
+        public unsafe struct NamedValue
         {
             public sbyte* _name;
             public int _value;
@@ -58,28 +58,28 @@ namespace IXVAVIO
 
 internal partial class Module1
 {
-    internal static unsafe sbyte* avw(sbyte* str) { return str; }
-    internal static unsafe ulong bcb(NativeStd.cy* vec) { return vec->_count; }
-    internal static unsafe NativeStd.cyItem* bca(NativeStd.cy* vec, ulong index) { return vec->_items + index; }
-    internal static unsafe sbyte* baw(NativeStd.cyItem* item) { return item->_name; }
-    internal static unsafe int bax(NativeStd.cyItem* item) { return item->_value; }
+    internal static unsafe sbyte* CStr(sbyte* str) { return str; }
+    internal static unsafe ulong GetVectorSize(NativeStd.NamedValueVector* vec) { return vec->_count; }
+    internal static unsafe NativeStd.NamedValue* GetVectorItem(NativeStd.NamedValueVector* vec, ulong index) { return vec->_items + index; }
+    internal static unsafe sbyte* GetItemName(NativeStd.NamedValue* item) { return item->_name; }
+    internal static unsafe int GetItemValue(NativeStd.NamedValue* item) { return item->_value; }
 
-    internal static unsafe sbyte* bhs(BaumerIoLine* line) { return line->_name; }
-    internal static unsafe sbyte* bhr(BaumerIoLine* line) { return line->_mode; }
-    internal static unsafe sbyte* bhq(BaumerIoLine* line) { return line->_source; }
-    internal static unsafe double bhp(BaumerIoLine* line) { return line->_delayUs; }
-    internal static unsafe bool bho(BaumerIoLine* line) { return line->_bInverted; }
+    internal static unsafe sbyte* GetIoLineName(BaumerIoLine* line) { return line->_name; }
+    internal static unsafe sbyte* GetIoLineMode(BaumerIoLine* line) { return line->_mode; }
+    internal static unsafe sbyte* GetIoLineSource(BaumerIoLine* line) { return line->_source; }
+    internal static unsafe double GetIoLineDelayUs(BaumerIoLine* line) { return line->_delayUs; }
+    internal static unsafe bool IsIoLineInverted(BaumerIoLine* line) { return line->_bInverted; }
 
-    internal static unsafe sbyte* bhn(BaumerTimerSettings* t) { return t->_name; }
-    internal static unsafe sbyte* bhm(BaumerTimerSettings* t) { return t->_triggerActivation; }
-    internal static unsafe sbyte* bhl(BaumerTimerSettings* t) { return t->_triggerSource; }
-    internal static unsafe double bhk(BaumerTimerSettings* t) { return t->_delayUs; }
-    internal static unsafe double bhj(BaumerTimerSettings* t) { return t->_durationUs; }
-    internal static unsafe void bhi(BaumerTimerSettings* t, sbyte* name) { setNativeString(&t->_name, name); }
-    internal static unsafe void bhh(BaumerTimerSettings* t, sbyte* activation) { setNativeString(&t->_triggerActivation, activation); }
-    internal static unsafe void bhg(BaumerTimerSettings* t, sbyte* source) { setNativeString(&t->_triggerSource, source); }
-    internal static unsafe void bhf(BaumerTimerSettings* t, double delayUs) { t->_delayUs = delayUs; }
-    internal static unsafe void bhe(BaumerTimerSettings* t, double durationUs) { t->_durationUs = durationUs; }
+    internal static unsafe sbyte* GetTimerName(BaumerTimerSettings* t) { return t->_name; }
+    internal static unsafe sbyte* GetTimerTriggerActivation(BaumerTimerSettings* t) { return t->_triggerActivation; }
+    internal static unsafe sbyte* GetTimerTriggerSource(BaumerTimerSettings* t) { return t->_triggerSource; }
+    internal static unsafe double GetTimerDelayUs(BaumerTimerSettings* t) { return t->_delayUs; }
+    internal static unsafe double GetTimerDurationUs(BaumerTimerSettings* t) { return t->_durationUs; }
+    internal static unsafe void SetTimerName(BaumerTimerSettings* t, sbyte* name) { setNativeString(&t->_name, name); }
+    internal static unsafe void SetTimerTriggerActivation(BaumerTimerSettings* t, sbyte* activation) { setNativeString(&t->_triggerActivation, activation); }
+    internal static unsafe void SetTimerTriggerSource(BaumerTimerSettings* t, sbyte* source) { setNativeString(&t->_triggerSource, source); }
+    internal static unsafe void SetTimerDelayUs(BaumerTimerSettings* t, double delayUs) { t->_delayUs = delayUs; }
+    internal static unsafe void SetTimerDurationUs(BaumerTimerSettings* t, double durationUs) { t->_durationUs = durationUs; }
     internal static unsafe bool Baumer2__getTimerActivatedValue_Wrapped(BaumerTimerSettings* t) { return t->_bActivated; }
     internal static unsafe sbyte* Baumer2__getTimerTriggerSourceDefaultValue_Wrapped(BaumerTimerSettings* t) { return t->_triggerSource; }
 

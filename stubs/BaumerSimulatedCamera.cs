@@ -102,7 +102,7 @@ namespace IXVAVIO
             stop();
             foreach (IntPtr vec in _vectors.Values)
             {
-                freeVector((NativeStd.cy*)vec);
+                freeVector((NativeStd.NamedValueVector*)vec);
             }
             for (int i = 0; i < kLineNames.Length; i++)
             {
@@ -131,16 +131,16 @@ namespace IXVAVIO
         }
 
         // A vector of names with values that stays valid until the next vector of the same key is made.
-        internal NativeStd.cy* vector(string key, string[] names, int[] values)
+        internal NativeStd.NamedValueVector* vector(string key, string[] names, int[] values)
         {
             IntPtr old;
             if (_vectors.TryGetValue(key, out old))
             {
-                freeVector((NativeStd.cy*)old);
+                freeVector((NativeStd.NamedValueVector*)old);
             }
-            NativeStd.cy* vec = (NativeStd.cy*)Marshal.AllocHGlobal(sizeof(NativeStd.cy));
+            NativeStd.NamedValueVector* vec = (NativeStd.NamedValueVector*)Marshal.AllocHGlobal(sizeof(NativeStd.NamedValueVector));
             vec->_count = (ulong)names.Length;
-            vec->_items = (NativeStd.cyItem*)Marshal.AllocHGlobal(sizeof(NativeStd.cyItem) * Math.Max(1, names.Length));
+            vec->_items = (NativeStd.NamedValue*)Marshal.AllocHGlobal(sizeof(NativeStd.NamedValue) * Math.Max(1, names.Length));
             for (int i = 0; i < names.Length; i++)
             {
                 vec->_items[i]._name = (sbyte*)Marshal.StringToHGlobalAnsi(names[i]);
@@ -150,7 +150,7 @@ namespace IXVAVIO
             return vec;
         }
 
-        private static void freeVector(NativeStd.cy* vec)
+        private static void freeVector(NativeStd.NamedValueVector* vec)
         {
             for (ulong i = 0; i < vec->_count; i++)
             {

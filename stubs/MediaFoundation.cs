@@ -1,5 +1,5 @@
 // Stand-in for Windows Media Foundation (the Windows webcam API, not available here): the enumeration of video capture
-// devices, a synchronous source reader of a device, and the media type (MediaType, compared by Module1.auu). It has one
+// devices, a synchronous source reader of a device, and the media type (MediaType, compared by Module1.AreMediaTypesEqual). It has one
 // simulated webcam that delivers a moving colour test pattern, 640 x 480 RGB at 30 frames per second.
 using System;
 using System.Collections.Generic;
@@ -90,7 +90,7 @@ namespace IXVAVIO
 internal partial class Module1
 {
     // Whether two media types are the same
-    internal static unsafe bool auu(MediaType* e, MediaType* o)
+    internal static unsafe bool AreMediaTypesEqual(MediaType* e, MediaType* o)
     {
         return e->_width == o->_width && e->_height == o->_height && e->_subtypeFourCc == o->_subtypeFourCc
             && e->_frameRateNumerator == o->_frameRateNumerator && e->_frameRateDenominator == o->_frameRateDenominator;

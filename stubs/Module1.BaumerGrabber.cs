@@ -44,7 +44,7 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal static unsafe NativeStd.cy* BaumerGrabber_GetDeviceNames(BaumerGrabber* g)
+	internal static unsafe NativeStd.NamedValueVector* BaumerGrabber_GetDeviceNames(BaumerGrabber* g)
 	{
 		BaumerSimulatedCamera c = cam(g);
 		string[] names = c._bFound ? new string[] { BaumerSimulatedCamera.kModel + " - " + BaumerSimulatedCamera.kSerialNumber } : new string[0];
@@ -290,7 +290,7 @@ internal partial class Module1
 	// Pixel format, mode, ROI, binning, reverse X/Y (mirror/flip)
 	//
 
-	internal static unsafe NativeStd.cy* BaumerGrabber_GetFormats(BaumerGrabber* g)
+	internal static unsafe NativeStd.NamedValueVector* BaumerGrabber_GetFormats(BaumerGrabber* g)
 	{
 		return cam(g).vector("formats", BaumerSimulatedCamera.kFormatNames, new int[] { 1, 2, 3 });
 	}
@@ -323,7 +323,7 @@ internal partial class Module1
 	}
 
 	// One mode: the full sensor image (binned)
-	internal static unsafe NativeStd.cy* BaumerGrabber_GetModes(BaumerGrabber* g)
+	internal static unsafe NativeStd.NamedValueVector* BaumerGrabber_GetModes(BaumerGrabber* g)
 	{
 		BaumerSimulatedCamera c = cam(g);
 		return c.vector("modes", new string[] { c.getFullWidth() + " x " + c.getFullHeight() }, new int[] { 1 });
@@ -393,7 +393,7 @@ internal partial class Module1
 		return 0;
 	}
 
-	internal static unsafe NativeStd.cy* BaumerGrabber_GetPixelBinningModes(BaumerGrabber* g)
+	internal static unsafe NativeStd.NamedValueVector* BaumerGrabber_GetPixelBinningModes(BaumerGrabber* g)
 	{
 		return cam(g).vector("binning", BaumerSimulatedCamera.kBinningModes, null);
 	}
@@ -542,7 +542,7 @@ internal partial class Module1
 		return new string(line->_mode).Equals("Input") ? BaumerSimulatedCamera.kInputSources : BaumerSimulatedCamera.kOutputSources;
 	}
 
-	internal static unsafe NativeStd.cy* BaumerGrabber_GetIoLineSources(BaumerGrabber* g, sbyte* lineName)
+	internal static unsafe NativeStd.NamedValueVector* BaumerGrabber_GetIoLineSources(BaumerGrabber* g, sbyte* lineName)
 	{
 		BaumerSimulatedCamera c = cam(g);
 		int idx = c.findLine(lineName);
