@@ -608,9 +608,9 @@ namespace IXVAVIO
         {
             _time = other._time;
 
-            int valueLen = (int)other._values.Length;
-            int otherlen = (int)_values.Length;
-            int num = ( (otherlen >= valueLen ) ? (valueLen) : (otherlen) );
+            int otherLen = (int)other._values.Length;
+            int thisLen = (int)_values.Length;
+            int num = ( (thisLen >= otherLen ) ? (otherLen) : (thisLen) );
             for (int j = 0; j < num; ++j)
             {
                 _values[j] = other._values[j];

@@ -76,13 +76,13 @@ namespace IXVAVIO {
       return _pCamera.IsCameraStart();
     }
 
-    void Dispose() {
+    void releaseManagedResources() {
       _pCamera = null;
     }
-   [HandleProcessCorruptedStateExceptions()]protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool A_0) {
-      if (A_0) {
+   [HandleProcessCorruptedStateExceptions()]protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing) {
+      if (disposing) {
         try {
-          Dispose();
+          releaseManagedResources();
         }
         finally {
           base.Dispose(true);

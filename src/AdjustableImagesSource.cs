@@ -33,7 +33,7 @@ namespace IXVAVIO {
       _imageToProcess = new ConcurrentQueue<Bitmap>();
     }
 
-    void Dispose() {
+    void releaseManagedResources() {
       stopImageAcquisition();
 
       IDisposable dispose1;
@@ -204,10 +204,10 @@ namespace IXVAVIO {
       return ((_effectiveSettings != null)?((LUTSettings)_effectiveSettings.clone()):null);
     }
 
-    [HandleProcessCorruptedStateExceptions()]protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool A_0) {
-      if (A_0) {
+    [HandleProcessCorruptedStateExceptions()]protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing) {
+      if (disposing) {
         try {
-          Dispose();
+          releaseManagedResources();
         }
         finally {
           base.Dispose(true);

@@ -335,9 +335,9 @@ namespace IXVAVIO
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool setGamma(float gain)
+        public override bool setGamma(float gamma)
         {
-            return (_pGrabber != null && Module1.BaumerGrabber_SetGamma(_pGrabber, gain) == 0);
+            return (_pGrabber != null && Module1.BaumerGrabber_SetGamma(_pGrabber, gamma) == 0);
         }
 
         public override string GetModeString(int Mode)

@@ -15,7 +15,7 @@ namespace IXVAVIO
             desc._height = pImg->getHeight();
             desc._stride = pImg->getStride();
 
-            Size size = txt.getBlitRegionSize(pos, BmpHelpers.getBmpSize(&desc));
+            Size size = txt.getBlitRegionSize(pos, BmpHelpers.getBmpMaxCoords(&desc));
             if (size.Width <= 0 || size.Height <= 0)
                 return;
 

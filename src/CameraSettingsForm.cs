@@ -1368,10 +1368,10 @@ namespace IXVAVIO
             {
               this.numericUpDownRoiX0.Value = (decimal)currentRoiProperty.hpos;
               this.numericUpDownRoiY0.Value = (decimal)currentRoiProperty.vpos;
-              int x = currentRoiProperty.hsize + currentRoiProperty.hpos;
-              this.numericUpDownRoiX1.Value = ((decimal)x > this.numericUpDownRoiX1.Maximum) ? ((decimal)Decimal.ToInt32(this.numericUpDownRoiX1.Maximum)) : ((decimal)x);
-              int x2 = currentRoiProperty.vsize + currentRoiProperty.vpos;
-              this.numericUpDownRoiY1.Value = ((decimal)x2 > this.numericUpDownRoiY1.Maximum) ? ((decimal)Decimal.ToInt32(this.numericUpDownRoiY1.Maximum)) : ((decimal)x2);
+              int roiX1 = currentRoiProperty.hsize + currentRoiProperty.hpos;
+              this.numericUpDownRoiX1.Value = ((decimal)roiX1 > this.numericUpDownRoiX1.Maximum) ? ((decimal)Decimal.ToInt32(this.numericUpDownRoiX1.Maximum)) : ((decimal)roiX1);
+              int roiY1 = currentRoiProperty.vsize + currentRoiProperty.vpos;
+              this.numericUpDownRoiY1.Value = ((decimal)roiY1 > this.numericUpDownRoiY1.Maximum) ? ((decimal)Decimal.ToInt32(this.numericUpDownRoiY1.Maximum)) : ((decimal)roiY1);
               this._cameraSettings._roiX0 = Decimal.ToInt32(this.numericUpDownRoiX0.Value);
               this._cameraSettings._roiY0 = Decimal.ToInt32(this.numericUpDownRoiY0.Value);
               this._cameraSettings._roiX1 = Decimal.ToInt32(this.numericUpDownRoiX1.Value);
@@ -1449,15 +1449,15 @@ namespace IXVAVIO
           int modeIdx = this.comboBoxMode.SelectedIndex;
           if (modeIdx >= 0)
           {
-            int modeInts = this._camControll.getModeListInt()[modeIdx];
-            if (!this._camControll.setMode(modeInts))
+            int mode = this._camControll.getModeListInt()[modeIdx];
+            if (!this._camControll.setMode(mode))
             {
               this.showMessage(this.localize("CameraSettingsErrorCouldNotSetMode"), true);
             }
             else
             {
-              this._cameraSettings._mode = modeInts;
-              this._cameraSettings._modeBeforeROI = modeInts;
+              this._cameraSettings._mode = mode;
+              this._cameraSettings._modeBeforeROI = mode;
             }
           }
           this.updateMode();
@@ -2455,17 +2455,17 @@ namespace IXVAVIO
       }
       return result;
     }
-    /// <param name="modeDrowDown">the drop down menu object that holds the currently selected mode for a row in IO line mode GUI control, e.g. selection 'Output'.</param>
-    /// <param name="signalDrowDown">the drop down menu object that holds the currently selected IO line value for a row in IO line mode GUI control, e.g. selection 'Off', or 'FrameTriggerWait'.</param>
+    /// <param name="modeDropDown">the drop down menu object that holds the currently selected mode for a row in IO line mode GUI control, e.g. selection 'Output'.</param>
+    /// <param name="signalDropDown">the drop down menu object that holds the currently selected IO line value for a row in IO line mode GUI control, e.g. selection 'Off', or 'FrameTriggerWait'.</param>
     /// <returns>
-    /// <c>True</c> if input mode selected and signal low value selection is not selected e.g. modeDrowDown == "Input" && signalDrowDown != "Off".
+    /// <c>True</c> if input mode selected and signal low value selection is not selected e.g. modeDropDown == "Input" && signalDropDown != "Off".
     /// <c>False</c> otherwise.
     /// </returns>
     [return: MarshalAs(UnmanagedType.U1)]
-    private bool isIoDropDownsHavingActiveInputTrigger(ComboBox modeDrowDown, ComboBox signalDrowDown)
+    private bool isIoDropDownsHavingActiveInputTrigger(ComboBox modeDropDown, ComboBox signalDropDown)
     {
-      string inOutModeSelectedValue = modeDrowDown.SelectedItem.ToString();
-      string lineSourceSelectedValue = signalDrowDown.SelectedItem.ToString();
+      string inOutModeSelectedValue = modeDropDown.SelectedItem.ToString();
+      string lineSourceSelectedValue = signalDropDown.SelectedItem.ToString();
       return (String.Equals(inOutModeSelectedValue, "Input") && String.Equals(lineSourceSelectedValue, "Off") == false);
     }
     /// <returns>the row index of <paramref name="currentDropDown"/> in <paramref name="containerList"/>, or -1 if it is not in the list.</returns>
@@ -2670,12 +2670,12 @@ namespace IXVAVIO
           if (sourceSignal != null)
           {
             int idxWithinUiRows = findDropDownMenuRowIndex(sourceSignal, _ioSourceSignalDropDowns);
-            bool bFailsLikeAnInputTriggerCheck = false;
+            bool bLineIsInput = false;
             bool bDecidedShowOutDelayError = false;
             string sourceSelectionSelectedValue = sourceSignal.SelectedItem.ToString();
             if (this.ioIsRelatedLineSelectedAsInput(sourceSignal, _ioSourceSignalDropDowns))
             {
-              bFailsLikeAnInputTriggerCheck = true;
+              bLineIsInput = true;
               if (!sourceSelectionSelectedValue.Equals("Off") && this.ioCountSelectedInputTriggersOnOtherRows(sourceSignal, _ioSourceSignalDropDowns) > 0)
               {
                 this._eventsEnabled = false;
@@ -2709,7 +2709,7 @@ namespace IXVAVIO
                 {
                   lineSettingsCache.setLineSource(sourceSelectionSelectedValue);
                 }
-                if (bFailsLikeAnInputTriggerCheck && baumer.activateIoLineExternalInputTrigger(ioLine.getLineName(), sourceSelectionSelectedValue))
+                if (bLineIsInput && baumer.activateIoLineExternalInputTrigger(ioLine.getLineName(), sourceSelectionSelectedValue))
                 {
                   IoLineSettings ioLineNew = baumer.getIoLineSettingsByLineName(ioLine.getLineName());
                   this._cameraSettings.setIoLineSettings(ioLineNew);

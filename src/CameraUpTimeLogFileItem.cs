@@ -105,20 +105,20 @@ namespace IXVAVIO
 
         public override LogFileItem setLineValue(string lineValue)
         {
-            string maxTemp = lineValue;
+            string upTimeText = lineValue;
             int index = lineValue.IndexOf(kMaxTempLabel);
             if (index > 0)
             {
-                maxTemp = lineValue.Substring(0, index);
-                string str2 = lineValue.Substring(kMaxTempLabel.Length + index);
-                if (!kNotAvail.Equals(str2) && (str2.Length > 0))
+                upTimeText = lineValue.Substring(0, index);
+                string maxTempText = lineValue.Substring(kMaxTempLabel.Length + index);
+                if (!kNotAvail.Equals(maxTempText) && (maxTempText.Length > 0))
                 {
                     double result = -1000.0;
-                    if (double.TryParse(str2, out result))
+                    if (double.TryParse(maxTempText, out result))
                         this._maxMeasuredTemp = result;
                 }
             }
-            string[] strArray = maxTemp.Replace(kCumulLabel, "").Trim().Split(kTimeSeparator);
+            string[] strArray = upTimeText.Replace(kCumulLabel, "").Trim().Split(kTimeSeparator);
             int hours = int.Parse(strArray[0]);
             int minutes = int.Parse(strArray[1]);
             TimeSpan upTime = new TimeSpan(hours, minutes, 0);

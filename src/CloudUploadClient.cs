@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Text;  // StringBuilder
 using System.Security.Cryptography; // needed for MD5 checksums
 
-using mySettings = IXVAVIO.CloudUploadSettings;  // Convenience to have a shorter name
 
 namespace IXVAVIO
 {
@@ -143,11 +142,11 @@ namespace IXVAVIO
     public static void testHeadersChecksumCompute()
     {
       var builder = new StringBuilder(256);
-      var settings = new mySettings();
-      settings.setSensorIdentifier(mySettings.kDefaultSensorId);
+      var settings = new CloudUploadSettings();
+      settings.setSensorIdentifier(CloudUploadSettings.kDefaultSensorId);
       settings.setWeldIdentifier("Test3");
       settings.setWeldIdentifierPostfixTag( string.Empty );
-      settings.setCommonRequestSecret(mySettings.kDefaultCommonSecret);
+      settings.setCommonRequestSecret(CloudUploadSettings.kDefaultCommonSecret);
 
       var dataIdentifier = "20211110-214809529";
       var currentTimestampAsString = "1636573689537";
@@ -212,8 +211,8 @@ namespace IXVAVIO
               // For logical clarity: For weld ID's calculation we use here
               // NOW. We cannot reference to last video date time as it is file creation
               // time, which may be hours off from the actual capture time.
-              var temDateTimeDotNet = DateTime.Now;
-              var dataIdentifier = kMinus + temDateTimeDotNet.ToString("yyMMdd-HHmmss");
+              var localNow = DateTime.Now;
+              var dataIdentifier = kMinus + localNow.ToString("yyMMdd-HHmmss");
               settings.setWeldIdentifierPostfixTag(dataIdentifier);
 
               // The server address comes from the settings (use https)
@@ -360,11 +359,11 @@ namespace IXVAVIO
 
       var encodedAuthStr = getBase64EncodedAuthenticationString(settings);
       headers.Authorization = new AuthenticationHeaderValue("Basic", encodedAuthStr);
-      headers.Add(mySettings.kHeaderSensorId, settings.getSensorIdentifier());
-      headers.Add(mySettings.kHeaderWeldId, settings.getTaggedWeldIdentifier());
-      headers.Add(mySettings.kHeaderDateTakenTimestamp, dataTakenTimeStamp);
-      headers.Add(mySettings.kHeaderRequestTimestamp, requestTimeStamp);
-      headers.Add(mySettings.kHeaderChecksum, checksum);
+      headers.Add(CloudUploadSettings.kHeaderSensorId, settings.getSensorIdentifier());
+      headers.Add(CloudUploadSettings.kHeaderWeldId, settings.getTaggedWeldIdentifier());
+      headers.Add(CloudUploadSettings.kHeaderDateTakenTimestamp, dataTakenTimeStamp);
+      headers.Add(CloudUploadSettings.kHeaderRequestTimestamp, requestTimeStamp);
+      headers.Add(CloudUploadSettings.kHeaderChecksum, checksum);
     }
 
     private void addOnlyAuthenticationHeaders(CloudUploadSettings settings,
@@ -384,11 +383,11 @@ namespace IXVAVIO
       string baseUrl)
     {
       string resultUrlString = baseUrl
-        + kQMark + mySettings.kHeaderSensorId + kEq + settings.getSensorIdentifier()
-        + kAmp + mySettings.kHeaderWeldId + kEq + settings.getTaggedWeldIdentifier()
-        + kAmp + mySettings.kHeaderDateTakenTimestamp + kEq + dataTakenTimeStamp
-        + kAmp + mySettings.kHeaderRequestTimestamp + kEq + requestTimeStamp
-        + kAmp + mySettings.kHeaderChecksum + kEq + checksum;
+        + kQMark + CloudUploadSettings.kHeaderSensorId + kEq + settings.getSensorIdentifier()
+        + kAmp + CloudUploadSettings.kHeaderWeldId + kEq + settings.getTaggedWeldIdentifier()
+        + kAmp + CloudUploadSettings.kHeaderDateTakenTimestamp + kEq + dataTakenTimeStamp
+        + kAmp + CloudUploadSettings.kHeaderRequestTimestamp + kEq + requestTimeStamp
+        + kAmp + CloudUploadSettings.kHeaderChecksum + kEq + checksum;
       return resultUrlString;
     }
 

@@ -590,20 +590,20 @@ namespace IXVAVIO
 
                 // Make sure other one is not writing
                 Monitor.Enter(_mutex);
-                double fillSize, backetSize = 0.0;
+                double capacity, numStored = 0.0;
                 double fillLevel = 0.0;
                 try
                 {
-                    fillSize = _dispList.Count;
-                    backetSize = (double)_numOfImgsStored;
+                    capacity = _dispList.Count;
+                    numStored = (double)_numOfImgsStored;
                 }
                 finally
                 {
                     Monitor.Exit(_mutex);
                 }
-                if (fillSize > 0)
+                if (capacity > 0)
                 {
-                    fillLevel = backetSize / fillSize * 100.0;
+                    fillLevel = numStored / capacity * 100.0;
                 }
                 return fillLevel;
             }

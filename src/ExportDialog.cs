@@ -983,12 +983,12 @@ namespace IXVAVIO
                         // Do not do anything...
                         return;
                     }
-                    string filenameCurr = FileAndFolderNameService.withDirSeparator(path_relative);
-                    this.labelExpFolderValue.Text = filenameCurr;
+                    string folderCurr = FileAndFolderNameService.withDirSeparator(path_relative);
+                    this.labelExpFolderValue.Text = folderCurr;
                     if ( ! bgeneric )
                     {   // Overwrite core video path and name initial default only if relative path was not detected
-                        this._tgtVideoFileInitialPath = filenameCurr;
-                        this._tgtVideoFileAndPath = filenameCurr + System.IO.Path.GetFileName(movieNameCurr);
+                        this._tgtVideoFileInitialPath = folderCurr;
+                        this._tgtVideoFileAndPath = folderCurr + System.IO.Path.GetFileName(movieNameCurr);
                     }
                 }
             }

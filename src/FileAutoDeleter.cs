@@ -239,7 +239,7 @@ namespace IXVAVIO
                     DateTime createTime;
                     bool isQueued = false;
                     if ((createTime = File.GetCreationTime(file)) <= oldestTime
-                        && deleter.getPendingCommandsBufferFullnessPercents() <= 0.75)
+                        && deleter.getPendingCommandsBufferFullnessFrac() <= 0.75)
                     {
                         deleter.autoStartDeleter(scanParams.DeleteRateFilesSec);
                         isQueued = deleter.submitNewDeleteCommand(path, Path.GetFileName(file));
@@ -315,13 +315,13 @@ namespace IXVAVIO
 
         private void waitForPendingDeleteOps(FileDeleteThread deleter)
         {
-            const double kOlderThanThresholdFrac = 0.75;
-            const double kOlderThanReady2ContinueFrac = 0.33;
+            const double kPauseScanFullnessFrac = 0.75;
+            const double kResumeScanFullnessFrac = 0.33;
 
-            double deleterFullnessFrac = deleter.getPendingCommandsBufferFullnessPercents();
-            if (deleterFullnessFrac >= kOlderThanThresholdFrac)
+            double deleterFullnessFrac = deleter.getPendingCommandsBufferFullnessFrac();
+            if (deleterFullnessFrac >= kPauseScanFullnessFrac)
             {
-                if (deleterFullnessFrac > kOlderThanReady2ContinueFrac)
+                if (deleterFullnessFrac > kResumeScanFullnessFrac)
                 {
                     do
                     {
@@ -330,8 +330,8 @@ namespace IXVAVIO
                         //***************************
                         Thread.Sleep(10);
                     }
-                    while (deleter.getPendingCommandsBufferFullnessPercents() >
-                           kOlderThanReady2ContinueFrac);
+                    while (deleter.getPendingCommandsBufferFullnessFrac() >
+                           kResumeScanFullnessFrac);
                 }
             }
             else
@@ -356,7 +356,7 @@ namespace IXVAVIO
                 while (!abortScanning(deleter))
                 {
                     FileTimeInfo fileTime = filesTimeList[filesTimeList.Count - 1];
-                    if (deleter.getPendingCommandsBufferFullnessPercents() <= 0.75)
+                    if (deleter.getPendingCommandsBufferFullnessFrac() <= 0.75)
                     {
                         deleter.submitNewDeleteCommand(folder, fileTime.getFileName());
                     }

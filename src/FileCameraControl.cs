@@ -576,9 +576,9 @@ namespace IXVAVIO
 		}
 
 		[return: MarshalAs(UnmanagedType.I1)] 
-		public override bool setGamma(float gain)
+		public override bool setGamma(float gamma)
 		{
-			_gammaCtrl.createGammaLut((double)gain, 1023);
+			_gammaCtrl.createGammaLut((double)gamma, 1023);
 			return true;
 		}
 

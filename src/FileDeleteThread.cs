@@ -146,7 +146,7 @@ namespace IXVAVIO
             return _pendingCommands.Count;
         }
 
-        public double getPendingCommandsBufferFullnessPercents()
+        public double getPendingCommandsBufferFullnessFrac()
         {
             const double kCmdBufferSize = 100.0;
             return getNumOfPendingCommandBuffers() / kCmdBufferSize;

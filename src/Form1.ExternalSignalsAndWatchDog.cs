@@ -105,10 +105,10 @@ namespace IXVAVIO
 
                 statusProgressBar_SetPosImpl((int)progressPerc);
 
-                string _statusBarPanelVidRecTextLoc = _messages.getStatusBarSavingWithNumOfFrames(numOfFamesSaved, totalNumberOfFrames);
+                string statusText = _messages.getStatusBarSavingWithNumOfFrames(numOfFamesSaved, totalNumberOfFrames);
 
-                _statusBarPanelVidRecText = _statusBarPanelVidRecTextLoc;
-                statusLabelRecord.Text = _statusBarPanelVidRecTextLoc;
+                _statusBarPanelVidRecText = statusText;
+                statusLabelRecord.Text = statusText;
 
             }
 
@@ -458,8 +458,8 @@ namespace IXVAVIO
                 AppConfig config = this._appConfig;
                 if (config != null)
                 {
-                    System.Globalization.CultureInfo nfi = config.getDefaultNumberLocale();
-                    statusLabelCamTemp.Text = (temp).ToString("0", nfi) + CameraTemperatureMonitor.kTextCelsius;
+                    System.Globalization.CultureInfo numberCulture = config.getDefaultNumberLocale();
+                    statusLabelCamTemp.Text = (temp).ToString("0", numberCulture) + CameraTemperatureMonitor.kTextCelsius;
                     statusLabelCamTemp.Invalidate();
                 }
             }
@@ -528,10 +528,10 @@ namespace IXVAVIO
             {              
                 timerCameraReConnect.Stop();
                 
-                CameraReConnectorState oldRonState = this._camReconnectorState;
+                CameraReConnectorState oldReconnectorState = this._camReconnectorState;
                 this._camReconnectorState = CameraReConnectorState.Idle;
                 AbstractCameraControll.logMsg("CAM WD: Stopped/Idle <<<");
-                if (oldRonState == CameraReConnectorState.ReConnecting)
+                if (oldReconnectorState == CameraReConnectorState.ReConnecting)
                 {
                     _imagePanel.setNoImageText(localize("ImagePanelNoCameraOpened"));
                     _imagePanel.Invalidate();
@@ -673,8 +673,8 @@ namespace IXVAVIO
             
             if (_calibrationSettings.getPasswordRequired())
             {
-                Form tempForm = CameraSettingsForm.CreatePwdDialog(this.Icon, getMessageBundle());
-                if (tempForm.ShowDialog(getTopMostWindow()) != DialogResult.OK)
+                Form pwdDialog = CameraSettingsForm.CreatePwdDialog(this.Icon, getMessageBundle());
+                if (pwdDialog.ShowDialog(getTopMostWindow()) != DialogResult.OK)
                 {
                     return;
                 }
@@ -688,7 +688,7 @@ namespace IXVAVIO
                 string pwdMaster = _calibrationSettings.getMasterPassword();
                 string pwdUser = _calibrationSettings.getCurrentPassword();
 
-                string pwdInput = ((TextBox)(tempForm.Controls[0])).Text;
+                string pwdInput = ((TextBox)(pwdDialog.Controls[0])).Text;
 
                 if (pwdInput != null && pwdInput.Length > 0)
                 {

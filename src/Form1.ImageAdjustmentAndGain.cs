@@ -293,13 +293,13 @@ namespace IXVAVIO
 					new ImageUpdateGetBitmap( this.imageUpdateGetBitmap )
 				) ;
 
-				bool	bWaitforExternalCameraStartSignal	= true ;
+				bool	bCameraShouldRun	= true ;
 				if( isExternalComStartStopSignalActive() )
 				{
 					// If serial port start/stop signal is active - its current state
 					// decides whether the camera should be running.
 					this.syncExternalComStartStopStateToComPortState() ;
-					bWaitforExternalCameraStartSignal	= this._lastExternalStartStopCommand ;
+					bCameraShouldRun	= this._lastExternalStartStopCommand ;
 				}
 
 				this._camControll.SetCallback() ;
@@ -307,13 +307,13 @@ namespace IXVAVIO
 						this.isStartCameraToPausedMode()
 					&&	(
 							this._startStopButtonState != StartStopButtonState.CameraStreaming
-						||	bWaitforExternalCameraStartSignal == false
+						||	bCameraShouldRun == false
 						)
 					)
 				||	this._camControll.StartCamera( this._capErrorCallback )
 				)
 				{
-					if( bWaitforExternalCameraStartSignal == false )
+					if( bCameraShouldRun == false )
 					{
 						// External start/stop signal's configured, and it has instructed us to put camera
 						// into "stopped" state.

@@ -166,8 +166,8 @@ namespace IXVAVIO {
 					if (!selectedImageRect.IsEmpty)
 					{
 						// set ROI
-						bool bOriginalCamOpenState = _camControll.IsCameraStart();
-						if (bOriginalCamOpenState)
+						bool bWasCameraRunning = _camControll.IsCameraStart();
+						if (bWasCameraRunning)
 						{
 							_camControll.StopCamera();
 						}
@@ -210,7 +210,7 @@ namespace IXVAVIO {
                             // apply to UI - update image (and log) resolution result
                             _imagePanel.updateCurrentCameraRoi(updatedCameraArea);
 							// ready to restart cam 
-							if (bOriginalCamOpenState)
+							if (bWasCameraRunning)
 							{
 								if (!_camControll.StartCamera(_capErrorCallback))
 								{
@@ -720,8 +720,8 @@ namespace IXVAVIO {
 		{
 			if (exceptionType.Equals(CaptureExceptionType.kVideoDataSaveToDiskFailed))
 			{
-				string mp4FilePath = _appConfig.getVideoRecSettings().getBasePath();
-				_messages.showVideoRecorderSaveToDiskFailsError(getTopMostWindow(), mp4FilePath, ex);
+				string recordingBasePath = _appConfig.getVideoRecSettings().getBasePath();
+				_messages.showVideoRecorderSaveToDiskFailsError(getTopMostWindow(), recordingBasePath, ex);
 			}
 			else if (exceptionType.Equals(CaptureExceptionType.kVideoDataSaveOtherError))
 			{
@@ -928,9 +928,9 @@ namespace IXVAVIO {
 
         private string launchBackgroundVideoExport(bool bUserRequestedAutoStart)
         {
-            VideoRecSettings camSettings = _appConfig.getVideoRecSettings();
+            VideoRecSettings savedRecSettings = _appConfig.getVideoRecSettings();
             VideoRecSettings logSpecificSettings = new VideoRecSettings();
-            logSpecificSettings.updateFrom(camSettings);
+            logSpecificSettings.updateFrom(savedRecSettings);
             // attach current settings selection (helps confirm RAM ON offline log filter selection)
             VideoRecSettings recSettings = updateRecSettingsUserID(logSpecificSettings);
             // recording OR not recording

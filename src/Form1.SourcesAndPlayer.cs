@@ -129,28 +129,28 @@ namespace IXVAVIO
 
                 try
                 {
-                    double D;
-                    double D2;
+                    double zoomPercent;
+                    double fitCheckZoom;
                     _zoomFactor = zoomForImageFit;
                     this._zoomFactor = Math.Max(this._zoomFactor, 0.1);
                     this._zoomFactor = Math.Min(this._zoomFactor, 10.1);
 
-                    D = _zoomFactor * 100;
-                    D = Math.Round(D, 2);
+                    zoomPercent = _zoomFactor * 100;
+                    zoomPercent = Math.Round(zoomPercent, 2);
 
                     // round
-                    this._zoomFactor = D / 100.0;
+                    this._zoomFactor = zoomPercent / 100.0;
 
                     // need to increase percentage to avoid image still being larger than the panel extents...
-                    for (D2 = this._zoomFactor; D2 < zoomForImageFit; D2 = this._zoomFactor)
+                    for (fitCheckZoom = this._zoomFactor; fitCheckZoom < zoomForImageFit; fitCheckZoom = this._zoomFactor)
                     {
-                        D = D + 0.01;
+                        zoomPercent = zoomPercent + 0.01;
                         // round
-                        this._zoomFactor = D / 100.0;
+                        this._zoomFactor = zoomPercent / 100.0;
                     }
 
                     // update the picture box.
-                    this.toolStripTextZoom.Text = Convert.ToString(D);
+                    this.toolStripTextZoom.Text = Convert.ToString(zoomPercent);
                     this._imagePanel.SetZoomFactor((float)this._zoomFactor);
                 }
                 catch (Exception eX) 
@@ -298,10 +298,10 @@ namespace IXVAVIO
             }
             if (f.hasAlarmLimitsChanged())
             {
-                double d = 0.0;
-                double d2 = 0.0;
+                double alarmMin = 0.0;
+                double alarmMax = 0.0;
                 f.getAlarmUsage();
-                f.getAlarmMinMax(ref d, ref d2);
+                f.getAlarmMinMax(ref alarmMin, ref alarmMax);
             }
         }
 	
@@ -551,9 +551,9 @@ namespace IXVAVIO
                         _imagePanel.DispBufClear();
                         _imagePanel.setRun(true);
                         ramRecorder.setGridRenderStyles(GridDrawItemsCache.getDrawStyles());
-                        bool bShowCanvasPanningTransCenter = _appConfig.isEnabled(AppConfig.TOOLS_CTRL_ALLOW_XY_GRID_LINES, false) && _appConfig.getVideoRecSettings().isSaveGuideLinesWithImages();
-                        ramRecorder.setRenderGridAndGuideLines(bShowCanvasPanningTransCenter);
-                        byte bRenderOnlyGridXline = (byte)((!bShowCanvasPanningTransCenter) ? 1 : 0);
+                        bool bRenderGridAndGuideLines = _appConfig.isEnabled(AppConfig.TOOLS_CTRL_ALLOW_XY_GRID_LINES, false) && _appConfig.getVideoRecSettings().isSaveGuideLinesWithImages();
+                        ramRecorder.setRenderGridAndGuideLines(bRenderGridAndGuideLines);
+                        byte bRenderOnlyGridXline = (byte)((!bRenderGridAndGuideLines) ? 1 : 0);
                         _imagePanel.setRenderControllableGrid(bRenderOnlyGridXline != 0);
                         int bitsPerChannel = ramRecorder.getBitsPerChannelOfFirstFrame();
                         LUTSettings swSettings = loadSoftwareLUTSettings(bitsPerChannel);

@@ -162,8 +162,8 @@ namespace IXVAVIO
             timerSyncDelayUpdate.Stop();
             if ( isCameraSyncDelayCurrentlyControllable( _camControll ) )
             {
-                HikCameraControl notUsed = _camControll as HikCameraControl;
-                if ( notUsed != null )
+                HikCameraControl hikCamera = _camControll as HikCameraControl;
+                if ( hikCamera != null )
                 { // Invariants - all cases must result in toolStrip always having a valid string to parse or default:
                   // - if the txt can be converted to an int then a change must be applied to the camera wrt what it has now
                   // - if the txt cannot be converted to an int then something invalid was typed, roll back to the current cam value
@@ -189,7 +189,7 @@ namespace IXVAVIO
                                 toolStripTextBoxSyncDelay.Text = delayDelta.ToString();
                             }
                             enableDisableSyncMinusPlusIfOffsetDelayInRange(delayDelta, 0, 0);
-                            saveHikLaserIoLineDeltaOffsetDelay( notUsed, delayDelta, _cameraSettings);
+                            saveHikLaserIoLineDeltaOffsetDelay( hikCamera, delayDelta, _cameraSettings);
                         }
                         else if (null != sender)
                         {

@@ -505,9 +505,9 @@ namespace IXVAVIO
                         else
                         {
                             string rType = null;
-                            bool bIsRamRec = _videoRecorder.isRecordingToDisc();
+                            bool bIsDiscRec = _videoRecorder.isRecordingToDisc();
 
-                            if (bIsRamRec)
+                            if (bIsDiscRec)
                             {
                                 int bitsPerChannel = (img != null) ? img.BitsPerChannel : -1;
                                 _videoRecorder.storeFrameToDisc(bmp2, timeStamp, bGrayscale, null, bitsPerChannel);
@@ -525,7 +525,7 @@ namespace IXVAVIO
                             else
                             {
                                 uint numOfFramesStored = _videoRecorder.getNumOfFramesStored();
-                                if (bIsRamRec)
+                                if (bIsDiscRec)
                                     _statusBarPanelVidRecText = _messages.getStatusBarRecordingToDiskText(rType, numOfFramesStored);
                                 else
                                     _statusBarPanelVidRecText = _messages.getStatusBarRecordingToText(rType, numOfFramesStored);

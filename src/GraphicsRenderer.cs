@@ -421,17 +421,17 @@ namespace IXVAVIO
             wOrig = Math.Min(wOrig, wMax);
             hOrig = Math.Min(hOrig, hMax);
 
-            var wMax1 = (int)(wOrig * aspectRatio);
-            var hMax1 = (int)(hOrig * aspectRatioInv);
+            var hForWidth = (int)(wOrig * aspectRatio);
+            var wForHeight = (int)(hOrig * aspectRatioInv);
 
-            if (wOrig <= wMax && wMax1 <= hMax)
+            if (wOrig <= wMax && hForWidth <= hMax)
             {
                 wTgt = wOrig;
-                hTgt = wMax1;
+                hTgt = hForWidth;
             }
-            else if (hMax1 <= wMax && hOrig <= hMax)
+            else if (wForHeight <= wMax && hOrig <= hMax)
             {
-                wTgt = hMax1;
+                wTgt = wForHeight;
                 hTgt = hOrig;
             }
         }

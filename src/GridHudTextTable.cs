@@ -266,9 +266,9 @@ namespace IXVAVIO
 
             if (szTxt.Width >= imgSize.Width || szTxt.Height >= imgSize.Height) { return list; }
 
-            Point topLeft = getTopRightRenderRefPos(pos, imgSize, 4); // 4 =  pad: give some space to corner
+            Point topRight = getTopRightRenderRefPos(pos, imgSize, 4); // 4 =  pad: give some space to corner
 
-            translateTo(topLeft);
+            translateTo(topRight);
 
             int idxCurRow = _idxCurrentRow;
             if (-1 != idxCurRow)

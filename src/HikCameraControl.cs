@@ -243,7 +243,7 @@ namespace IXVAVIO
         public override float getGamma() { return -1.0f; }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool setGamma(float gain) { return false; }
+        public override bool setGamma(float gamma) { return false; }
 
         #endregion
 

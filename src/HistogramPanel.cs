@@ -452,10 +452,10 @@ namespace IXVAVIO
             {
                 // Draw leftmost x axis value string
                 int x = rect.X; 
-                int bits = rect.Y + rect.Height;
+                int bottomY = rect.Y + rect.Height;
                 long minVal = _xAxisRange.getMinValue();
                 string leftmostString = "" + minVal;
-                float y = (float)bits;
+                float y = (float)bottomY;
                 g.DrawString(leftmostString, Styles.kAxisLabelFont, Styles.kAxisLabelBrush, x, y);
 
                 // Draw rightmost x axis value string
@@ -471,7 +471,7 @@ namespace IXVAVIO
                 // Draw middle markers x: two vertical markers: bottom (paint up), top (paint down)
                 int mx = rect.Width / 2;
                 int x0 = rect.X + mx;
-                g.DrawLine(Styles.kAxisMarkerPen, x0, bits, x0, bits - 4);
+                g.DrawLine(Styles.kAxisMarkerPen, x0, bottomY, x0, bottomY - 4);
                 g.DrawLine(Styles.kAxisMarkerPen, x0, rect.Y, x0, rect.Y + 4);
 
                 // Draw middle markers y: two vertical markers: bottom (paint up), top (paint down)

@@ -67,10 +67,10 @@ namespace IXVAVIO
 		}
 		public int scanFolder( string folder )
 		{
-			string [] dummy = VideoRecorder.getSupportedImageFileTypes();
+			string [] imageFileTypes = VideoRecorder.getSupportedImageFileTypes();
 			_folder = (string)folder.Clone();
 
-			return buildImageList( folder, dummy );
+			return buildImageList( folder, imageFileTypes );
 		}
 		public override int getNumOfFrames()
 		{

@@ -305,8 +305,8 @@ namespace IXVAVIO
             byte eqRangeSizes = (_ranges.getCurrentNumOfValues() == _mappedRanges.getCurrentNumOfValues()) ? (byte)1 : (byte)0;
             Debug.Assert(eqRangeSizes != 0);
 
-            byte notLessThanZero = (_ranges.getCurrentNumOfValues() < 2) ? (byte)0 : (byte)1;
-            Debug.Assert(notLessThanZero != 0);
+            byte atLeastTwoValues = (_ranges.getCurrentNumOfValues() < 2) ? (byte)0 : (byte)1;
+            Debug.Assert(atLeastTwoValues != 0);
 
             ushort[] LUT = new ushort[1 << _bitsPerPixel];
             LUTSegment[] segments = new LUTSegment[_ranges.getCurrentNumOfValues() + 1];

@@ -32,7 +32,7 @@ namespace IXVAVIO
         }
 
 
-        private void bom()
+        private void closeLogFile()
         {
             if (_sw != null)
             {
@@ -109,7 +109,7 @@ namespace IXVAVIO
         }
 
 
-        private static void writeLog(string msg, bool gcnewline)
+        private static void writeLog(string msg, bool bBlankLineBefore)
         {
             if (_instance == null)
             {
@@ -121,7 +121,7 @@ namespace IXVAVIO
                 try
                 {
                     Monitor.Enter(_sw);
-                    if (gcnewline)
+                    if (bBlankLineBefore)
                     {
                         _sw.Write("\r\n");
                     }
@@ -139,9 +139,9 @@ namespace IXVAVIO
         }
 
 
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 if (_sw != null)
                 {

@@ -27,7 +27,7 @@ public partial class RamImageBuf : IVideoBuffer
         private DateTime  _startTime;
         private bool      _bFirstFrame;
         private bool      _bRenderGridAndGuideLines;
-        private double    _memLimitAsFloat;
+        private double    _memLimitFactor;
         private AnalysisMarkers _markers;
 
         private BufferingMode _mode;
@@ -52,7 +52,7 @@ public partial class RamImageBuf : IVideoBuffer
             _startTime = now;
             _bFirstFrame = true;
             _bRenderGridAndGuideLines = false;
-            _memLimitAsFloat = 0.7;
+            _memLimitFactor = 0.7;
             _markers = new AnalysisMarkers();
             _mode = BufferingMode.SingleBuffer;
             _bufferingTimeLimit = null;
@@ -522,13 +522,13 @@ public partial class RamImageBuf : IVideoBuffer
         {
             get
             {
-                return _memLimitAsFloat;
+                return _memLimitFactor;
             }
             set
             {
                 if (value <= 1.0)
                 {
-                    _memLimitAsFloat = value;
+                    _memLimitFactor = value;
                 }
             }
         }
@@ -711,7 +711,7 @@ public partial class RamImageBuf : IVideoBuffer
             Module1.GlobalMemoryStatusEx(&memStatus);
             Interlocked.Exchange(ref _totPhysicalMem, (long)memStatus.ullTotalPhys);
             Interlocked.Exchange(ref _totPhysicalMemAvail, (long)memStatus.ullAvailPhys);
-            return (long)(memStatus.ullAvailPhys * _memLimitAsFloat);
+            return (long)(memStatus.ullAvailPhys * _memLimitFactor);
         }
 
         // The buffered time span in percents of the time limit (seconds)

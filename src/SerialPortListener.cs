@@ -151,11 +151,11 @@ namespace IXVAVIO
                     //
                     // Disconnect the event-emitter and release the port handle: 
                     //
-                    WinSerialPort iptr = _pPort;
-                    if (iptr != null)
+                    WinSerialPort port = _pPort;
+                    if (port != null)
                     {
-                        Helpers.removeCommMonitor(iptr);
-                        iptr.Dispose();
+                        Helpers.removeCommMonitor(port);
+                        port.Dispose();
                     }
                     _pPort = null;
                 }

@@ -104,7 +104,7 @@ namespace IXVAVIO
                     string timeString = time.ToString(_timeStampFormat);
                     TextBitmap textOverlay = getCachedTextOverlay(timeString, localTexStyles);
 
-                    Size bmpSize = BmpHelpers.getBmpSize(bmp);
+                    Size bmpSize = BmpHelpers.getBmpMaxCoords(bmp);
 
                     var cropedSize = textOverlay.getBlitRegionSize(pos, bmpSize);
                     if (cropedSize.Width > 0 && cropedSize.Height > 0)
@@ -129,7 +129,7 @@ namespace IXVAVIO
                     string timeString = time.ToString(_timeStampFormat);
                     TextBitmap textOverlay = getCachedTextOverlay(timeString, localTexStyles);
 
-                    Size bmpSize = BmpHelpers.getBmpSize(bmp);
+                    Size bmpSize = BmpHelpers.getBmpMaxCoords(bmp);
 
                     var cropedSize = textOverlay.getBlitRegionSize(pos, bmpSize);
                     if (cropedSize.Width > 0 && cropedSize.Height > 0)
@@ -162,7 +162,7 @@ namespace IXVAVIO
 
         unsafe private Size getBlitRegion(TextBitmap overlay, Point pos, BitmapDesc* bmp)
         {
-            Size bmpSize = BmpHelpers.getBmpSize(bmp);
+            Size bmpSize = BmpHelpers.getBmpMaxCoords(bmp);
             return overlay.getBlitRegionSize(pos, bmpSize);
         }
     }

@@ -50,26 +50,26 @@ namespace IXVAVIO
 
    
         private UiUpdateState _state;
-        private bool          _bStateToggled;
+        private bool          _bPriorStateRestored;
         private bool          _bPriorState;
 
         public UiUpdateGuard([MarshalAs(UnmanagedType.U1)] bool bUpdatesAllowed, UiUpdateState state)
         {
             _state = state;
-            _bStateToggled = false;
+            _bPriorStateRestored = false;
             _bPriorState = state.isUiComponentUpdateAllowed();
             state.setUiComponentUpdateAllowedState(bUpdatesAllowed);
         }
 
         public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
 
-        private void restore() { rebind(); }
+        private void restore() { restorePriorState(); }
 
-        private void rebind()
+        private void restorePriorState()
         {
-            if (_bStateToggled==false)
+            if (_bPriorStateRestored==false)
             {
-                _bStateToggled = true;
+                _bPriorStateRestored = true;
                 _state.setUiComponentUpdateAllowedState(_bPriorState);
             }
         }
@@ -77,7 +77,7 @@ namespace IXVAVIO
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            rebind();
+            restorePriorState();
         }
     };
 }

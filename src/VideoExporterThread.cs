@@ -488,19 +488,19 @@ namespace IXVAVIO
                     //
                     if (iFrame > 1)
                     {
-                        SettingsLog pLogException = exportParams.getSettingsLog();
-                        if (pLogException != null)
+                        SettingsLog settingsLog = exportParams.getSettingsLog();
+                        if (settingsLog != null)
                         {
                             //
                             // Resolve log file save folder. Typically one DirectoryName of video file target path, but a video sequence may overlap several directories in rare edge cases
                             //
                             String strCurFolder = getCurrentDestFolder(pVideoFile, exportParams);
                             String strLogTag = getSettingsLogDetailTagByFormat(pVideoFile, exportParams);
-                            pLogException.updateCurrentRecordingFolder(strCurFolder);
+                            settingsLog.updateCurrentRecordingFolder(strCurFolder);
                             // Resolve span from image metadata of first and last post process frame
                             ValueRange pSpanExport = new ValueRange();
                             _buffer.getTimeSpanBetweenFrames(iFrameIdxBegin, iFrameIdxEnd, pSpanExport);
-                            pLogException.saveSettingsLogFileAndResetState(pSpanExport, strLogTag);
+                            settingsLog.saveSettingsLogFileAndResetState(pSpanExport, strLogTag);
                         }
                     }
                 }
@@ -512,15 +512,15 @@ namespace IXVAVIO
                     bException = true;
                     if (_signalHandler != null)
                     {
-                        String iTitle;
+                        String title;
                         if (exportParams.isUsingAviOutput())
-                            iTitle = messages.getLocalizedString("VideoExporterErrorTitleAviWrite");
+                            title = messages.getLocalizedString("VideoExporterErrorTitleAviWrite");
                         else
-                            iTitle = messages.getLocalizedString("VideoExporterErrorTitleMediaWrite");
+                            title = messages.getLocalizedString("VideoExporterErrorTitleMediaWrite");
 
                         String strError = String.Format(messages.getLocalizedString("VideoExporterErrorFrameSave"),
                             iFrame, iTotalExportSize, exc.Message); 
-                        _signalHandler.videoExporterError(iTitle, strError);
+                        _signalHandler.videoExporterError(title, strError);
                     }
                 }
 

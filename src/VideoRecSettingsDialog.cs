@@ -107,10 +107,10 @@ namespace IXVAVIO
                 {
                     // partial or complete hide
                     // avoid layout problems of radio buttons and their respecive panels
-                    Point bufferingTimeT2RadioLoc = radioButtonRamAsRingBuffer.Location;
-                    int    ringBufferTimeRadioY = bufferingTimeT2RadioLoc.Y;
-                    Point ringTimeAsRecordTimeRadioLoc = radioButtonRamPrePostTriggerBuffers.Location;
-                    int ringTimeAsRecordTimeRadioY = ringTimeAsRecordTimeRadioLoc.Y;
+                    Point ringBufferRadioLoc = radioButtonRamAsRingBuffer.Location;
+                    int    ringBufferTimeRadioY = ringBufferRadioLoc.Y;
+                    Point prePostRadioLoc = radioButtonRamPrePostTriggerBuffers.Location;
+                    int prePostRadioY = prePostRadioLoc.Y;
                     groupBoxCapture.SuspendLayout();
                     panelRamRadios.SuspendLayout();
                     SuspendLayout();
@@ -161,7 +161,7 @@ namespace IXVAVIO
                              false == _bRamPrePostEnabled)
                     {
                         Point loc = checkBoxAutoSaveWhenCaptureComplete.Location;
-                        Point loc2 = new Point(loc.X, ringTimeAsRecordTimeRadioY);
+                        Point loc2 = new Point(loc.X, prePostRadioY);
                         checkBoxAutoSaveWhenCaptureComplete.Location = loc2;
                     }
 
@@ -899,12 +899,12 @@ namespace IXVAVIO
             SuspendLayout();
             panel2.SuspendLayout();
 
-            System.Drawing.Size sizeBar = groupBoxDeleteOld.Size;
-            int autoDeleteFilesHeight = sizeBar.Height;
+            System.Drawing.Size deleteGroupSize = groupBoxDeleteOld.Size;
+            int autoDeleteFilesHeight = deleteGroupSize.Height;
             panel2.Controls.Remove(groupBoxDeleteOld);
 
-            System.Drawing.Point sideBarLoc = groupBoxCapture.Location;
-            System.Drawing.Point updPoint = new System.Drawing.Point(sideBarLoc.X, sideBarLoc.Y - autoDeleteFilesHeight);
+            System.Drawing.Point captureGroupLoc = groupBoxCapture.Location;
+            System.Drawing.Point updPoint = new System.Drawing.Point(captureGroupLoc.X, captureGroupLoc.Y - autoDeleteFilesHeight);
             groupBoxCapture.Location = updPoint;
 
             panel2.ResumeLayout(false);

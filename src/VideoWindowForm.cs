@@ -164,12 +164,12 @@ namespace IXVAVIO
             DispBufImg buf = _imagePanel.GetBitmap(false);
             if (buf != null)
             {
-                Bitmap reverseBmp = buf.Bmp;
+                Bitmap reuseBmp = buf.Bmp;
                 DispBufImg imgBuf = buf;
                 imgBuf.invalidateAnalysisMarkers();
                 imgBuf.Source = IVideoBuffer.Src.Ram;
                 imgBuf.BitsPerChannel = Module1.GetPixelBitDepth(pImgRaw);
-                imgBuf.Bmp = PixelFormatConverter.rawImageToBmp(pImgRaw, reverseBmp);
+                imgBuf.Bmp = PixelFormatConverter.rawImageToBmp(pImgRaw, reuseBmp);
                 imgBuf.Id = (int)_imageUpdateID;
                 _imageUpdateID = ((_imageUpdateID + 1u) & 65535u);
                 _imagePanel.SetBitmap(imgBuf);
