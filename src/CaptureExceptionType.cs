@@ -2,14 +2,6 @@ using System;
 
 namespace IXVAVIO
 {
-  using HDEVICE = System.IntPtr;
-  using HTIMER = System.IntPtr;
-  using HRESULT = System.Int32;
-  using DWORD = System.UInt32;
-  using LONG = System.Int32;
-  using UCHAR = System.Byte;
-  using ULONG = System.UInt32;
-
   public unsafe delegate void CaptureErrorCallback(SByte* pMsg);
 
   public delegate void ExceptionMessageDelegate(Enum exceptionType, Exception ex);

@@ -11,18 +11,6 @@ using System.Security;
 
 using System.IO.Ports;
 
-using int32_t = System.Int32;
-using bool_t = System.Boolean;
-using byte_t = System.Byte;
-using locale_uint32_t = System.UInt32;
-using locale_uint16_t = System.UInt16;
-using locale_int16_t = System.Int16;
-
-using cavc_colorformat_t = System.Int32;
-using cavc_ret_t = System.Int32;
-
-using cavc_param_t = System.Int32;
-
 
 using Microsoft.Win32;
 using System.Security.Cryptography;
@@ -318,7 +306,7 @@ namespace IXVAVIO
                         return;
                     }
 
-                    bool_t bReconnecting = _camReconnectorState == CameraReConnectorState.ReConnecting;
+                    bool bReconnecting = _camReconnectorState == CameraReConnectorState.ReConnecting;
 
                     stopCameraTempPollTimer();
                     _tempMonitor = new CameraTemperatureMonitor(_appConfig.loadCameraTemperatureLimitSettings(), (UiMessages)_messages); // a temperature stop ends with its camera
@@ -561,7 +549,7 @@ namespace IXVAVIO
                 using (updateGuard = new UiUpdateGuard(UiUpdateGuard.kUpdatesDisabled, 
                                                         _externalStartStopEnabledState))
                 {
-                    bool_t bPermAbortConfirmed = this.askUserAbortConfirmationIfVideoExportInProgressThenAbort();
+                    bool bPermAbortConfirmed = this.askUserAbortConfirmationIfVideoExportInProgressThenAbort();
 
                     if (!bPermAbortConfirmed)
                     {
@@ -574,7 +562,7 @@ namespace IXVAVIO
                     dialog.StartPosition = getDialogStartPos();
                     dialog.ShowDialog(getTopMostWindow());
 
-                    bool_t bReImporting = dialog.isCaptureReStartRequired();
+                    bool bReImporting = dialog.isCaptureReStartRequired();
 
                     if (bReImporting)
                     {
@@ -600,7 +588,7 @@ namespace IXVAVIO
 
             _imagePanel.loadUserGridLineSettings(_appConfig);
 
-            byte_t showGrid = (_appConfig.isEnabled(AppConfig.MENU_ITEM_VIEW_SHOW_UNIT_GRID, false)) ? (byte_t)1 : (byte_t)0;
+            byte showGrid = (_appConfig.isEnabled(AppConfig.MENU_ITEM_VIEW_SHOW_UNIT_GRID, false)) ? (byte)1 : (byte)0;
             _imagePanel.setGridVisibility((showGrid != 0));
 
             _eventsEnabled = false;
@@ -685,10 +673,10 @@ namespace IXVAVIO
         }
 
 
-        bool_t isUserManualAvailable()
+        bool isUserManualAvailable()
         {
             string path = getUserManualPath();
-            bool_t r = (	(path != null) 
+            bool r = (	(path != null) 
                             &&
                             (System.IO.File.Exists(path)));
 
@@ -734,7 +722,7 @@ namespace IXVAVIO
         }
 
 
-        bool_t checkSecurity()
+        bool checkSecurity()
         {
             if (_trialPeriod == null)
             {
@@ -776,7 +764,7 @@ namespace IXVAVIO
                 }
             }
 
-            bool_t bPoisoned = false;
+            bool bPoisoned = false;
             try
             {
                 _trialPeriod.loadTrialPeriodState(_appConfig);
@@ -861,7 +849,7 @@ namespace IXVAVIO
         }
 
 
-        void updateStatusBar(bool_t bWaitUpdate)
+        void updateStatusBar(bool bWaitUpdate)
         {
             if (this.IsHandleCreated && statusStrip.IsHandleCreated)
             {
@@ -877,7 +865,7 @@ namespace IXVAVIO
         }
 
 
-        void updateStatusBarImpl(bool_t bWaitUpdate)
+        void updateStatusBarImpl(bool bWaitUpdate)
         {
             try
             {
@@ -942,9 +930,9 @@ namespace IXVAVIO
         }
 
 
-        bool_t isExternalRecordButtonToggleSignalEnabled()
+        bool isExternalRecordButtonToggleSignalEnabled()
         {
-            bool_t r = _serialPortListener != null && _serialPortListener.isCtsPinTriggerEnabled();
+            bool r = _serialPortListener != null && _serialPortListener.isCtsPinTriggerEnabled();
             return r;
         }
 
@@ -958,8 +946,8 @@ namespace IXVAVIO
             string tipMaxFramesVal;
             string tipMaxFramesValDescription;
 
-            locale_uint32_t maxFrames = recSettings.getMaxFrames();
-            locale_uint32_t frameSkip = recSettings.getFrameSkip();
+            uint maxFrames = recSettings.getMaxFrames();
+            uint frameSkip = recSettings.getFrameSkip();
 
             if (maxFrames == 0)
             {
@@ -967,7 +955,7 @@ namespace IXVAVIO
             }
             else
             {
-                locale_uint32_t val = maxFrames;
+                uint val = maxFrames;
                 tipMaxFramesValDescription = Convert.ToString(val);
             }
 
@@ -977,7 +965,7 @@ namespace IXVAVIO
             }
             else
             {
-                locale_uint32_t val = frameSkip;
+                uint val = frameSkip;
                 tipFrameSkipVal = Convert.ToString(val);
             }
 
@@ -1142,7 +1130,7 @@ namespace IXVAVIO
         {
             if (_eventsEnabled)
             {
-                byte_t showButtons = (!menuItemViewShowVideoRecording.Checked) ? (byte_t)1 : (byte_t)0;
+                byte showButtons = (!menuItemViewShowVideoRecording.Checked) ? (byte)1 : (byte)0;
                 menuItemViewShowVideoRecording.Checked = (showButtons != 0);
             }
 
@@ -1172,7 +1160,7 @@ namespace IXVAVIO
             /*
              * Do not allow recording a video file and exporting media at the same time.
              */
-            bool_t bExportProgress = _videoExporter.isExportInProgress();
+            bool bExportProgress = _videoExporter.isExportInProgress();
             if (bExportProgress)
             {
                 _videoExporter.abortExport();
@@ -1180,7 +1168,7 @@ namespace IXVAVIO
             }
 
 
-            bool_t bStartVidRecording = false;
+            bool bStartVidRecording = false;
 
             try
             {
