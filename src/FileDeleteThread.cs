@@ -39,7 +39,7 @@ namespace IXVAVIO
             _pendingCommands = new ConcurrentQueue<FileDeleteCommand>();
             _errors = new ConcurrentQueue<string>();
             _deleter = null;
-            _allowRun = -1;
+            _allowRun = FileAutoDeleter.kExitCommand;
             _deleteRateFilesSec = 10.0;
 
             //fill the pool of ready command buffers
@@ -66,7 +66,7 @@ namespace IXVAVIO
         {
             stopThread();
 
-            Interlocked.Exchange(ref _allowRun, 1); //atomic, sequentially consistent with the kRunAllowed
+            Interlocked.Exchange(ref _allowRun, FileAutoDeleter.kRunAllowed); //atomic, sequentially consistent with the kRunAllowed
             Interlocked.Exchange(ref _deleteRateFilesSec, deleteRateFileSec); //atomic, sequentially consistent with the kRunAllowed
             _deleter = new Thread(deleteThreadImpl);
             _deleter.Name = "Old Files Deleter";
@@ -76,7 +76,7 @@ namespace IXVAVIO
 
         public void stopThread()
         {
-            Interlocked.Exchange(ref _allowRun, -1); //make the thread exit if it was alive and raise the store / load barrier
+            Interlocked.Exchange(ref _allowRun, FileAutoDeleter.kExitCommand); //make the thread exit if it was alive and raise the store / load barrier
             if (_deleter != null)
             {
                 _deleter.Join();
@@ -93,7 +93,7 @@ namespace IXVAVIO
         public bool isStarted()
         {
             return _deleter != null
-                && Interlocked.Read(ref _allowRun) == 1 /*atomic*/;
+                && Interlocked.Read(ref _allowRun) == FileAutoDeleter.kRunAllowed /*atomic*/;
         }
 
         public bool autoStartDeleter(double deleteRateFileSec)
@@ -227,7 +227,7 @@ namespace IXVAVIO
 
             StringBuilder fullPathName = new StringBuilder(512);
 
-            if (Interlocked.Read(ref _allowRun) == 1)
+            if (Interlocked.Read(ref _allowRun) == FileAutoDeleter.kRunAllowed)
             {
                 do
                 { //consume only one command at once.
@@ -286,7 +286,7 @@ namespace IXVAVIO
                         clocker.startClocking(savedFilePerSecMemLoad);
                     }
 
-                    if (Interlocked.Read(ref _allowRun) == 1 /*atomic, barrier*/)
+                    if (Interlocked.Read(ref _allowRun) == FileAutoDeleter.kRunAllowed /*atomic, barrier*/)
                     {
                         if (_pendingCommands.Count > 0)
                         {
@@ -299,7 +299,7 @@ namespace IXVAVIO
                         }
                     }
                 }
-                while (Interlocked.Read(ref _allowRun) == 1 /*atomic, barrier*/);
+                while (Interlocked.Read(ref _allowRun) == FileAutoDeleter.kRunAllowed /*atomic, barrier*/);
             }
 
             discardAllPendingCommands();

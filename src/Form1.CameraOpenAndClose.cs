@@ -396,35 +396,35 @@ namespace IXVAVIO
                 &&  !toolStripTextBoxSyncDelay.Focused)
             {
                 // The key code without the modifier bits (Mono's KeyValue keeps them, e.g. Shift with '+')
-                // '=' or '+' or Page Up (33)
-                if (((int)e.KeyCode == 187) || ((int)e.KeyCode == 107) || ((int)e.KeyCode == 33))
+                // '=' or '+' or Page Up
+                if ((e.KeyCode == Keys.Oemplus) || (e.KeyCode == Keys.Add) || (e.KeyCode == Keys.PageUp))
                 {
                     toolStripButtonZoomPlus_Click(null,null);
                 }
-                // '-' or '_' or Page Down (34)
-                else if (((int)e.KeyCode == 189) || ((int)e.KeyCode == 109) || ((int)e.KeyCode == 34))
+                // '-' or '_' or Page Down
+                else if ((e.KeyCode == Keys.OemMinus) || (e.KeyCode == Keys.Subtract) || (e.KeyCode == Keys.PageDown))
                 {
                     toolStripButtonZoomMinus_Click(null,null);
                 }
-                else if ((int)e.KeyCode == 37)
+                else if (e.KeyCode == Keys.Left)
                 {
-                    _imagePanel.scrollLeft(10);
+                    _imagePanel.scrollLeft(KEYBOARD_SCROLL_SET_PXLS);
                 }
-                else if ((int)e.KeyCode == 38)
+                else if (e.KeyCode == Keys.Up)
                 {
-                    _imagePanel.scrollUp(10);
+                    _imagePanel.scrollUp(KEYBOARD_SCROLL_SET_PXLS);
                 }
-                else if ((int)e.KeyCode == 39)
+                else if (e.KeyCode == Keys.Right)
                 {
-                    _imagePanel.scrollRight(10);
+                    _imagePanel.scrollRight(KEYBOARD_SCROLL_SET_PXLS);
                 }
-                else if ((int)e.KeyCode == 40)
+                else if (e.KeyCode == Keys.Down)
                 {
-                    _imagePanel.scrollDown(10);
+                    _imagePanel.scrollDown(KEYBOARD_SCROLL_SET_PXLS);
                 }
                 // Alt + ENTER or CTRL + numpad separator or F10
-                else if (	(e.Alt && ((int)e.KeyCode == (char)13))
-                        || 	(e.Control && ((int)e.KeyCode == (char)108))
+                else if (	(e.Alt && (e.KeyCode == Keys.Enter))
+                        || 	(e.Control && (e.KeyCode == Keys.Separator))
                         || 	(e.KeyCode == (Keys.F10)))
                 {
                     if (!_bFullscreen)
@@ -436,7 +436,7 @@ namespace IXVAVIO
                         leaveFullscreenMode();
                     }
                 }
-                else if (_bFullscreen && ((int)e.KeyCode == 27))
+                else if (_bFullscreen && (e.KeyCode == Keys.Escape))
                 {
                     leaveFullscreenMode();
                 }

@@ -246,7 +246,7 @@ namespace IXVAVIO
                     {
                         lock (_videoRecorder)
                         {
-                            return (_startStopButtonState == 0) && _videoRecorder.isRecording();
+                            return (_startStopButtonState == StartStopButtonState.CameraStreaming) && _videoRecorder.isRecording();
                         }
                     }
                 }

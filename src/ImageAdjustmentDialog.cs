@@ -165,7 +165,7 @@ namespace IXVAVIO {
                 this._hwndSelf = (HWND__*)0;
 
                 this._closeReason = CloseReason.None;
-                this._iDoPerformFormInitialization = 0;
+                this._iDoPerformFormInitialization = (uint)kDoFalse;
                 this._bSettingsChanged = false;
                 this._bErrors = false;
                 this._gainBarUpdateState = new UiUpdateState();

@@ -42,7 +42,7 @@ namespace IXVAVIO
             this._ranges = new NumberLine(4, true, -1);
             this._mappedRanges = new NumberLine(4, false, -1);
             this._bitsPerPixel = bitsPerPixel;
-            this._gamma = 100;
+            this._gamma = kGammaOne;
             this._softwareGain = GainFunction.kGainNominalValue;
             int maxCounts = (1 << bitsPerPixel) - 1;
             this._ranges.makeTwoPointRangeByMinMax(0, maxCounts);
@@ -60,7 +60,7 @@ namespace IXVAVIO
             this._ranges = new NumberLine(4, true, -1);
             this._mappedRanges = new NumberLine(4, false, -1);
             this._bitsPerPixel = bitsPerPixel;
-            this._gamma = 100;
+            this._gamma = kGammaOne;
             this._softwareGain = GainFunction.kGainNominalValue;
             int maxCounts = (1 << bitsPerPixel) - 1;
             this._ranges.makeTwoPointRangeByMinMax(0, maxCounts);
@@ -145,7 +145,7 @@ namespace IXVAVIO
         public bool isGammaDefined()
         {
             int num;
-            if (_gamma == 100)
+            if (_gamma == kGammaOne)
             {
                 num = 0;
             }
@@ -163,8 +163,8 @@ namespace IXVAVIO
         public double getUnscaledGamma()
         {
             int num = _gamma;
-            num = Math.Min(num, 300);
-            return (double)(Math.Max(num, 30)) / 100.0;
+            num = Math.Min(num, kGammaMax);
+            return (double)Math.Max(num, kGammaMin) / kGammaScale;
         }
         
         /// <summary>

@@ -725,15 +725,15 @@ internal partial class Module1
 	{
 		if (settings.isRingIndicatorEnabled())
 		{
-			eventMask = CombineEventMasks(eventMask, 256u);
+			eventMask = CombineEventMasks(eventMask, WinSerialPort.EV_RING);
 		}
 		if (settings.isDsrPinEnabled())
 		{
-			eventMask = CombineEventMasks(eventMask, 16u);
+			eventMask = CombineEventMasks(eventMask, WinSerialPort.EV_DSR);
 		}
 		if (settings.isCtsPinEnabled())
 		{
-			eventMask = CombineEventMasks(eventMask, 8u);
+			eventMask = CombineEventMasks(eventMask, WinSerialPort.EV_CTS);
 		}
 		return eventMask;
 	}

@@ -82,7 +82,7 @@ public partial class RamImageBuf : IVideoBuffer
         {
             if (!isInsertOfNewImagesAllowed() || pImg == null)
             {
-                return 0;
+                return kRejected;
             }
             if (_bFirstFrame)
             {
@@ -96,16 +96,16 @@ public partial class RamImageBuf : IVideoBuffer
                 nextFreeBuffer.Image->getDataSize();
                 ushort* ptr = nextFreeBuffer.Image->getDataUint16();
                 PixelFormatConverter.uint12ToUint16(pImg, ptr, xRes, yRes);
-                return 1;
+                return kAccepted;
             }
-            return 0;
+            return kRejected;
         }
 
         public unsafe int storeGray8(DateTime myTime, byte* pImg, int xRes, int yRes)
         {
             if (!isInsertOfNewImagesAllowed() || pImg == null)
             {
-                return 0;
+                return kRejected;
             }
             if (_bFirstFrame)
             {
@@ -117,16 +117,16 @@ public partial class RamImageBuf : IVideoBuffer
             {
                 nextFreeBuffer.BitsPerChannel = 8;
                 Buffer.MemoryCopy(pImg, nextFreeBuffer.Image->getData(), nextFreeBuffer.Image->getDataSize(), (long)xRes * yRes);
-                return 1;
+                return kAccepted;
             }
-            return 0;
+            return kRejected;
         }
 
         public unsafe int storeGray16(DateTime myTime, ushort* pImg, int xRes, int yRes, int bits, bool bBigEndian)
         {
             if (!isInsertOfNewImagesAllowed() || pImg == null)
             {
-                return 0;
+                return kRejected;
             }
             if (_bFirstFrame)
             {
@@ -138,9 +138,9 @@ public partial class RamImageBuf : IVideoBuffer
             {
                 nextFreeBuffer.BitsPerChannel = bits;
                 Buffer.MemoryCopy(pImg, nextFreeBuffer.Image->getData(), nextFreeBuffer.Image->getDataSize(), (long)xRes * yRes * 2);
-                return 1;
+                return kAccepted;
             }
-            return 0;
+            return kRejected;
         }
 
         // 64/48 bpp bitmaps (gray in every channel) are kept as GRAY16, 24 bpp as RGB8, others (32 bpp) as RGBA8
@@ -148,7 +148,7 @@ public partial class RamImageBuf : IVideoBuffer
         {
             if (!isInsertOfNewImagesAllowed() || bmp == null)
             {
-                return 0;
+                return kRejected;
             }
             if (_bFirstFrame)
             {
@@ -181,9 +181,9 @@ public partial class RamImageBuf : IVideoBuffer
                         }
                     }
                 }
-                return 1;
+                return kAccepted;
             }
-            return 0;
+            return kRejected;
         }
 
         public unsafe void clear()

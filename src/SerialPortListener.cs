@@ -452,11 +452,11 @@ namespace IXVAVIO
             var policy = pin.getTriggerPolicy();
             if (policy == SerialEventTriggerPolicy.kSignalHighIsOn)
             {
-                return (pin.getCurrentPinState() == 0 ? 0 : 1) != 0;
+                return pin.getCurrentPinState() != SerialPinTriggerState.PIN_LOW;
             }
             if (policy == SerialEventTriggerPolicy.kSignalLowIsOn)
             {
-                return (pin.getCurrentPinState() == 0 ? 1 : 0) != 0;
+                return pin.getCurrentPinState() == SerialPinTriggerState.PIN_LOW;
             }
             return false;
         }

@@ -15,14 +15,14 @@ namespace IXVAVIO
         {
             WidthPixels = (UInt32)bmp.Width;
             HeightPixels = (UInt32)bmp.Height;
-            BitsPerPixel = 8;
+            BitsPerPixel = kVideoImageDefaultBitsPerPxl;
         }
 
         public VideoImgDesc ( UInt32 wPxls, UInt32 hPxls )
         {
             WidthPixels = wPxls;
             HeightPixels = hPxls;
-            BitsPerPixel = 8;
+            BitsPerPixel = kVideoImageDefaultBitsPerPxl;
         }
 
         public VideoImgDesc ()

@@ -77,7 +77,7 @@ namespace IXVAVIO
             _ramBufferAutoStartRecAfterSave = false;
             _dirTimestampFormat = DEFAULT_TIMESTAMP_FORMAT;
             _imgTimestampFormat = DEFAULT_TIMESTAMP_FORMAT;
-            _idxDynamicRange = 1;
+            _idxDynamicRange = (uint)kDynamicRange8Bit;
         }
 
         //

@@ -1291,7 +1291,7 @@ namespace IXVAVIO
                 && (false == mediaFormat.Equals("tif")))
             {
                 comboBoxDynRange.Enabled = false;
-                comboBoxDynRange.SelectedIndex = 1; // dissabled => default
+                comboBoxDynRange.SelectedIndex = VideoRecSettings.kDynamicRange8Bit; // dissabled => default
             }
             else
             {
