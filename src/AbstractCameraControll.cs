@@ -980,7 +980,7 @@ namespace IXVAVIO
             if (bitmap == null) return true;
             if (bitmap.Width != w) return true;
             if (bitmap.Height != h) return true;
-            return (bitmap.PixelFormat == format ? false : true);
+            return bitmap.PixelFormat != format;
         }
 
         // This function performs demosaicing and conversion to BGRA32 format prior to calling UI redraw/update function.

@@ -114,7 +114,7 @@ namespace IXVAVIO {
       if(isImageAcquisitionStarted())
         return false;
       _effectiveSettings = pSettings;
-      _bLookupTableEnabled = ((pSettings != null)?true:false);
+      _bLookupTableEnabled = pSettings != null;
       progressUpdate(100);
       return true;
     }
@@ -161,7 +161,7 @@ namespace IXVAVIO {
     }
 
     [return: MarshalAs(UnmanagedType.U1)]public override bool isImageAcquisitionStarted() {
-      return ((_imageGenerator != null)?true:false);
+      return _imageGenerator != null;
     }
     
     private void imageLookupMapperThread(Object pParams) {

@@ -70,12 +70,12 @@ namespace IXVAVIO
 
         public bool isAdvisoryOptionSelected(BinningAdvisoryControl.AdvisoryOptions singleAdvisoryOptionBit)
         {
-            return (((this._advisoryOptions & singleAdvisoryOptionBit) != 0) ? true : false);
+            return (this._advisoryOptions & singleAdvisoryOptionBit) != 0;
         }
 
         public bool isAdvisoryOptionNotSelected(BinningAdvisoryControl.AdvisoryOptions singleAdvisoryOptionBit)
         {
-            return (((this._advisoryOptions & singleAdvisoryOptionBit) == 0) ? true : false);
+            return (this._advisoryOptions & singleAdvisoryOptionBit) == 0;
         }
 
 

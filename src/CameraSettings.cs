@@ -99,7 +99,7 @@ namespace IXVAVIO
       public bool isCameraTimerSettingsUndefined()
       {
          var timerSettings = _timerSettings;
-         return timerSettings != null && !timerSettings.isUndefined() ? false : true;
+         return !(timerSettings != null && !timerSettings.isUndefined());
       }
 
       public CameraSettings Clone()

@@ -19,9 +19,9 @@ namespace IXVAVIO
 
       public bool isUndefined()
       {
-         return !string.IsNullOrWhiteSpace(this._timerName)
+         return !(!string.IsNullOrWhiteSpace(this._timerName)
                 && !string.IsNullOrWhiteSpace(this._timerTriggerActivation)
-                && !string.IsNullOrWhiteSpace(this._timerTriggerSource) ? false : true;
+                && !string.IsNullOrWhiteSpace(this._timerTriggerSource));
       }
 
       public string getTimerName()

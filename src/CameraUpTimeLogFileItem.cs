@@ -86,7 +86,7 @@ namespace IXVAVIO
             val = Math.Max(this._maxMeasuredTemp, temperature);
             this._maxMeasuredTemp = val;
             base.setLineValue(getLineValue());
-            return ((val != maxValue) ? true : false);
+            return val != maxValue;
         }
 
         public override string getLineValue()

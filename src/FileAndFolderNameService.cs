@@ -344,7 +344,7 @@ namespace IXVAVIO
         {
             try
             {
-                return ((Directory.GetAccessControl(folderPath) != null) ? true : false);
+                return Directory.GetAccessControl(folderPath) != null;
             }
             catch (Exception)
             {

@@ -270,8 +270,8 @@ namespace IXVAVIO
 
         private void enableDisableSyncMinusPlusIfOffsetDelayInRange( int delay, int offsetMin, int offsetMax )
         {
-            toolStripButtonSyncMinus.Enabled = (delay > offsetMin) ? true : false;
-            toolStripButtonSyncPlus.Enabled = (delay < offsetMax) ? true : false;
+            toolStripButtonSyncMinus.Enabled = delay > offsetMin;
+            toolStripButtonSyncPlus.Enabled = delay < offsetMax;
         }
 
         private void toolStripButtonSyncPlus_Click(object sender, EventArgs e)
@@ -453,7 +453,7 @@ namespace IXVAVIO
                             if ( success )
                             {
                                 double opCamFps = pCamera.getTargetFrameRate();
-                                success = opCamFps > AbstractCameraControll.CAMERA_INVALID_FPS ? true : false;
+                                success = opCamFps > AbstractCameraControll.CAMERA_INVALID_FPS;
                                 if ( success )
                                 {
                                     updateTextBoxFpsTuneText( opCamFps );
@@ -835,7 +835,7 @@ namespace IXVAVIO
         //Dont run this on non-MainFormWorker threads
         private bool isWebCameraCaptureRunning()
         {
-            return ((null != _winMediaCapture) && _winMediaCapture.isCaptureEngineRunning()) ? true : false;
+            return (null != _winMediaCapture) && _winMediaCapture.isCaptureEngineRunning();
         }
 
         private void menuItemViewVerticalButtons_Click(object sender, EventArgs e)
@@ -921,7 +921,7 @@ namespace IXVAVIO
                 adjustedWidth = secondaryToolbarWidth + 2;
             }
             _imagePanel.setLeftVerticalToolbarSize(adjustedWidth);
-            return ((adjustedWidth > 0) ? true : false);
+            return adjustedWidth > 0;
         }
 
         private void menuItemCloudUpload_Click(object sender, EventArgs e)

@@ -80,7 +80,7 @@ namespace IXVAVIO
 
       public bool isDefaultSettings()
       {
-         return _cameraModel.CompareTo(kDefaultSettings) == 0 ? true : false;
+         return _cameraModel.CompareTo(kDefaultSettings) == 0;
       }
 
       public FpsSignalSettings Configure(double fpsLimit, bool bEnabled)

@@ -26,8 +26,8 @@ namespace IXVAVIO {
       _gain = Math.Min(Math.Max(GainFunction.kGainMinValue, gain), GainFunction.kGainMaxValue);
     }
     
-    [return: MarshalAs(UnmanagedType.U1)]public static bool isNominalGain(int gain) { return ((gain == GainFunction.kGainNominalValue) ? true : false); }
-    [return: MarshalAs(UnmanagedType.U1)]public bool isNominalGain() { return ((_gain == GainFunction.kGainNominalValue) ? true : false); }
+    [return: MarshalAs(UnmanagedType.U1)]public static bool isNominalGain(int gain) { return gain == GainFunction.kGainNominalValue; }
+    [return: MarshalAs(UnmanagedType.U1)]public bool isNominalGain() { return _gain == GainFunction.kGainNominalValue; }
     
     public static double getLuminanceMultiplier(int gainValue) {
       gainValue = Math.Min(Math.Max(GainFunction.kGainMinValue, gainValue), GainFunction.kGainMaxValue);

@@ -340,9 +340,9 @@ namespace IXVAVIO
 
         public Point getClickOriginInt()    { return toIntPoint( ref _clickPoint ); }
 
-        public bool isShouldRenderRegion()  { return State.kInactive != _state ? true : false; }
-        public bool isReSizing()            { return State.kReSizing == _state ? true : false; }
-        public bool isRegionFixedInPlace()  { return State.kSet == _state ? true : false; }
+        public bool isShouldRenderRegion()  { return State.kInactive != _state; }
+        public bool isReSizing()            { return State.kReSizing == _state; }
+        public bool isRegionFixedInPlace()  { return State.kSet == _state; }
 
         public void deActivate()
         {
@@ -419,8 +419,8 @@ namespace IXVAVIO
             return (int) (double) System.Math.Abs((float) (cy - _draggablePoint.Y)); 
         }
 
-        public bool isEmpty() { return getRegionWidth() == 0 && getRegionHeight() == 0 ? true : false; }
-        public bool isSmallRegion() { return getRegionWidth() <= 1 || getRegionHeight() <= 1 ? true : false; }
+        public bool isEmpty() { return getRegionWidth() == 0 && getRegionHeight() == 0; }
+        public bool isSmallRegion() { return getRegionWidth() <= 1 || getRegionHeight() <= 1; }
 
         private Point toIntPoint( ref PointF point ) {
             var pt                      = new Point( (int) Math.Floor( point.X ), (int) Math.Floor( point.Y ) );

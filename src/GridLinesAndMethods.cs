@@ -403,14 +403,14 @@ namespace IXVAVIO
             GridLine[] hor = _userGridHorizontals;
             GridLine line1 = hor[0];
             GridLine line2 = hor[1];
-            return ((line1.IsRotated || line2.IsRotated) ? true : false);
+            return line1.IsRotated || line2.IsRotated;
         }
         public bool areVerticalLinesV1OrV2Rotated()
         {
             GridLine[] ver = _userGridVerticals;
             GridLine line1 = ver[0];
             GridLine line2 = ver[1];
-            return ((line1.IsRotated || line2.IsRotated) ? true : false);
+            return line1.IsRotated || line2.IsRotated;
         }
         public int getNumberOfVisibleHorizontalLines()
         {

@@ -40,7 +40,7 @@ namespace IXVAVIO
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public bool isDataSet() { return ((string.IsNullOrEmpty(_lineId) || string.IsNullOrEmpty(_lineValue)) ? false : true); }
+        public bool isDataSet() { return !(string.IsNullOrEmpty(_lineId) || string.IsNullOrEmpty(_lineValue)); }
 
         public override string ToString() { return (_lineId + kSeparator + " " + _lineValue); }
 

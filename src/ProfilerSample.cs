@@ -21,7 +21,7 @@ namespace IXVAVIO
         public void setSkipNumOfFirstRuns(long runs) { _skipNumOfRuns = runs; }
         public void setMaxNumOfRuns(long runs) { _maxNumOfRuns = runs; }
 
-        public bool isMaxNumOfRunsReached() { return _numOfTimingRuns >= _maxNumOfRuns ? true : false; }
+        public bool isMaxNumOfRunsReached() { return _numOfTimingRuns >= _maxNumOfRuns; }
 
         public void startTiming()	// the watch gets disabled if more runs happened.
         {

@@ -545,7 +545,7 @@ public partial class RamImageBuf : IVideoBuffer
         {
             get
             {
-                return (byte)((_mode == BufferingMode.RingBuffer) ? 1 : 0) != 0;
+                return _mode == BufferingMode.RingBuffer;
             }
         }
 
@@ -593,12 +593,12 @@ public partial class RamImageBuf : IVideoBuffer
 
         private bool isMaxMemoryLimitReached()
         {
-            return (byte)((Interlocked.Read(ref _memUsage) < Interlocked.Read(ref _memLimit)) ? 0 : 1) != 0;
+            return Interlocked.Read(ref _memUsage) >= Interlocked.Read(ref _memLimit);
         }
 
         private bool isMaxBufferingTimeLimitReached()
         {
-            return (byte)((Interlocked.CompareExchange(ref _bufferingTimeUsagePercents, -1.0, -1.0) >= 100.0) ? 1 : 0) != 0;
+            return Interlocked.CompareExchange(ref _bufferingTimeUsagePercents, -1.0, -1.0) >= 100.0;
         }
 
         private bool isInsertOfNewImagesAllowed()
@@ -607,7 +607,7 @@ public partial class RamImageBuf : IVideoBuffer
             {
                 return true;
             }
-            return (byte)(isRamBufferFull() ? 0 : 1) != 0;
+            return !isRamBufferFull();
         }
 
         private unsafe RamImageBufElem getNextFreeBuffer(DateTime time, RawImage.RawImageFormat fmt, int xRes, int yRes, [MarshalAs(UnmanagedType.U1)] bool bBigEndian)

@@ -22,10 +22,10 @@ namespace IXVAVIO {
     public RoiProperty getMaxRoiArea() { 
       return _maxRoiArea; 
     }
-    [return: MarshalAs(UnmanagedType.U1)]public bool isDefined() { return (_maxRoiArea != null) ? true : false; }
+    [return: MarshalAs(UnmanagedType.U1)]public bool isDefined() { return _maxRoiArea != null; }
     [return: MarshalAs(UnmanagedType.U1)]public bool isFlipped() { return _bIsFlipped; }
     [return: MarshalAs(UnmanagedType.U1)]public bool isMirrored() { return _bIsMirrored; }
-    [return: MarshalAs(UnmanagedType.U1)]public bool isFlippedAndMirrored() { return ((_bIsFlipped)&&(_bIsMirrored))?true:false; }
+    [return: MarshalAs(UnmanagedType.U1)]public bool isFlippedAndMirrored() { return (_bIsFlipped)&&(_bIsMirrored); }
     [return: MarshalAs(UnmanagedType.U1)]public bool isRotated() { return _bIsRotated; }
   }
 }

@@ -96,7 +96,7 @@ namespace IXVAVIO
                 = checkBoxRiRamTrigger.Checked
                 ? (int)SerialPinTriggerState.PIN_HIGH : (int)SerialPinTriggerState.PIN_LOW;
 
-            _bRingIndicatorState = (pinState == SerialPinTriggerState.PIN_HIGH ? true : false);
+            _bRingIndicatorState = pinState == SerialPinTriggerState.PIN_HIGH;
 
             SerialPinTriggerState.Signal signal
                 = _pinRi.updateAndGenerateTrigger(pinState);
@@ -111,7 +111,7 @@ namespace IXVAVIO
                 = checkBoxDsrStartStop.Checked
                 ? (int)SerialPinTriggerState.PIN_HIGH : (int)SerialPinTriggerState.PIN_LOW;
 
-            _bDsrState = (pinState == SerialPinTriggerState.PIN_HIGH ? true : false);
+            _bDsrState = pinState == SerialPinTriggerState.PIN_HIGH;
 
             SerialPinTriggerState.Signal signal
                 = _pinDsr.updateAndGenerateTrigger(pinState);
@@ -126,7 +126,7 @@ namespace IXVAVIO
                 = checkBoxCstRecOnOff.Checked
                 ? (int)SerialPinTriggerState.PIN_HIGH : (int)SerialPinTriggerState.PIN_LOW;
 
-            _bCtsState = (pinState == SerialPinTriggerState.PIN_HIGH ? true : false);
+            _bCtsState = pinState == SerialPinTriggerState.PIN_HIGH;
 
             SerialPinTriggerState.Signal signal
                 = _pinCts.updateAndGenerateTrigger(pinState);

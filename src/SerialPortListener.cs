@@ -101,7 +101,7 @@ namespace IXVAVIO
             Monitor.Enter(_mutex);
             try
             {
-                return (isPortOpenImpl() && _eventProcessor != null ? 1 : 0) != 0;
+                return isPortOpenImpl() && _eventProcessor != null;
             }
             finally
             {
@@ -185,7 +185,7 @@ namespace IXVAVIO
 
         public bool isPortClosed()
         {
-            return (!isPortOpen() ? 1 : 0) != 0;
+            return !isPortOpen();
         }
 
         public SerialEventTriggerPolicy getRingIndicatorPinTriggerPolicy()
@@ -250,11 +250,10 @@ namespace IXVAVIO
             Monitor.Enter(_mutex);
             try
             {
-                return (isPortOpenImpl()
+                return isPortOpenImpl()
                     && (_ringIndicatorPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled
                         || _dsrPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled
-                        || _ctsPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled)
-                   ? 1 : 0) != 0;
+                        || _ctsPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled);
             }
             finally
             {
@@ -267,7 +266,7 @@ namespace IXVAVIO
             Monitor.Enter(_mutex);
             try
             {
-                return (_ringIndicatorPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled ? 1 : 0) != 0;
+                return _ringIndicatorPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled;
             }
             finally
             {
@@ -280,7 +279,7 @@ namespace IXVAVIO
             Monitor.Enter(_mutex);
             try
             {
-                return (_dsrPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled ? 1 : 0) != 0;
+                return _dsrPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled;
             }
             finally
             {
@@ -293,7 +292,7 @@ namespace IXVAVIO
             Monitor.Enter(_mutex);
             try
             {
-                return (_ctsPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled ? 1 : 0) != 0;
+                return _ctsPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled;
             }
             finally
             {
@@ -345,7 +344,7 @@ namespace IXVAVIO
             Monitor.Enter(_mutex);
             try
             {
-                return (isPortOpenImpl() && _ctsPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled ? 1 : 0) != 0;
+                return isPortOpenImpl() && _ctsPin.getTriggerPolicy() != SerialEventTriggerPolicy.kDisabled;
             }
             finally
             {
@@ -442,7 +441,7 @@ namespace IXVAVIO
 
                 ctsState = Helpers.queryCtsPinState(_pPort);
                 _ctsPin.syncToActualPinState(ctsState);
-                return (((ctsState == -1 ? 1 : 0) + dsrErr == 0) ? 1 : 0) != 0;
+                return (ctsState == -1 ? 1 : 0) + dsrErr == 0;
             }
             return false;
         }
@@ -463,7 +462,7 @@ namespace IXVAVIO
 
         private unsafe bool isPortOpenImpl()
         {
-            return (_pPort != null && Helpers.isPortOpen(_pPort) ? 1 : 0) != 0;
+            return _pPort != null && Helpers.isPortOpen(_pPort);
         }
 
         [HandleProcessCorruptedStateExceptions]

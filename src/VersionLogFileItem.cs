@@ -82,7 +82,7 @@ namespace IXVAVIO
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool isSwVersionMissing(string swVersion, List<VersionLogFileItem> versions)
         {
-            return (isSwVersionPresent(swVersion, versions) ? false : true);
+            return !isSwVersionPresent(swVersion, versions);
         }
 
         private static string kDatePattern = "dd.MM.yyyy";

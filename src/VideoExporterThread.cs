@@ -444,7 +444,7 @@ namespace IXVAVIO
                         if (avi2 != null)
                         {
                             // NOTE! If bitmap has color shifts, check that the correct 8- or 16-bit grayscale capture setting is selected, also in AVI postprocessing UI this needs to be selected correct!
-                            bool bDecRaw = (_buffer.VideoSrc == IVideoBuffer.Src.Disc) ? true : false;
+                            bool bDecRaw = _buffer.VideoSrc == IVideoBuffer.Src.Disc;
                             String aviWriteError = avi2.writeBitmap(frameBitmap, frameProperties.BitsPerChannel, bDecRaw, frameProperties.TimeStamp);
                             if (aviWriteError != null)
                             {

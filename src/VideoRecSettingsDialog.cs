@@ -1216,8 +1216,8 @@ namespace IXVAVIO
             }
             if (true == _bRamRingOptionEnabled)
             {
-                bool ringOptionEngaged = ((radioButtonRamAsRingBuffer.Checked &&
-                                           checkBoxCaptureRAM.Checked ) ? true : false);
+                bool ringOptionEngaged = (radioButtonRamAsRingBuffer.Checked &&
+                                          checkBoxCaptureRAM.Checked);
                 numericUpDownContRingTime.Enabled = ringOptionEngaged;
                 labelSecContRing.Enabled = ringOptionEngaged;
             }

@@ -462,7 +462,7 @@ namespace IXVAVIO
                         throw ex;
                     }
 
-                    bIsGrayscale16bit = (image.PixelFormat == PixelFormat.Format64bppArgb || image.PixelFormat == PixelFormat.Format48bppRgb) ? true : false;
+                    bIsGrayscale16bit = image.PixelFormat == PixelFormat.Format64bppArgb || image.PixelFormat == PixelFormat.Format48bppRgb;
                     
                     
                     if(_settings.isLimitDynamicRangeTo8Bit() && bIsGrayscale16bit)
@@ -622,7 +622,7 @@ namespace IXVAVIO
                         return false;
 
                     // This makes storage more predictable, as skip frames don't affect this number
-                    return ((_framesSaved >= _maxFrameLimit) ? true : false);
+                    return _framesSaved >= _maxFrameLimit;
                 }
             }
 
