@@ -608,8 +608,8 @@ namespace IXVAVIO
         {
             _time = other._time;
 
-            int otherLen = (int)other._values.Length;
-            int thisLen = (int)_values.Length;
+            int otherLen = other._values.Length;
+            int thisLen = _values.Length;
             int num = ( (thisLen >= otherLen ) ? (otherLen) : (thisLen) );
             for (int j = 0; j < num; ++j)
             {

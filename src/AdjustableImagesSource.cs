@@ -201,7 +201,7 @@ namespace IXVAVIO {
     }
     
     private LUTSettings cloneEffectiveLookupSettings() {
-      return ((_effectiveSettings != null)?((LUTSettings)_effectiveSettings.clone()):null);
+      return ((_effectiveSettings != null)?(_effectiveSettings.clone()):null);
     }
 
     [HandleProcessCorruptedStateExceptions()]protected override void Dispose([MarshalAs(UnmanagedType.U1)]bool disposing) {

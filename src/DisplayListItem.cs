@@ -10,7 +10,7 @@ namespace IXVAVIO
 
         public unsafe Size getImgMaxCoords(RawImage* pImg)
         {
-            var maxCoords = new Size((int)pImg->Width-1, (int)pImg->Height-1);
+            var maxCoords = new Size(pImg->Width-1, pImg->Height-1);
             return maxCoords;
         }
 

@@ -403,7 +403,7 @@ namespace IXVAVIO
 		{
 			if (totalBytesToGo > 0)
 			{
-				int progVal = (int)(Math.Max(Math.Min(((double)((double)offset/(double)totalBytesToGo) * 100.0),100.0),0.0));
+				int progVal = (int)(Math.Max(Math.Min((((double)offset/(double)totalBytesToGo) * 100.0),100.0),0.0));
 
 				if (progVal > _intCloudProgress)
 				{

@@ -309,7 +309,7 @@ namespace IXVAVIO
                     bool bReconnecting = _camReconnectorState == CameraReConnectorState.ReConnecting;
 
                     stopCameraTempPollTimer();
-                    _tempMonitor = new CameraTemperatureMonitor(_appConfig.loadCameraTemperatureLimitSettings(), (UiMessages)_messages); // a temperature stop ends with its camera
+                    _tempMonitor = new CameraTemperatureMonitor(_appConfig.loadCameraTemperatureLimitSettings(), _messages); // a temperature stop ends with its camera
                     /** avoid sudden auto re-connection while closing camera */
                     stopCameraReConnectWatchDog();
 

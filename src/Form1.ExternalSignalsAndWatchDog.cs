@@ -363,7 +363,7 @@ namespace IXVAVIO
             if (_initDone)
             {
                 object[] args = { bEventTriggered };
-                this.BeginInvoke((Delegate)_serialPortRingIndDelegate, args);
+                this.BeginInvoke(_serialPortRingIndDelegate, args);
             }
         }
 
@@ -373,7 +373,7 @@ namespace IXVAVIO
             if (_initDone)
             {
                 object[] args = { bEventTriggered };
-                this.BeginInvoke((Delegate)_serialPortDsrPinDelegate, args);
+                this.BeginInvoke(_serialPortDsrPinDelegate, args);
             }
         }
 
@@ -383,7 +383,7 @@ namespace IXVAVIO
             if (_initDone)
             {
                 object[] args = { bEventTriggered };
-                this.BeginInvoke((Delegate)_serialPortCtsPinDelegate, args);
+                this.BeginInvoke(_serialPortCtsPinDelegate, args);
             }
         }
 

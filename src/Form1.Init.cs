@@ -243,7 +243,7 @@ namespace IXVAVIO
 					adaptRamRecordOptionsToAllowedFeaturesState(_appConfig);
 					_diagnosticsLog = openDiagnosticsLog();
 					_diagnosticsLog.saveLog();
-					_tempMonitor = new CameraTemperatureMonitor(_appConfig.loadCameraTemperatureLimitSettings(), (UiMessages)_messages);
+					_tempMonitor = new CameraTemperatureMonitor(_appConfig.loadCameraTemperatureLimitSettings(), _messages);
 
 	                _imagePanel = new ImagePanel(_appConfig.isEnabled(AppConfig.MENU_ITEM_VIEW_SHOW_UNIT_GRID, false),
 	                                             _appConfig.loadGridHudSettings(),

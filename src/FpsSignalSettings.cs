@@ -127,8 +127,7 @@ namespace IXVAVIO
 
       public unsafe CLangString(String managedString)
       {
-         IntPtr e = new IntPtr(0);
-         _handle = e;
+         _handle = IntPtr.Zero;
          _pStr = null;
          _len = 0;
          setStr(managedString);
@@ -136,8 +135,7 @@ namespace IXVAVIO
 
       public unsafe CLangString()
       {
-         IntPtr e = new IntPtr(0);
-         _handle = e;
+         _handle = IntPtr.Zero;
          _pStr = null;
          _len = 0;
       }
@@ -222,8 +220,7 @@ namespace IXVAVIO
          if (this._handle.ToPointer() != null)
          {
             Marshal.FreeHGlobal(this._handle);
-            IntPtr e = new IntPtr(0);
-            this._handle = e;
+            this._handle = IntPtr.Zero;
             this._pStr = null;
             this._len = 0;
          }
@@ -231,8 +228,7 @@ namespace IXVAVIO
          {
             try
             {
-               IntPtr e = Marshal.StringToHGlobalAnsi(managedString);
-               this._handle = e;
+               this._handle = Marshal.StringToHGlobalAnsi(managedString);
                this._pStr = (sbyte*)this._handle.ToPointer();
                this._len = managedString.Length;
             }
@@ -241,8 +237,7 @@ namespace IXVAVIO
                if (this._handle.ToPointer() != null)
                {
                   Marshal.FreeHGlobal(this._handle);
-                  IntPtr e = new IntPtr(0);
-                  this._handle = e;
+                  this._handle = IntPtr.Zero;
                }
                this._pStr = null;
                this._len = 0;

@@ -220,7 +220,7 @@ namespace IXVAVIO
         /// <param name="color"></param>
         /// <returns></returns>
         public static ushort colorToGrayByBits( Color color, int numOfBits ) {
-            var _255 = ( 1 << (int)Math.Max( Math.Min( numOfBits, 16 ), 8 ) ) - 1;
+            var _255 = ( 1 << Math.Max( Math.Min( numOfBits, 16 ), 8 ) ) - 1;
             return (ushort) Math.Max( Math.Min( (uint)( (double)colorToGray8(color) / 255.0 * (double)_255 ), 
                                         _255), 0);
         }

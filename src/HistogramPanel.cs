@@ -465,7 +465,7 @@ namespace IXVAVIO
                 // Compute x position so that it is right side aligned
                 int rightPosX = rect.X + rect.Width;
                 SizeF sizeByFont = g.MeasureString(rightmostString, Styles.kAxisLabelFont);
-                rightPosX = (int)(rightPosX - (int)Math.Ceiling(sizeByFont.Width));
+                rightPosX = rightPosX - (int)Math.Ceiling(sizeByFont.Width);
                 g.DrawString(rightmostString, Styles.kAxisLabelFont, Styles.kAxisLabelBrush, rightPosX, y);
 
                 // Draw middle markers x: two vertical markers: bottom (paint up), top (paint down)

@@ -142,13 +142,13 @@ namespace IXVAVIO
             if (saveFileDialog1.ShowDialog() == DialogResult.OK)
             {
                 StreamWriter file = File.CreateText(saveFileDialog1.FileName);
-                int numLines = (int)listBox.Items.Count;
+                int numLines = listBox.Items.Count;
                 for (int i = 0; i < numLines; i++)
                 {
                     file.WriteLine((string)listBox.Items[i]);
                 }
                 file.Close();
-                DialogResult messageOk = MessageBox.Show(this, "Wrote " + numLines + " lines to the file " + saveFileDialog1.FileName, "Capture debug log", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(this, "Wrote " + numLines + " lines to the file " + saveFileDialog1.FileName, "Capture debug log", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
         }
 

@@ -10,73 +10,33 @@ internal partial class Module1
 		case VpxEncImpl.Status.Ok:
 			return;
 		case VpxEncImpl.Status.ErrorFrameRate:
-		{
-			string text = "VpxEncoderErrorFrameRate";
-			throw new Exception(bundle.getLocalizedString(text));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorFrameRate"));
 		case VpxEncImpl.Status.ErrorCodec:
-		{
-			string text2 = "VpxEncoderErrorCodec";
-			throw new Exception(bundle.getLocalizedString(text2));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorCodec"));
 		case VpxEncImpl.Status.ErrorConfig:
-		{
-			string text3 = "VpxEncoderErrorConfig";
-			throw new Exception(bundle.getLocalizedString(text3));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorConfig"));
 		case VpxEncImpl.Status.ErrorInit:
-		{
-			string text4 = "VpxEncoderErrorInit";
-			throw new Exception(bundle.getLocalizedString(text4));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorInit"));
 		case VpxEncImpl.Status.ErrorImageAlloc:
-		{
-			string text5 = "VpxEncoderErrorInit";
-			throw new Exception(bundle.getLocalizedString(text5));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorInit"));
 		case VpxEncImpl.Status.ErrorEncoding:
-		{
-			string text6 = "VpxEncoderErrorEncoding";
-			throw new Exception(bundle.getLocalizedString(text6));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorEncoding"));
 		case VpxEncImpl.Status.ErrorFileOpen:
-		{
-			string text7 = "VpxEncoderErrorFileOpenFailsGeneric";
-			throw new Exception(bundle.getLocalizedString(text7));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorFileOpenFailsGeneric"));
 		case VpxEncImpl.Status.ErrorDataWrite:
-		{
-			string text8 = "VpxEncoderErrorDataWriteFails";
-			throw new Exception(bundle.getLocalizedString(text8));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorDataWriteFails"));
 		case VpxEncImpl.Status.ErrorTimestamps:
-		{
-			string text9 = "VpxEncoderErrorTimestamps";
-			throw new Exception(bundle.getLocalizedString(text9));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorTimestamps"));
 		case VpxEncImpl.Status.ErrorNegativeTime:
-		{
-			string text10 = "VpxEncoderErrorNegativeTime";
-			throw new Exception(bundle.getLocalizedString(text10));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorNegativeTime"));
 		case VpxEncImpl.Status.ErrorTimeRunsBackward:
-		{
-			string text11 = "VpxEncoderErrorTimeRunsBackward";
-			throw new Exception(bundle.getLocalizedString(text11));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorTimeRunsBackward"));
 		case VpxEncImpl.Status.ErrorNegativeDuration:
-		{
-			string text12 = "VpxEncoderErrorNegativeDuration";
-			throw new Exception(bundle.getLocalizedString(text12));
-		}
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorNegativeDuration"));
 		case VpxEncImpl.Status.ErrorZeroDuration:
-		{
-			string text13 = "VpxEncoderErrorZeroDuration";
-			throw new Exception(bundle.getLocalizedString(text13));
+			throw new Exception(bundle.getLocalizedString("VpxEncoderErrorZeroDuration"));
 		}
-		}
-		string text14 = "VpxEncoderErrorUnknown";
-		throw new Exception(bundle.getLocalizedString(text14));
+		throw new Exception(bundle.getLocalizedString("VpxEncoderErrorUnknown"));
 	}
 
 	internal static string getScalingMethodName(ImgScalingMethod method)

@@ -173,7 +173,7 @@ internal partial class Module1
 			{
 				if (fileStream != null)
 				{
-					((IDisposable)fileStream).Dispose();
+					fileStream.Dispose();
 				}
 			}
 		}
@@ -485,7 +485,7 @@ internal partial class Module1
 					{
 						mutex.ReleaseMutex();
 					}
-					((IDisposable)mutex).Dispose();
+					mutex.Dispose();
 					mutex = null;
 				}
 				catch (Exception exception5)

@@ -30,8 +30,7 @@ namespace IXVAVIO
         public void forgetAllRefrences()
         {
             _movableControls.Clear();
-            object obj = _movableControls as IDisposable;
-            var idisp = obj as IDisposable;
+            var idisp = _movableControls as IDisposable;
             if (idisp != null)
             {
                 idisp.Dispose();

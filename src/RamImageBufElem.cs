@@ -128,7 +128,7 @@ namespace IXVAVIO
         public static unsafe int EstimatedSizeOfClassInstance
         {
             get {
-                return (int)(sizeof(DateTime) + 1 * 16);
+                return sizeof(DateTime) + 1 * 16;
             }
         }
 

@@ -94,7 +94,7 @@ namespace IXVAVIO
         {
             int pinState
                 = checkBoxRiRamTrigger.Checked
-                ? (int)SerialPinTriggerState.PIN_HIGH : (int)SerialPinTriggerState.PIN_LOW;
+                ? SerialPinTriggerState.PIN_HIGH : SerialPinTriggerState.PIN_LOW;
 
             _bRingIndicatorState = pinState == SerialPinTriggerState.PIN_HIGH;
 
@@ -109,7 +109,7 @@ namespace IXVAVIO
         {
             int pinState
                 = checkBoxDsrStartStop.Checked
-                ? (int)SerialPinTriggerState.PIN_HIGH : (int)SerialPinTriggerState.PIN_LOW;
+                ? SerialPinTriggerState.PIN_HIGH : SerialPinTriggerState.PIN_LOW;
 
             _bDsrState = pinState == SerialPinTriggerState.PIN_HIGH;
 
@@ -124,7 +124,7 @@ namespace IXVAVIO
         {
             int pinState
                 = checkBoxCstRecOnOff.Checked
-                ? (int)SerialPinTriggerState.PIN_HIGH : (int)SerialPinTriggerState.PIN_LOW;
+                ? SerialPinTriggerState.PIN_HIGH : SerialPinTriggerState.PIN_LOW;
 
             _bCtsState = pinState == SerialPinTriggerState.PIN_HIGH;
 

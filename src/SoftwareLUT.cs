@@ -128,7 +128,7 @@ namespace IXVAVIO
 				//create new LUT and cache the memory buffer under a given resolution
 				if (_lutSettings != null)
 				{
-					LUTSettings tmp = (LUTSettings)_lutSettings.clone();
+					LUTSettings tmp = _lutSettings.clone();
 					tmp.convertRangesToDifferentBitDepth(bitsPerPixel, _lutSettings);
 					ptr = Module1.BuildLookupTable(tmp, _lutSettings.getGainFunction());
 					_tables.Add(bitsPerPixel, ptr);

@@ -81,8 +81,8 @@ namespace IXVAVIO
                 w = (int)System.Math.Floor(fPanW);
                 h = (int)System.Math.Floor(fPanH);
 
-                x = (int)System.Math.Max((portRect.Width - w) / 2, 0);
-                y = (int)System.Math.Max((portRect.Height - h) / 2, 0);
+                x = System.Math.Max((portRect.Width - w) / 2, 0);
+                y = System.Math.Max((portRect.Height - h) / 2, 0);
 
                 // this actually displays image with reasonable density (sharp enough)
                 Rectangle destRect = new Rectangle(x, y, w, h);
