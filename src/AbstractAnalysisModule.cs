@@ -256,7 +256,7 @@ namespace IXVAVIO
 			MessageBox.Show("Could not open or write analysis module data logger file:\r\n" + "'" + text + "'\r\n\r\n" + "The data logging feature is now disabled. In order to enable data\r\nlogging again, please, check that there is enough disc space and\r\nselect a new data logger file from the settings.\r\n\r\nReason of error:\r\n\r\n" + ex.Message, text2, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 		}
 
-		protected FileStream logginBegin(ref bool bWriteHeader)
+		protected FileStream loggingBegin(ref bool bWriteHeader)
 		{
 			string path = null;
 			bWriteHeader = false;

@@ -286,7 +286,7 @@ namespace IXVAVIO
 
         // Release references to external objects and all resources allocated to the camera controls (MUST be called before the host application releases FpsCounter and DiagnosticLog).
         // Resets "_cameraControl" and "_currentSystem".
-        public static void RelaseCameraControls()
+        public static void ReleaseCameraControls()
         {
             _imageUpdate = null;
             _imageUpdateGetBitmap = null;
@@ -998,7 +998,7 @@ namespace IXVAVIO
             DateTime timeStamp = imgDesc._timeStamp;
             void *pImg = imgDesc._pImg;
             int width = imgDesc._width;
-            int height = imgDesc._heigth;
+            int height = imgDesc._height;
             int bpp = imgDesc._bpp;
             bool bGrayscale = imgDesc._bGrayscale;
             bool bApplyGamma = false;
@@ -1260,7 +1260,7 @@ namespace IXVAVIO
             return string.Empty;
         }
 
-        protected String getGetEffectiveModeName(int modeId, int[] modes, String[] modeNames)
+        protected String getEffectiveModeName(int modeId, int[] modes, String[] modeNames)
         {
             int idxMode = -1;
             String sMode;
@@ -1405,7 +1405,7 @@ namespace IXVAVIO
             }
             settings._format = this.getFormat();
             settings._bitDepth = this.getBitsPerPixelByFormat(settings._format);
-            settings._pixelFormatName = getGetEffectiveModeName(settings._format, formats, this.getFormatListString());
+            settings._pixelFormatName = getEffectiveModeName(settings._format, formats, this.getFormatListString());
 
             if ((camControl != null) && !String.IsNullOrWhiteSpace(settings._binning))
             {
@@ -1434,7 +1434,7 @@ namespace IXVAVIO
                 }
             }
             updateCameraSettingsAfterAutoBinning(this, true, settings);
-            settings._videoModeName = getGetEffectiveModeName(settings._mode, this.getModeListInt(), this.getModeListString());
+            settings._videoModeName = getEffectiveModeName(settings._mode, this.getModeListInt(), this.getModeListString());
 
             this.setFlip(settings._flip != 0);
             this.setMirror(settings._mirror != 0);

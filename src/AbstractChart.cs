@@ -187,7 +187,7 @@ namespace IXVAVIO
 			GC.SuppressFinalize(this);
 		}
 
-		public virtual bool contructorImpl(IChartParent parent, NPlot.Windows.PlotSurface2D plot)
+		public virtual bool constructorImpl(IChartParent parent, NPlot.Windows.PlotSurface2D plot)
 		{
 			_parent = parent;
 			_plotSurface = plot;

@@ -186,7 +186,7 @@ namespace IXVAVIO
 		}
 
 		[return: MarshalAs(UnmanagedType.I1)] 
-		public bool isAnalysisActiveLockess()
+		public bool isAnalysisActiveLockless()
 		{
 			return _bAnalysisActive;
 		}

@@ -8,7 +8,7 @@ namespace IXVAVIO
         public CloudUploadSettings loadCloudUploadSettings()
         {
             CloudUploadSettings s = new CloudUploadSettings();
-            s.setEnabled(isCouldUploadEnabled() && isEnabled("CLOUD_UPLOAD_ENABLED", s.isEnabled()));
+            s.setEnabled(isCloudUploadEnabled() && isEnabled("CLOUD_UPLOAD_ENABLED", s.isEnabled()));
             s.setServerUrl(readString("CLOUD_UPLOAD_SERVER_URL", s.getServerUrl()));
             s.setUsername(readString("CLOUD_UPLOAD_USERNAME", s.getUsername()));
             s.setPassword(readString("CLOUD_UPLOAD_PASSWORD", s.getPassword()));

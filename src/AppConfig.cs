@@ -372,7 +372,7 @@ namespace IXVAVIO
         public string loadCaptureSoftwareVersionOld()                  { return ReadSetting(CAPTURE_SOFTWARE_VERSION_OLD, null, true); }
         public string getDiscSourceLastFolder()                        { return ReadSetting(DISC_SOURCE_LAST_FOLDER, null, true); }
         public bool isShowSnapshotButton()                             { return isEnabled(TOOLS_CTRL_ALLOW_SNAPSHOT, true); }
-        public bool isCouldUploadEnabled()                             { return isEnabled(TOOLS_CTRL_ALLOW_CLOUD_UPLOAD, false); }
+        public bool isCloudUploadEnabled()                             { return isEnabled(TOOLS_CTRL_ALLOW_CLOUD_UPLOAD, false); }
 
         public int GetLastCameraIndex()               { return readInt("CAM_LAST_INDEX", -1); }
         public string GetLastCameraSystem()           { return ReadSetting("CAM_LAST_SYSTEM", null, true); }
@@ -408,7 +408,7 @@ namespace IXVAVIO
         }
 
         // The colour of the user interface theme, Color.Empty for the system colours
-        public Color getUiBackgrounColor()
+        public Color getUiBackgroundColor()
         {
             string name = ReadSetting("UI_BACKGROUND_COLOR", null, true);
             try

@@ -475,7 +475,7 @@ namespace IXVAVIO
             if (_pGrabber != null)
             {
                 bool bOk = Module1.BaumerGrabber_EnableAvgBinningInTwoDim(_pGrabber, delayControl) == 0;
-                logExposureStarDelayRegValueToAppLogFile(delayControl);
+                logExposureStartDelayRegValueToAppLogFile(delayControl);
                 return bOk;
             }
             return false;
@@ -487,7 +487,7 @@ namespace IXVAVIO
             if (_pGrabber != null)
             {
                 bool bOk = Module1.BaumerGrabber_SetPixelBinningOff(_pGrabber, delayControl) == 0;
-                logExposureStarDelayRegValueToAppLogFile(delayControl);
+                logExposureStartDelayRegValueToAppLogFile(delayControl);
                 return bOk;
             }
             return false;
@@ -541,7 +541,7 @@ namespace IXVAVIO
                     return false;
                 }
                 
-                logExposureStarDelayRegValueToAppLogFile(delayControl);
+                logExposureStartDelayRegValueToAppLogFile(delayControl);
 
                 if (bRestartCapture)
                 {
@@ -1275,7 +1275,7 @@ namespace IXVAVIO
                     IoLineSettings cached = getIoLineSettingsByLineName(line.getLineName());
                     line.setLineDelayUs((cached != null) ? cached.getLineDelayUs() : 0.0);
                 }
-                bool bDelayed = bDelayAllowed && line.isDelaydOutputLine();
+                bool bDelayed = bDelayAllowed && line.isDelayedOutputLine();
                 line.setLineDelayingAllowed(bDelayed);
                 bDelayAllowed &= !bDelayed;
             }
@@ -1320,7 +1320,7 @@ namespace IXVAVIO
             }
         }
 
-        private void logExposureStarDelayRegValueToAppLogFile(BinningExposureStartDelayControl* delayControl)
+        private void logExposureStartDelayRegValueToAppLogFile(BinningExposureStartDelayControl* delayControl)
         {
             if (delayControl != null)
             {
@@ -1360,7 +1360,7 @@ namespace IXVAVIO
             _imgProcParams._timeStamp = timeStamp;
             _imgProcParams._pImg = pImgPtr;
             _imgProcParams._width = width;
-            _imgProcParams._heigth = height;
+            _imgProcParams._height = height;
             _imgProcParams._bpp = bitsPerColChannel;
             _imgProcParams._bytesPerPxl = (int)bytesPerMono8bitColChannel;
             _imgProcParams._bGrayscale = true;

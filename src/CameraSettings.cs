@@ -68,7 +68,7 @@ namespace IXVAVIO
       // New settings of a camera model with the global initial values (the camera's own values are set by getAndPrepareGlobalDefaultCameraSettings).
       public CameraSettings(String model)
       {
-         bool bHik = Array.IndexOf(HikCameraControl.kKnowHikCameraModels, model) >= 0;
+         bool bHik = Array.IndexOf(HikCameraControl.kKnownHikCameraModels, model) >= 0;
          _ioLinesView = IoLinesView.Laser;
          _modelName = model;
          _vendor = String.Empty;

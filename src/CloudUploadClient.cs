@@ -523,7 +523,7 @@ namespace IXVAVIO
       logRefOnHeap = _progressHandler;  // Local stack pointer to heap based registered event listener
       if( logRefOnHeap != null)
       {
-        logRefOnHeap.onCloudUploadProsessEvent(absolutePos, _fileByteSize);
+        logRefOnHeap.onCloudUploadProgressEvent(absolutePos, _fileByteSize);
       }
 
       return numOfBytesRead;

@@ -10,7 +10,7 @@ namespace IXVAVIO
 
         public CustomColorTable()
         {
-            _themeColor = Configuration.getMainConfiguration().getUiBackgrounColor();
+            _themeColor = Configuration.getMainConfiguration().getUiBackgroundColor();
             UseSystemColors = _themeColor.IsEmpty;
         }
 

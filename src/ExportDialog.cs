@@ -1188,12 +1188,12 @@ namespace IXVAVIO
         }
 
         // VideoExporterThread callback comms
-        public virtual void videoExporterProgressUpdate(int frameIdx, int numOfFamesSaved, int totalNumberOfFrames, string imageName)
+        public virtual void videoExporterProgressUpdate(int frameIdx, int numOfFramesSaved, int totalNumberOfFrames, string imageName)
         {
             _exportStats.incrementByFrame();
             if (isProgressWindowOpen())
             {
-                _progressWin.updateProgress(frameIdx + 1, numOfFamesSaved, totalNumberOfFrames, imageName,
+                _progressWin.updateProgress(frameIdx + 1, numOfFramesSaved, totalNumberOfFrames, imageName,
                                             _exportStats.getStatsAsFormattedString(getMessageBundle()));
             }
         }

@@ -10,8 +10,8 @@ namespace IXVAVIO
 		private ProgressUpdater _progUpdater;
 		private object[] _progParams;
 		
-		private delegate void CouldUploadProgressUpdater(long offset, long totalBytesToGo);
-		private CouldUploadProgressUpdater _cloudProgUpdater;
+		private delegate void CloudUploadProgressUpdater(long offset, long totalBytesToGo);
+		private CloudUploadProgressUpdater _cloudProgUpdater;
 		private object[] _cloudProgUpdaterParams;
 		private int _intCloudProgress;
 		private bool _bUploadStarted;
@@ -27,8 +27,8 @@ namespace IXVAVIO
 		private CloudUploadTask _uploadTask;
 		private CloudUploadClient _uploadClient;
 		private Timer _uploadClientPollTimer;
-		private delegate void StartCouldUpload(ValueType videoTakenTime);
-		private StartCouldUpload _startClouldUploadDelegate;
+		private delegate void StartCloudUpload(ValueType videoTakenTime);
+		private StartCloudUpload _startCloudUploadDelegate;
 
 		private GroupBox groupBoxMain;
 		private Label label3;
@@ -79,14 +79,14 @@ namespace IXVAVIO
 				_progUpdater = new ProgressUpdater(updateProgressImpl);
 
 				_cloudProgUpdaterParams = new object[2];
-				_cloudProgUpdater = new CouldUploadProgressUpdater(onCloudUploadProsessEvent);
+				_cloudProgUpdater = new CloudUploadProgressUpdater(onCloudUploadProgressEvent);
 
 				_intCloudProgress = 0;
 				_bUploadStarted = false;
 
 				_closeHelper = new DialogCloseHelper(threadSafeCloseImpl);
 				
-				_startClouldUploadDelegate = new StartCouldUpload(beginCloudUploadIfEnabledImpl);
+				_startCloudUploadDelegate = new StartCloudUpload(beginCloudUploadIfEnabledImpl);
 			}
 			catch (Exception)
 			{
@@ -339,7 +339,7 @@ namespace IXVAVIO
 		{
 			if (this.InvokeRequired)
 			{
-				BeginInvoke(_startClouldUploadDelegate, new object[] { videoTakenTime });
+				BeginInvoke(_startCloudUploadDelegate, new object[] { videoTakenTime });
 			}
 			else
 			{
@@ -385,7 +385,7 @@ namespace IXVAVIO
 			}
 		}
 
-		public virtual void onCloudUploadProsessEvent(long offset, long totalBytesToGo)
+		public virtual void onCloudUploadProgressEvent(long offset, long totalBytesToGo)
 		{
 			if (this.InvokeRequired)
 			{
@@ -395,11 +395,11 @@ namespace IXVAVIO
 			}
 			else
 			{
-				onCloudUploadProsessEventImpl(offset, totalBytesToGo);
+				onCloudUploadProgressEventImpl(offset, totalBytesToGo);
 			}
 		}
 
-		private void onCloudUploadProsessEventImpl(long offset, long totalBytesToGo)
+		private void onCloudUploadProgressEventImpl(long offset, long totalBytesToGo)
 		{
 			if (totalBytesToGo > 0)
 			{

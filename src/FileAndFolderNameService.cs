@@ -19,7 +19,7 @@ namespace IXVAVIO
         private string _tag;
         private string _userID;
         private string _pathValidUserID;
-        private string _fileValidUsedID;
+        private string _fileValidUserID;
         private string _folderTimeFormat;
         private string _fileTimeFormat;
         private bool _bCreateSubFolders;
@@ -41,7 +41,7 @@ namespace IXVAVIO
             _tag = "";
             _userID = "";
             _pathValidUserID = "";
-            _fileValidUsedID = "";
+            _fileValidUserID = "";
             _folderTimeFormat = "";
             _fileTimeFormat = "";
             _bCreateSubFolders = true;
@@ -59,7 +59,7 @@ namespace IXVAVIO
             _tag = trim(settings.getDirTag());
             _userID = trim(settings.getUserID());
             _pathValidUserID = getPathValidUserID(_userID);
-            _fileValidUsedID = getFileValidUsedID(_userID);
+            _fileValidUserID = getFileValidUserID(_userID);
             _folderTimeFormat = settings.getDirTimestampFormat();
             _fileTimeFormat = settings.getImgTimestampFormat();
             _bCreateSubFolders = settings.createSubDirs();
@@ -442,9 +442,9 @@ namespace IXVAVIO
             {
                 timedAndTaggedFileName += kTagSeparator + _tag;
             }
-            if (_bUserIdInFileNames && !String.IsNullOrEmpty(_fileValidUsedID))
+            if (_bUserIdInFileNames && !String.IsNullOrEmpty(_fileValidUserID))
             {
-                timedAndTaggedFileName += kTagSeparator + _fileValidUsedID;
+                timedAndTaggedFileName += kTagSeparator + _fileValidUserID;
             }
             return timedAndTaggedFileName;
         }
@@ -485,22 +485,22 @@ namespace IXVAVIO
             return _pathValidUserID;
         }
 
-        private string getFileValidUsedID(string userID)
+        private string getFileValidUserID(string userID)
         {
             if (!String.IsNullOrWhiteSpace(userID))
             {
                 var fileNameChars = Path.GetInvalidFileNameChars();
 
-                _fileValidUsedID = replaceInvalidChars(userID, fileNameChars, kInvalidCharReplacement);
-                _fileValidUsedID = _fileValidUsedID.Replace(kInvalidPathSeparator, kInvalidCharReplacement);
+                _fileValidUserID = replaceInvalidChars(userID, fileNameChars, kInvalidCharReplacement);
+                _fileValidUserID = _fileValidUserID.Replace(kInvalidPathSeparator, kInvalidCharReplacement);
 
             }
             else
             {
-                _fileValidUsedID = "";
+                _fileValidUserID = "";
             }
 
-            return _fileValidUsedID;
+            return _fileValidUserID;
         }
 
 

@@ -271,7 +271,7 @@ namespace IXVAVIO
 					_imgProcParams._timeStamp = _info.TimeStamp;
 					_imgProcParams._pImg = pFrame->getData();
 					_imgProcParams._width = pFrame->getWidth();
-					_imgProcParams._heigth = pFrame->getHeight();
+					_imgProcParams._height = pFrame->getHeight();
 					_imgProcParams._bpp = _info.BitsPerChannel;
 					_imgProcParams._bytesPerPxl = (_info.BitsPerChannel + 7) / 8;
 					_imgProcParams._bGrayscale = true;

@@ -64,7 +64,7 @@ namespace IXVAVIO
 						{
 							if (bReportErrors)
 							{
-								_messages.showCamereaOpenErrorByIndex(getTopMostWindow(), idx);
+								_messages.showCameraOpenErrorByIndex(getTopMostWindow(), idx);
 							}
 							_camControll.StopCamera();
 							_camControll.CloseCamera();
@@ -119,7 +119,7 @@ namespace IXVAVIO
 					if (bReportErrors)
 					{
 						Log.log("Error opening camera " + Convert.ToString(idx), e);
-						_messages.showCamereaOpenErrorByIndex(getTopMostWindow(), idx);
+						_messages.showCameraOpenErrorByIndex(getTopMostWindow(), idx);
 					}
 					return false;
 				}

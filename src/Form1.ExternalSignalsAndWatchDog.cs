@@ -88,7 +88,7 @@ namespace IXVAVIO
             }
         }
 
-        private void videoExporterProgressUpdateImpl(int frameIdx, int numOfFamesSaved, int totalNumberOfFrames, string imageName)
+        private void videoExporterProgressUpdateImpl(int frameIdx, int numOfFramesSaved, int totalNumberOfFrames, string imageName)
         {
 
             if (!_videoExporter.isAborted())
@@ -97,7 +97,7 @@ namespace IXVAVIO
 
                 if (totalNumberOfFrames != 0)
                 {
-                    progressPerc = ((double)numOfFamesSaved / (double)totalNumberOfFrames) * 100.0;
+                    progressPerc = ((double)numOfFramesSaved / (double)totalNumberOfFrames) * 100.0;
                 }
 
                 progressPerc = System.Math.Min(progressPerc, 100.0);
@@ -105,7 +105,7 @@ namespace IXVAVIO
 
                 statusProgressBar_SetPosImpl((int)progressPerc);
 
-                string statusText = _messages.getStatusBarSavingWithNumOfFrames(numOfFamesSaved, totalNumberOfFrames);
+                string statusText = _messages.getStatusBarSavingWithNumOfFrames(numOfFramesSaved, totalNumberOfFrames);
 
                 _statusBarPanelVidRecText = statusText;
                 statusLabelRecord.Text = statusText;
@@ -567,7 +567,7 @@ namespace IXVAVIO
                         _startStopButtonStateWhenCamLost = _startStopButtonState;
                         _camReconnectorState = CameraReConnectorState.ReConnecting;
                         _camReConnectDotCounter = 0;
-                        _camQuikcReConnectStartedAt = DateTime.Now;
+                        _camQuickReConnectStartedAt = DateTime.Now;
                         cameraReConnectDoFullCameraCloseAndUpdateUI();
                     }
                 }
@@ -579,7 +579,7 @@ namespace IXVAVIO
                                                     AbstractCameraControll.BinningLimitsPolicy.IgnoreLimits);
                     if (status >= CAM_CONNECT_STATUS_OK)
                     {
-                        AbstractCameraControll.logMsg("CAM WD: Re-connected after " + (DateTime.Now - _camQuikcReConnectStartedAt).TotalSeconds + " sec");
+                        AbstractCameraControll.logMsg("CAM WD: Re-connected after " + (DateTime.Now - _camQuickReConnectStartedAt).TotalSeconds + " sec");
                         this.toolStripButtonStartStop.Enabled = _bStartStopButtonAllowed;
                         setStartStopButtonState(getStartStopStateByCamOpenStatus(status));
                         setSrcCamButtonState(true);
@@ -803,7 +803,7 @@ namespace IXVAVIO
                             else
                             {
                                 toolStripButtonStartStop.Enabled = false;
-                                this._messages.shownCameraStartButtonStartFailError(getTopMostWindow());
+                                this._messages.showCameraStartButtonStartFailError(getTopMostWindow());
                                 this.menuItemCloseCamera_Click(this, null);
                             }
                         }
@@ -918,7 +918,7 @@ namespace IXVAVIO
                                     {
                                         // cam not start... show error
                                         this.menuItemCloseCamera_Click(this, null);
-                                        this._messages.shownCameraStartButtonStartFailError(getTopMostWindow());
+                                        this._messages.showCameraStartButtonStartFailError(getTopMostWindow());
                                     }
                                  }
                             }
@@ -938,7 +938,7 @@ namespace IXVAVIO
                                     {
                                         // Camera must have had crashed, close it
                                         this.menuItemCloseCamera_Click(this, null);
-                                        this._messages.shownCameraStartButtonStartFailError(getTopMostWindow());
+                                        this._messages.showCameraStartButtonStartFailError(getTopMostWindow());
                                     }
                                 }
                             }
@@ -960,7 +960,7 @@ namespace IXVAVIO
 
         void doRecordOnOffByExternalSignal([MarshalAs(UnmanagedType.U1)] bool bRecordOn)
         {
-            if (Interlocked.CompareExchange(ref this._externalRecOnOfReEntryGuard, 1, 0) == 0)
+            if (Interlocked.CompareExchange(ref this._externalRecOnOffReEntryGuard, 1, 0) == 0)
             {
                 try
                 {
@@ -1022,7 +1022,7 @@ namespace IXVAVIO
                 }
                 finally
                 {
-                    Interlocked.Exchange(ref this._externalRecOnOfReEntryGuard, 0);
+                    Interlocked.Exchange(ref this._externalRecOnOffReEntryGuard, 0);
 
                 }
 

@@ -80,7 +80,7 @@ namespace IXVAVIO
         private bool _bStartStopButtonAllowed = false;
         private bool _bGainInToolbarAllowed = false;
         private bool _eventsEnabled = false;
-        private bool _showPrevievFpsButtons = false;
+        private bool _showPreviewFpsButtons = false;
         private bool _showZoomButtons = false;
         private bool _showCameraFps = false;
         private bool _showPreviewFps = false;
@@ -178,7 +178,7 @@ namespace IXVAVIO
         private CameraReConnectorState _camReconnectorState;
         private bool _bCamReConnectPaused = false;
         private uint _camReConnectDotCounter = 0;
-        private DateTime _camQuikcReConnectStartedAt;
+        private DateTime _camQuickReConnectStartedAt;
         private bool _bUsingCameraQuickReConnect=true;
 
         private int _timerCamWatchDogLock = 0;
@@ -193,7 +193,7 @@ namespace IXVAVIO
         private VideoExporterProgressUpdate _exporterProgressDelegate;
         private VideoExporterExportEnds _exporterExportEndsDelegate;
         private VideoExporterError _exporterErrorDelegate;
-        private RamRecorderPrePostTriggerRecordComplete _ramRecoderCompleteDelegate;
+        private RamRecorderPrePostTriggerRecordComplete _ramRecorderCompleteDelegate;
 
         private VideoExporterThread _videoExporter;
 
@@ -221,7 +221,7 @@ namespace IXVAVIO
         private bool _lastExternalStartStopCommand = false;
         private long _numberOfExternalStartStopCommands = 0;
         private long _externalStartStopReEntryGuard = 0;
-        private long _externalRecOnOfReEntryGuard = 0;
+        private long _externalRecOnOffReEntryGuard = 0;
 
         private ImageAdjustmentDialog _imgAdjustmentDialog;
         

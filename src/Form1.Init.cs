@@ -78,7 +78,7 @@ namespace IXVAVIO
 	                
 	                _camReconnectorState = CameraReConnectorState.Idle;
 	                _bCamReConnectPaused = false;
-	                _camQuikcReConnectStartedAt = DateTime.Now;
+	                _camQuickReConnectStartedAt = DateTime.Now;
 	                _bUsingCameraQuickReConnect = false;
 
 					// Gui state machine state
@@ -88,7 +88,7 @@ namespace IXVAVIO
 					_lastExternalStartStopCommand = false;
 					_numberOfExternalStartStopCommands = 0;
 					_externalStartStopReEntryGuard = 0;
-				    _externalRecOnOfReEntryGuard = 0;
+				    _externalRecOnOffReEntryGuard = 0;
 
 	                _autoDeleter = null;
 	                _autoStats = null;
@@ -142,7 +142,7 @@ namespace IXVAVIO
 					_exporterProgressDelegate = new VideoExporterProgressUpdate(videoExporterProgressUpdateImpl);
 	                _exporterExportEndsDelegate = new VideoExporterExportEnds(videoExporterExportEndsImpl);
 	                _exporterErrorDelegate = new VideoExporterError(videoExporterErrorImpl);
-	                _ramRecoderCompleteDelegate = new RamRecorderPrePostTriggerRecordComplete(ramRecorderPrePostTriggerRecordCompleteImpl);
+	                _ramRecorderCompleteDelegate = new RamRecorderPrePostTriggerRecordComplete(ramRecorderPrePostTriggerRecordCompleteImpl);
 					_videoExporter = new VideoExporterThread(getMessageBundle());
 					_ramAndvideoExporterEventsEnabled = true;
 					_imgAdjustmentDialog = new ImageAdjustmentDialog(getMessageBundle());
@@ -206,7 +206,7 @@ namespace IXVAVIO
 	                _monitorDisplayImage = "MONITOR DISPLAY IMAGE";
 	                _monitorCameraImage = "MONITOR CAMERA IMAGE";
 	
-	                _showPrevievFpsButtons = true;
+	                _showPreviewFpsButtons = true;
 	                _showZoomButtons = true;
 	                _showCameraFps = true;
 	                _showPreviewFps = true;
@@ -317,7 +317,7 @@ namespace IXVAVIO
 					this.ResumeLayout(false);
 	
 					toolStripTextZoom.Text = _zoomFactor*100.0+"";
-					initMultiToobarControls();
+					initMultiToolbarControls();
 					initViewMenuAndToolBarLastState(); // main win sizing dependent on toolbar and hud settings loaded above
 					applyUiTheme();
 					
@@ -408,7 +408,7 @@ namespace IXVAVIO
 			}
 		}
 
-		private MultiToolbarController initMultiToobarControls()
+		private MultiToolbarController initMultiToolbarControls()
 		{
 			int startIndex = toolStrip1.Items.IndexOf(toolStripLabelPrevText); // prev FPS
 			_multiToolbarController.addMovableControlsAfterGivenIndex(startIndex, toolStrip1.Items);
@@ -707,7 +707,7 @@ namespace IXVAVIO
 		private void applyUiTheme()
 		{
 		
-		    Color themeColor =  _appConfig.getUiBackgrounColor();
+		    Color themeColor =  _appConfig.getUiBackgroundColor();
 		    if (!themeColor.IsEmpty)
 		    {
 		        applyColorTheme(themeColor);

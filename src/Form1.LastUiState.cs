@@ -184,7 +184,7 @@ namespace IXVAVIO
 				menuItemShowSyncDelay.Enabled = menuItemViewShowToolbar.Checked;
 				menuItemViewLargeButtons.Enabled = menuItemViewShowToolbar.Checked;
 				menuItemViewVerticalButtons.Enabled = menuItemViewShowToolbar.Checked;
-				if (!_appConfig.isCouldUploadEnabled())
+				if (!_appConfig.isCloudUploadEnabled())
 				{
 					menuItemCloudUpload.Enabled = false;
 					menuItemCloudUpload.Visible = false;
@@ -283,7 +283,7 @@ namespace IXVAVIO
 			{
 				camControll.CloseCameraFull();
 			}
-			AbstractCameraControll.RelaseCameraControls();
+			AbstractCameraControll.ReleaseCameraControls();
 			AnalysisManager.releaseInstance();
 		}
 	}

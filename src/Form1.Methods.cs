@@ -580,7 +580,7 @@ namespace IXVAVIO {
 								_imagePanel.setNoImageText( _noCameraSelectedText );
                                 if (_camControll != null)
 								{
-									AbstractCameraControll.RelaseCameraControls();
+									AbstractCameraControll.ReleaseCameraControls();
 									_camControll = null;
 								}
 								_imagePanel.setRun(false);
@@ -880,7 +880,7 @@ namespace IXVAVIO {
 				// notify UI-thread
 				Object[] args = new Object[1];
 				args[0] = timestamp;
-				this.BeginInvoke(_ramRecoderCompleteDelegate, args);
+				this.BeginInvoke(_ramRecorderCompleteDelegate, args);
 			}
 		}
 
@@ -888,7 +888,7 @@ namespace IXVAVIO {
 		#endregion //  IRamRecorderEvent_IMPLEM
 
 		#region IVideoExporterEvents_IMPLEM
-		public virtual void videoExporterProgressUpdate(int frameIdx, int numOfFamesSaved, int totalNumberOfFrames, string imageName)
+		public virtual void videoExporterProgressUpdate(int frameIdx, int numOfFramesSaved, int totalNumberOfFrames, string imageName)
 		{
 			if (_ramAndvideoExporterEventsEnabled)
 			{
@@ -896,7 +896,7 @@ namespace IXVAVIO {
 				// notify UI-thread
 				Object[] args = new Object[4];
 				args[0] = frameIdx;
-				args[1] = numOfFamesSaved;
+				args[1] = numOfFramesSaved;
 				args[2] = totalNumberOfFrames;
 				args[3] = imageName;
 				this.BeginInvoke(_exporterProgressDelegate, args);

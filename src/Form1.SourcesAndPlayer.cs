@@ -345,7 +345,7 @@ namespace IXVAVIO
                 if (_camControll != null)
                     _camControll.Dispose();
                 _camControll  = null;
-                AbstractCameraControll.RelaseCameraControls();
+                AbstractCameraControll.ReleaseCameraControls();
             }
         }
 
@@ -864,10 +864,10 @@ namespace IXVAVIO
             FormBorderStyle = FormBorderStyle.Sizable;
             Menu = mainMenu1;
             bool bShowToolbar = _bToolbarAllowed && menuItemViewShowToolbar.Checked;
-            bool bSHowStatusbar = _bStatusbarAllowed && menuItemViewShowStatusbar.Checked;
+            bool bShowStatusbar = _bStatusbarAllowed && menuItemViewShowStatusbar.Checked;
             if (!toolStrip1.Visible && bShowToolbar)
                 toolStrip1.Visible = true;
-            if (!statusStrip.Visible && bSHowStatusbar)
+            if (!statusStrip.Visible && bShowStatusbar)
                 statusStrip.Visible = true;
             Location = _winPos;
             if (_bWasMaximizedBeforeFullscreen)

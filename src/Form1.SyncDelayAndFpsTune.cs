@@ -48,7 +48,7 @@ namespace IXVAVIO
 
         private delegate void TrackBarPos(int sliderPos);
 
-        private delegate void TrackBarRange(int valuaMin, int valueMax);
+        private delegate void TrackBarRange(int valueMin, int valueMax);
 
         static int     KEYBOARD_SCROLL_SET_PXLS   = 10;
 
@@ -405,7 +405,7 @@ namespace IXVAVIO
                     if ( opCamFps > AbstractCameraControll.CAMERA_INVALID_FPS )
                     {
                         updateTextBoxFpsTuneText( opCamFps );
-                        updateCameraSettinsgCaptureFrameRate( opCamFps, pCamera.getCameraModel() );
+                        updateCameraSettingsCaptureFrameRate( opCamFps, pCamera.getCameraModel() );
                         doInteractiveAutoBinningOnOffTest();
                         return;
                     }
@@ -457,7 +457,7 @@ namespace IXVAVIO
                                 if ( success )
                                 {
                                     updateTextBoxFpsTuneText( opCamFps );
-                                    updateCameraSettinsgCaptureFrameRate( opCamFps, pCamera.getCameraModel() );
+                                    updateCameraSettingsCaptureFrameRate( opCamFps, pCamera.getCameraModel() );
                                     doInteractiveAutoBinningOnOffTest();
                                 }
                             }
@@ -545,7 +545,7 @@ namespace IXVAVIO
             toolStripTextBoxFpsTune.Text = fpsStr;
         }
 
-        private void updateCameraSettinsgCaptureFrameRate( double fps, string cameraModel )
+        private void updateCameraSettingsCaptureFrameRate( double fps, string cameraModel )
         {
             CameraSettings camSettings = _cameraSettings;
             if ( camSettings != null )

@@ -174,7 +174,7 @@ namespace IXVAVIO
 
         private void showPreviewFpsButtons(bool show)
         {
-            _showPrevievFpsButtons = show;
+            _showPreviewFpsButtons = show;
             toolStripLabelPrevText.Visible = show;
             toolStripButtonPreviewMinus.Visible = show;
             toolStripTextFps.Visible = show;
@@ -795,7 +795,7 @@ namespace IXVAVIO
             }
 
             Interlocked.Exchange(ref _externalStartStopReEntryGuard, 1);
-            Interlocked.Exchange(ref _externalRecOnOfReEntryGuard, 1);
+            Interlocked.Exchange(ref _externalRecOnOffReEntryGuard, 1);
             _ramAndvideoExporterEventsEnabled = false;
 
             if (_serialPortListener != null)
@@ -840,7 +840,7 @@ namespace IXVAVIO
                 _camControll.CloseCameraFull();
                 _camControll = null;
 
-                AbstractCameraControll.RelaseCameraControls();                
+                AbstractCameraControll.ReleaseCameraControls();                
             }
 
             if (_autoDeleter != null)

@@ -84,7 +84,7 @@ namespace IXVAVIO
 			return _currFrameRate;
 		}
 
-		public double getAverateFrameRate() {
+		public double getAverageFrameRate() {
 			return _avgFrameRate;
 		}
 

@@ -167,7 +167,7 @@ namespace IXVAVIO
         private double      _ovRectX;
         private double      _ovRectY;
         private double      _ovRectWidth;
-        private double      _ovRectHeigth;
+        private double      _ovRectHeight;
         private Color       _ovRectColor;
         private volatile    bool _bEmpty;
 
@@ -179,7 +179,7 @@ namespace IXVAVIO
             _ovRectX = 0;
             _ovRectY = 0;
             _ovRectWidth = 0;
-            _ovRectHeigth = 0;
+            _ovRectHeight = 0;
             _bEmpty = true;
 
             bool constructed = false;
@@ -214,7 +214,7 @@ namespace IXVAVIO
             _ovRectX = 0;
             _ovRectY = 0;
             _ovRectWidth = 0;
-            _ovRectHeigth = 0;
+            _ovRectHeight = 0;
             _bEmpty = true;
 
             bool constructed = false;
@@ -259,28 +259,28 @@ namespace IXVAVIO
                     var wndWidth = wndRect.Width - 0x8;
                     var wndHeight = wndRect.Height - 0x8;
                     int wWidth = 0;
-                    int wHeigth = 0;
-                    fitByPreservingAspect(_rect.Width, _rect.Height, wndWidth, wndHeight, out wWidth, out wHeigth);
+                    int wHeight = 0;
+                    fitByPreservingAspect(_rect.Width, _rect.Height, wndWidth, wndHeight, out wWidth, out wHeight);
 
-                    if (wWidth > 0 && wHeigth > 0)
+                    if (wWidth > 0 && wHeight > 0)
                     {
                         _drawRect.X = ((wndRect.Width - wWidth) / 2);
-                        _drawRect.Y = ((wndRect.Height - wHeigth) / 2);
+                        _drawRect.Y = ((wndRect.Height - wHeight) / 2);
                         _drawRect.Width = wWidth;
-                        _drawRect.Height = wHeigth;
+                        _drawRect.Height = wHeight;
 
                         var pGraphics = e.Graphics;
 
                         pGraphics.DrawImage(_bitmap, _drawRect, _rect, GraphicsUnit.Pixel);
 
                         double numFloatWidth = wWidth;
-                        double numFloatHeigth = wHeigth;
+                        double numFloatHeight = wHeight;
 
                         Rectangle overlayDrawRect = new Rectangle();
                         overlayDrawRect.X = _drawRect.X + (int)(_ovRectX * numFloatWidth);
-                        overlayDrawRect.Y = _drawRect.Y + (int)(_ovRectY * numFloatHeigth);
+                        overlayDrawRect.Y = _drawRect.Y + (int)(_ovRectY * numFloatHeight);
                         overlayDrawRect.Width = (int)(_ovRectWidth * numFloatWidth);
-                        overlayDrawRect.Height = (int)(_ovRectHeigth * numFloatHeigth);
+                        overlayDrawRect.Height = (int)(_ovRectHeight * numFloatHeight);
 
                         if (!overlayDrawRect.IsEmpty)
                         {
@@ -345,7 +345,7 @@ namespace IXVAVIO
                 _ovRectX = clip(0.0, xs, 1.0);
                 _ovRectY = clip(0.0, ys, 1.0);
                 _ovRectWidth = clip(0.0, w, 1.0);
-                _ovRectHeigth = clip(0.0, h, 1.0);
+                _ovRectHeight = clip(0.0, h, 1.0);
             }
             finally
             {

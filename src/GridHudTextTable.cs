@@ -90,11 +90,11 @@ namespace IXVAVIO
 
                 GridLinesHudText[] row = _table[idx_row];
 
-                bool bIsEmpy = isEmpyRow(row);
+                bool bIsEmpty = isEmptyRow(row);
                 for (idx_col = row.Length - 1; idx_col >= 0; --idx_col)
                 {
                     txt = row[idx_col].getString();
-                    if (bIsEmpy) { txt = "X"; }
+                    if (bIsEmpty) { txt = "X"; }
 
                     textBounds = measureString(txt, font, g);
                     row[idx_col].setMeasureSize(textBounds);
@@ -186,7 +186,7 @@ namespace IXVAVIO
         }
 
         // @return: true if _all_ text strings of row are empty
-        private bool isEmpyRow(GridLinesHudText[] row)
+        private bool isEmptyRow(GridLinesHudText[] row)
         {
             for (int i = 0; i < row.Length; ++i)
             {
@@ -199,10 +199,10 @@ namespace IXVAVIO
             return true;
         }
 
-        public bool isEmpyRow(int idxRow)
+        public bool isEmptyRow(int idxRow)
         {
             if (_idxCurrentRow == -1) {return true;}
-            return isEmpyRow(_table[idxRow]);
+            return isEmptyRow(_table[idxRow]);
         }
 
         public Size measureString(string txt, Font font, Graphics g)
@@ -276,7 +276,7 @@ namespace IXVAVIO
                 for (int idxRow = 0; idxRow <= idxCurRow; ++idxRow) // for each row: arrange items from right to left, skipping empty rows
                 {
                     GridLinesHudText[] row = _table[idxRow];
-                    if (isEmpyRow(idxRow)) { continue; }
+                    if (isEmptyRow(idxRow)) { continue; }
                     for (int iCol = row.Length - 1; iCol >= 0; --iCol)
                     {
                             GridLinesHudText               cell = row[iCol];

@@ -694,7 +694,7 @@ namespace IXVAVIO
         }
 
         [return:MarshalAs(UnmanagedType.U1)]
-        public bool areUiBoundsContanctPointsDefined()
+        public bool areUiBoundsContactPointsDefined()
         {
             return ContactPoint.areDefined(_ptClipA, _ptClipB);
         }

@@ -11,7 +11,7 @@ namespace IXVAVIO
         public GridLinesHudPainter()
         {
             _txtFont = null;
-            _txtBush = null;
+            _txtBrush = null;
             _cell = new GridLinesHudText();
             _txtProps = new StringFormat();
             _txtProps.Alignment = StringAlignment.Near;
@@ -22,9 +22,9 @@ namespace IXVAVIO
 
         public Font getTextFont() { return _txtFont; }
 
-        public void setTextBrush(Brush brush) { _txtBush = brush; }
+        public void setTextBrush(Brush brush) { _txtBrush = brush; }
 
-        public Brush getTextBrush() { return _txtBush; }
+        public Brush getTextBrush() { return _txtBrush; }
 
         public void setDebugRectPen(Pen pen) { _rectPen = pen; }
 
@@ -42,7 +42,7 @@ namespace IXVAVIO
                     using (allowTransparentText = new CompositionModeSwitcher(CompositingMode.SourceOver, g))
                     {
                         PointF rfEmptyText = refBox.TopCorner;
-                        g.DrawString(txt.getString(), _txtFont, _txtBush, rfEmptyText, StringFormat.GenericTypographic);
+                        g.DrawString(txt.getString(), _txtFont, _txtBrush, rfEmptyText, StringFormat.GenericTypographic);
                     }
                 }
             }
@@ -125,14 +125,14 @@ namespace IXVAVIO
                 for (int idxRow = 0; idxRow < maxRows; ++idxRow)
                 {
                     row = tbl.getRow(idxRow);
-                    if (tbl.isEmpyRow(idxRow)) { continue; }
+                    if (tbl.isEmptyRow(idxRow)) { continue; }
                     for (int iCol = row.Length - 1; iCol >= 0; --iCol)
                     {
                             GridLinesHudText cell = row[iCol]; // performance
                         String txt = cell.getString();
                         PointF pos = cell.getCornerPosition();
 
-                        g.DrawString(txt, _txtFont, _txtBush, pos, StringFormat.GenericTypographic);
+                        g.DrawString(txt, _txtFont, _txtBrush, pos, StringFormat.GenericTypographic);
                     }
                 }
             }
@@ -265,7 +265,7 @@ namespace IXVAVIO
         }
 
         private Font _txtFont;
-        private Brush _txtBush;
+        private Brush _txtBrush;
         private Pen _rectPen;
 
         private GridLinesHudText _cell;

@@ -1056,7 +1056,7 @@ namespace IXVAVIO
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		private bool isHoritonzalLineTag(string tag)
+		private bool isHorizontalLineTag(string tag)
 		{
 			return System.Array.IndexOf<string>(this._horizontalLineTags, tag) >= GridPropertiesDialog.kIdxOfNoSelectionItem;
 		}
@@ -1191,7 +1191,7 @@ namespace IXVAVIO
 				}
 				string text3 = (string)boxFrom.SelectedItem;
 				string[] range;
-				if (this.isHoritonzalLineTag(text3))
+				if (this.isHorizontalLineTag(text3))
 				{
 					range = this._horizontalLineTags;
 				}

@@ -9,7 +9,7 @@ namespace IXVAVIO
 {
     public class HikCameraControl : AbstractCameraControll
     {
-        public static string[] kKnowHikCameraModels = new string[] { "MV-CA016-10GM", "MV-CA016-10UM" };
+        public static string[] kKnownHikCameraModels = new string[] { "MV-CA016-10GM", "MV-CA016-10UM" };
 
         public HikCameraControl(FpsCounter fpsCounter, DiagnosticLog diagnosticsLog, string hikMvsRootFolder) : base(fpsCounter, diagnosticsLog)
         {

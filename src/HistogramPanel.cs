@@ -208,7 +208,7 @@ namespace IXVAVIO
         /// <summary>
         /// Repaint and update panel
         /// </summary>
-        public void refrestPanel()
+        public void refreshPanel()
         {
             Invalidate();
             Update();
@@ -235,7 +235,7 @@ namespace IXVAVIO
             updateBarsVisibility(_rangeBarPositions);
 
             // Move sliders visually
-            refrestPanel();
+            refreshPanel();
         }
 
         /// <summary>
@@ -245,7 +245,7 @@ namespace IXVAVIO
         {
             _rangeBarPositions.removeLastValue();
             updateBarsVisibility(_rangeBarPositions);
-            refrestPanel();
+            refreshPanel();
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace IXVAVIO
         _histogramPanel.setAxisRangeForX(0, _numOfBinsShown - 1);
       }
       _histogramPanel.setHistogram(histogram);
-      _histogramPanel.refrestPanel();
+      _histogramPanel.refreshPanel();
     }
 
     private void onFormClosing(object sender, FormClosingEventArgs e)

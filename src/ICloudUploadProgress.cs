@@ -2,6 +2,6 @@ namespace IXVAVIO
 {
 	public interface ICloudUploadProgress
 	{
-		void onCloudUploadProsessEvent(long offset, long totalBytesToGo);
+		void onCloudUploadProgressEvent(long offset, long totalBytesToGo);
 	}
 }

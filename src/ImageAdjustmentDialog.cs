@@ -65,7 +65,7 @@ namespace IXVAVIO {
         private bool _bErrors; //signals that error has occurred somewhere so form close to cancel
 
         private UiUpdateState _gainBarUpdateState; //used to detect if we need to update (based on which controls changed) the Gain slider only
-        private UiUpdateState _gammaBarUpdateSate; //used to detect if we need to update (based on which controls changed) the Gamma slider only
+        private UiUpdateState _gammaBarUpdateState; //used to detect if we need to update (based on which controls changed) the Gamma slider only
 
         private Control[] _barControls3;
         private Control[] _barControls4;
@@ -169,7 +169,7 @@ namespace IXVAVIO {
                 this._bSettingsChanged = false;
                 this._bErrors = false;
                 this._gainBarUpdateState = new UiUpdateState();
-                this._gammaBarUpdateSate = new UiUpdateState();
+                this._gammaBarUpdateState = new UiUpdateState();
 
                 this.InitializeComponent(); //designer code
 
@@ -892,7 +892,7 @@ namespace IXVAVIO {
 
             this.clearBuffers(); //make sure no bitmaps are left after consequent initializations
 
-            if(this.intializeCallbacksAndEvents(this._pSource) == false) {
+            if(this.initializeCallbacksAndEvents(this._pSource) == false) {
                 this.goToErrorStateAndShowError();
                 return;
             }
@@ -910,7 +910,7 @@ namespace IXVAVIO {
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
-        private bool intializeCallbacksAndEvents(AbstractAdjustableSource pSource) {
+        private bool initializeCallbacksAndEvents(AbstractAdjustableSource pSource) {
             //remove previously installed event handlers
             try {
                 if(pSource.removeHandlerCallbacks() == false) {
@@ -1170,7 +1170,7 @@ namespace IXVAVIO {
             this._origImgHistogramPanel.setHistogram(null);
             this._pOrigIwh = null;
             this._origImgPanel.refreshPanel();
-            this._origImgHistogramPanel.refrestPanel();
+            this._origImgHistogramPanel.refreshPanel();
 
             Interlocked.Exchange(ref this._captureMode, kCaptureModeOriginal);
 
@@ -1250,7 +1250,7 @@ namespace IXVAVIO {
             }
 
             this._origImgPanel.refreshPanel();
-            this._origImgHistogramPanel.refrestPanel();
+            this._origImgHistogramPanel.refreshPanel();
         }
 
         private void updateAdjustedImgViews(ImageWithHistogram img, [MarshalAs(UnmanagedType.U1)] bool bCopyBitmapToCurrImg) {
@@ -1583,7 +1583,7 @@ namespace IXVAVIO {
             try {
                 decimal n = Convert.ToDecimal(this.trackBarGamma.Value);
                 decimal r = Decimal.Round(Decimal.Divide(n, ImageAdjustmentDialog.kGammaScale), 2, MidpointRounding.ToEven);
-                upGuard = new UiUpdateGuard(UiUpdateGuard.kUpdatesDisabled, this._gammaBarUpdateSate);
+                upGuard = new UiUpdateGuard(UiUpdateGuard.kUpdatesDisabled, this._gammaBarUpdateState);
                 this.numericUpDownGamma.Value = r;
             } finally {
                 ((IDisposable)upGuard).Dispose();
@@ -2011,7 +2011,7 @@ namespace IXVAVIO {
                 this.setControlsVisibility(false, this._barControls4);
                 decimal nrOfBars = (Decimal)2;
                 this.numericUpDownNumBars.Value = nrOfBars;
-                this._origImgHistogramPanel.refrestPanel();
+                this._origImgHistogramPanel.refreshPanel();
             }
         }
 
@@ -2060,7 +2060,7 @@ namespace IXVAVIO {
         }
 
         private void numericUpDownGamma_ValueChanged(object sender, EventArgs e) {
-            if(this._gammaBarUpdateSate.isUiComponentUpdateAllowed() == true) {
+            if(this._gammaBarUpdateState.isUiComponentUpdateAllowed() == true) {
                 this.trackBarGamma.Value = this.getUiScaledIntegerGammaValue();
             }
         }
@@ -2146,7 +2146,7 @@ namespace IXVAVIO {
             this._adjImgPanel.setImage(null);
             this._adjImgHistogramPanel.setHistogram(null);
             this._adjImgPanel.refreshPanel();
-            this._adjImgHistogramPanel.refrestPanel();
+            this._adjImgHistogramPanel.refreshPanel();
         }
 #endregion
     }

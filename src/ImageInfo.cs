@@ -49,7 +49,7 @@ namespace IXVAVIO
         {
             get { return _bMarkersValid; }
         }
-        public DisplayList GidDrawItems
+        public DisplayList GridDrawItems
         {
             get { return _gridDrawItems; }
             set { _gridDrawItems = value; }

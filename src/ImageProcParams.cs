@@ -8,7 +8,7 @@ namespace IXVAVIO
         public DateTime _timeStamp;
         public unsafe void* _pImg;
         public int _width;
-        public int _heigth;
+        public int _height;
         public int _bpp;
         public int _bytesPerPxl;
         public bool _bGrayscale;
@@ -19,7 +19,7 @@ namespace IXVAVIO
         {
             _pImg = (void*)0;
             _width = 0;
-            _heigth = 0;
+            _height = 0;
             _bpp = 0;
             _bytesPerPxl = 0;
         }

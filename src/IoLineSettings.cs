@@ -170,7 +170,7 @@ namespace IXVAVIO
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
-		public bool isDelaydOutputLine()
+		public bool isDelayedOutputLine()
 		{
 			return !this.isInputLine() && !this._lineSource.Equals("Off") && this._lineDelayUs > 0.0;
 		}

@@ -549,7 +549,7 @@ namespace IXVAVIO
             return Math.Min(Math.Max(0, value), (1 << bitsPerPxl) - 1);
         }
 
-        private int toExcaptHighBitDepth(int expectedLo, int loBpp, int highBpp)
+        private int toExactHighBitDepth(int expectedLo, int loBpp, int highBpp)
         {
             uint i;
             int loVal1, loVal2, loVal3;
@@ -589,7 +589,7 @@ namespace IXVAVIO
             int i;
             for (i = 0; i < range.getCurrentNumOfValues(); i += 1)
             {
-                range.setValue(i, toExcaptHighBitDepth(range.getValue(i), loBpp, hiBpp));
+                range.setValue(i, toExactHighBitDepth(range.getValue(i), loBpp, hiBpp));
             }
             range.setMinMaxValues(0, (1 << hiBpp) - 1);
         }

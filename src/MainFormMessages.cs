@@ -69,7 +69,7 @@ namespace IXVAVIO
                 new MessageKey("MainErrorCameraOpen"));
         }
 
-        public void showCamereaOpenErrorByIndex(IWin32Window pParent, int index)
+        public void showCameraOpenErrorByIndex(IWin32Window pParent, int index)
         {
             showError(pParent,
                 new CaptionKey("MainErrorTitleCameraOpenIdx"),
@@ -273,7 +273,7 @@ namespace IXVAVIO
                 new MessageKey("MainInfoCalibrationComplete"));
         }
 
-        public void shownCameraStartButtonStartFailError(IWin32Window pParent)
+        public void showCameraStartButtonStartFailError(IWin32Window pParent)
         {
             showError(pParent,
                 new CaptionKey("CaptureErrorTitle"),

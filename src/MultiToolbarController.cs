@@ -27,7 +27,7 @@ namespace IXVAVIO
             return _secondaryBar;
         }
 
-        public void forgetAllRefrences()
+        public void forgetAllReferences()
         {
             _movableControls.Clear();
             var idisp = _movableControls as IDisposable;

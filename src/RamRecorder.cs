@@ -94,7 +94,7 @@ namespace IXVAVIO
         {
             lock (_buffers)
             {
-                updateRecodingStateMachine();
+                updateRecordingStateMachine();
                 if (Interlocked.Read(ref _flagRecording) == 0) { return false; }
 
                 int store_res = _buffers[_activeBufferIdx].storeGray8(myTime, pImg, xRes, yRes);
@@ -108,7 +108,7 @@ namespace IXVAVIO
         {
             lock (_buffers)
             {
-                updateRecodingStateMachine();
+                updateRecordingStateMachine();
                 if (Interlocked.Read(ref _flagRecording) == 0) { return false; }
 
                 int store_res = _buffers[_activeBufferIdx].storeGray12(myTime, pImg, xRes, yRes);
@@ -123,7 +123,7 @@ namespace IXVAVIO
         {
             lock (_buffers)
             {
-                updateRecodingStateMachine();
+                updateRecordingStateMachine();
                 if (Interlocked.Read(ref _flagRecording) == 0) { return false; }
 
                 int store_res = _buffers[_activeBufferIdx].storeGray16(myTime, pImg, xRes, yRes, bits, bBigEndian);
@@ -137,7 +137,7 @@ namespace IXVAVIO
         {
             lock (_buffers)
             {
-                updateRecodingStateMachine();
+                updateRecordingStateMachine();
                 if (Interlocked.Read(ref _flagRecording) == 0) { return false; }
 
                 int store_res = _buffers[_activeBufferIdx].storeBmp(myTime, bmp, bits);
@@ -807,7 +807,7 @@ namespace IXVAVIO
         /// After pre-trigger buffering is complete, post-trigger starts.
         /// After (pre+post)-trigger buffering is complete RAM recording task is complete.
         /// </summary>
-        private void updateRecodingStateMachine()
+        private void updateRecordingStateMachine()
         {
             if (_state == State.SingleBufferRecord)
             {

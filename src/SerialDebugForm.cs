@@ -85,7 +85,7 @@ namespace IXVAVIO
             return _bDsrState;
         }
 
-        public bool isCstPinInActiveState()
+        public bool isCtsPinInActiveState()
         {
             return _bCtsState;
         }

@@ -305,7 +305,7 @@ namespace IXVAVIO
             Monitor.Enter(_mutex);
             try
             {
-                return isPinCurrentlyInActiveSate(_ringIndicatorPin);
+                return isPinCurrentlyInActiveState(_ringIndicatorPin);
             }
             finally
             {
@@ -318,7 +318,7 @@ namespace IXVAVIO
             Monitor.Enter(_mutex);
             try
             {
-                return isPinCurrentlyInActiveSate(_dsrPin);
+                return isPinCurrentlyInActiveState(_dsrPin);
             }
             finally
             {
@@ -331,7 +331,7 @@ namespace IXVAVIO
             Monitor.Enter(_mutex);
             try
             {
-                return isPinCurrentlyInActiveSate(_ctsPin);
+                return isPinCurrentlyInActiveState(_ctsPin);
             }
             finally
             {
@@ -446,7 +446,7 @@ namespace IXVAVIO
             return false;
         }
 
-        private bool isPinCurrentlyInActiveSate(SerialPinTriggerState pin)
+        private bool isPinCurrentlyInActiveState(SerialPinTriggerState pin)
         {
             var policy = pin.getTriggerPolicy();
             if (policy == SerialEventTriggerPolicy.kSignalHighIsOn)

@@ -58,8 +58,8 @@ namespace IXVAVIO
         {
             GraphicsDeleteGuard outerGuard = null;
             CompositionModeSwitcher pModeGuard = null;
-            var localTexStyles = _styles;
-            if (localTexStyles == null)
+            var localTextStyles = _styles;
+            if (localTextStyles == null)
             {
                 return bmp;
             }
@@ -75,8 +75,8 @@ namespace IXVAVIO
                 try
                 {
                     pModeGuard = compModeSwitcher;
-                    _textItem.updateTextAndTopCorner(timeString, nctBasePos, localTexStyles, outerGuard.getGraphics());
-                    _textItem.render(bmp, localTexStyles, outerGuard.getGraphics());
+                    _textItem.updateTextAndTopCorner(timeString, nctBasePos, localTextStyles, outerGuard.getGraphics());
+                    _textItem.render(bmp, localTextStyles, outerGuard.getGraphics());
                 }
                 finally
                 {
@@ -92,8 +92,8 @@ namespace IXVAVIO
 
         unsafe public void renderToGray8(DateTime time, BitmapDesc* bmp)
         {
-            var localTexStyles = _styles;
-            if (localTexStyles != null)
+            var localTextStyles = _styles;
+            if (localTextStyles != null)
             {
                 const int lPadding = 4;
                 const int topPadding = 4;
@@ -102,14 +102,14 @@ namespace IXVAVIO
                 if (Module1.IsPointInsideBitmap(pos, bmp))
                 {
                     string timeString = time.ToString(_timeStampFormat);
-                    TextBitmap textOverlay = getCachedTextOverlay(timeString, localTexStyles);
+                    TextBitmap textOverlay = getCachedTextOverlay(timeString, localTextStyles);
 
                     Size bmpSize = BmpHelpers.getBmpMaxCoords(bmp);
 
-                    var cropedSize = textOverlay.getBlitRegionSize(pos, bmpSize);
-                    if (cropedSize.Width > 0 && cropedSize.Height > 0)
+                    var croppedSize = textOverlay.getBlitRegionSize(pos, bmpSize);
+                    if (croppedSize.Width > 0 && croppedSize.Height > 0)
                     {
-                        Blitter.blitUint8(textOverlay, pos, cropedSize, bmp);
+                        Blitter.blitUint8(textOverlay, pos, croppedSize, bmp);
                     }
                 }
             }
@@ -117,8 +117,8 @@ namespace IXVAVIO
 
         unsafe public void renderToGray16(DateTime time, int bitsPerPixel, BitmapDesc* bmp)
         {
-            var localTexStyles = _styles;
-            if (localTexStyles != null)
+            var localTextStyles = _styles;
+            if (localTextStyles != null)
             {
                 const int lPadding = 4;
                 const int topPadding = 4;
@@ -127,14 +127,14 @@ namespace IXVAVIO
                 if (Module1.IsPointInsideBitmap(pos, bmp))
                 {
                     string timeString = time.ToString(_timeStampFormat);
-                    TextBitmap textOverlay = getCachedTextOverlay(timeString, localTexStyles);
+                    TextBitmap textOverlay = getCachedTextOverlay(timeString, localTextStyles);
 
                     Size bmpSize = BmpHelpers.getBmpMaxCoords(bmp);
 
-                    var cropedSize = textOverlay.getBlitRegionSize(pos, bmpSize);
-                    if (cropedSize.Width > 0 && cropedSize.Height > 0)
+                    var croppedSize = textOverlay.getBlitRegionSize(pos, bmpSize);
+                    if (croppedSize.Width > 0 && croppedSize.Height > 0)
                     {
-                        Blitter.blitUint16N(textOverlay, pos, cropedSize, bitsPerPixel, bmp);
+                        Blitter.blitUint16N(textOverlay, pos, croppedSize, bitsPerPixel, bmp);
                     }
                 }
             }

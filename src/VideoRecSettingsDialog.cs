@@ -1178,11 +1178,11 @@ namespace IXVAVIO
 
         private void updateMaxFramesEnableDisableState()
         {
-            bool recMaxFramLimitRelevant = checkBoxCaptureRAM.Checked;
+            bool recMaxFrameLimitRelevant = checkBoxCaptureRAM.Checked;
             bool ringLimitRelevant = radioButtonRamAsRingBuffer.Checked;
             bool prePostBuffersRelevant = radioButtonRamPrePostTriggerBuffers.Checked;
 
-            if (recMaxFramLimitRelevant &&
+            if (recMaxFrameLimitRelevant &&
                 (ringLimitRelevant || prePostBuffersRelevant) )
             {
                 if(true == numericMaxFrames.Enabled)

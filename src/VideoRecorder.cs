@@ -53,14 +53,14 @@ namespace IXVAVIO
         private Bitmap _convBuffer;                    // Used at runtime when pixel format conversion is required for some reason
 
 
-        public VideoRecorder(IRamRecorderEvents ramRecoderEventHandler, MessageBundle messages)
+        public VideoRecorder(IRamRecorderEvents ramRecorderEventHandler, MessageBundle messages)
         {
             _messages = messages;
             _settingsLog = new SettingsLog();
             _timeTickFirstFrame = 0;
 	        _timeTickCurrentFrame = 0;
             _dst = Dst.Disc;
-            _ramRecorder = new RamRecorder(ramRecoderEventHandler);
+            _ramRecorder = new RamRecorder(ramRecorderEventHandler);
             _nameService = new FileAndFolderNameService();
             _gridDrawItemsCache = null;
             _timeStampsRenderer = new TimeStampsRenderer();

@@ -59,7 +59,7 @@ namespace IXVAVIO.Tests
 
         public void Dispose()
         {
-            AbstractCameraControll.RelaseCameraControls();
+            AbstractCameraControll.ReleaseCameraControls();
         }
 
         [Fact]

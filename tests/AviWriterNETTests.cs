@@ -52,7 +52,7 @@ namespace IXVAVIO.Tests
         {
             public readonly ManualResetEvent ended = new ManualResetEvent(false);
             public string error;
-            public void videoExporterProgressUpdate(int frameIdx, int numOfFamesSaved, int totalNumberOfFrames, string imageName) { }
+            public void videoExporterProgressUpdate(int frameIdx, int numOfFramesSaved, int totalNumberOfFrames, string imageName) { }
             public void videoExporterExportEnds(int totalNumberFramesSaved) { ended.Set(); }
             public void videoExporterError(string title, string reason) { error = reason; ended.Set(); }
         }

@@ -10,7 +10,7 @@ namespace IXVAVIO.Tests
     {
         public void Dispose()
         {
-            AbstractCameraControll.RelaseCameraControls();
+            AbstractCameraControll.ReleaseCameraControls();
         }
 
         [Fact]

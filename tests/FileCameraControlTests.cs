@@ -34,7 +34,7 @@ namespace IXVAVIO.Tests
 
         public void Dispose()
         {
-            AbstractCameraControll.RelaseCameraControls();
+            AbstractCameraControll.ReleaseCameraControls();
             Directory.Delete(_folder, true);
         }
 

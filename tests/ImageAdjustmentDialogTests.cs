@@ -46,7 +46,7 @@ namespace IXVAVIO.Tests
             }
             finally
             {
-                AbstractCameraControll.RelaseCameraControls();
+                AbstractCameraControll.ReleaseCameraControls();
             }
         }
     }
