@@ -1149,7 +1149,7 @@ namespace IXVAVIO
 			AbstractCameraControll	pCamera
 			)
 		{
-			/// AD-2408 : First handle Hik specifically - as its support comes
+			/// First handle Hik specifically - as its support comes
 			/// with LaserIOLineOutput thing, and only in case it's enabled..
 			if( pCamera is HikCameraControl )
 			{
