@@ -300,8 +300,11 @@ namespace IXVAVIO
             {
                 double alarmMin = 0.0;
                 double alarmMax = 0.0;
-                f.getAlarmUsage();
+                bool bAlarmsEnabled = f.getAlarmUsage();
                 f.getAlarmMinMax(ref alarmMin, ref alarmMax);
+                IChart chart = analyzer.getChart();
+                if (chart != null)
+                    chart.setChartMinMaxAlarmLimits(alarmMin, alarmMax, bAlarmsEnabled);
             }
         }
 	

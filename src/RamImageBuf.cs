@@ -143,7 +143,7 @@ public partial class RamImageBuf : IVideoBuffer
             return kRejected;
         }
 
-        // 64/48 bpp bitmaps (gray in every channel) are kept as GRAY16, 24 bpp as RGB8, others (32 bpp) as RGBA8
+        // 64/48 bpp bitmaps (gray in every channel) are kept as GRAY16, 24 bpp as RGB8, others (8, 16, 32 bpp) as RGBA8
         public unsafe int storeBmp(DateTime myTime, Bitmap bmp, int bits)
         {
             if (!isInsertOfNewImagesAllowed() || bmp == null)
@@ -163,7 +163,8 @@ public partial class RamImageBuf : IVideoBuffer
             {
                 nextFreeBuffer.BitsPerChannel = bHighBit ? bits : 8;
                 RawImage* pImg = nextFreeBuffer.Image;
-                using (BitmapReadLock bmpLock = new BitmapReadLock(bmp))
+                using (Bitmap bmp32 = (pxlBytes < 3) ? new Bitmap(bmp) : null) // 8/16 bpp are read as 32 bpp
+                using (BitmapReadLock bmpLock = new BitmapReadLock(bmp32 ?? bmp))
                 {
                     BitmapData data = bmpLock.getLockProperties();
                     for (int y = 0; y < bmp.Height; y++)

@@ -117,5 +117,26 @@ namespace IXVAVIO.Tests
                 Assert.True(textPixels > 10, "text pixels: " + textPixels);
             }
         }
+
+        // A bitmap of 8 bits per pixel (gray palette) is kept as a 32 bpp frame with the same gray values
+        [Fact]
+        public unsafe void anIndexedBitmapIsStoredWithItsOwnPixels()
+        {
+            using (RamImageBuf buf = new RamImageBuf())
+            using (Bitmap bmp = new Bitmap(3, 2, PixelFormat.Format8bppIndexed))
+            {
+                ColorPalette palette = bmp.Palette;
+                for (int i = 0; i < 256; i++)
+                    palette.Entries[i] = Color.FromArgb(i, i, i);
+                bmp.Palette = palette;
+                BitmapData data = bmp.LockBits(new Rectangle(0, 0, 3, 2), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+                for (int i = 0; i < 6; i++)
+                    ((byte*)data.Scan0)[(i / 3) * data.Stride + i % 3] = (byte)(10 + 20 * i);
+                bmp.UnlockBits(data);
+
+                Assert.Equal(1, buf.storeBmp(DateTime.Now, bmp, 8));
+                Assert.Equal(new int[] { 10, 30, 50, 70, 90, 110 }, readGray(buf.getOriginalUnadjustedFrame(0, null, new ImageInfo())));
+            }
+        }
     }
 }
